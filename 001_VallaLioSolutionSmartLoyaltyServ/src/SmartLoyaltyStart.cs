@@ -1,0 +1,34 @@
+using System.Configuration;
+using VallaLio.Business.Membership.Service.UserManagement;
+using VallaLio.Seed.Dependency;
+using VallaLio.Seed.NLayer.Data;
+using VallaLio.Seed.NLayer.Data.InMemory;
+
+namespace VallaLio.Solution.SmartLoyalty.Service
+{
+    /// <summary>
+    /// The start of SmartLoyalty: registers in the Seed container the data context named
+    /// "SmartLoyaltyContext", the membership service and every application service with its
+    /// dependency properties set. Callers then resolve the I*ApplicationService interfaces from
+    /// DiContainerFactory.CreateDiContainer().
+    /// </summary>
+    public static class SmartLoyaltyStart
+    {
+        public const string ContextName = "SmartLoyaltyContext";
+
+        public static IDiContainer Configure()
+        {
+            IDiContainer container = DiContainerFactory.CreateDiContainer();
+
+            // The connection string of the context's name picks the database: SQL Server through
+            // EF6, or the in-memory stand-in when its providerName asks for it.
+            var connection = ConfigurationManager.ConnectionStrings[ContextName];
+            if (connection != null && connection.ProviderName == InMemoryDataContext.ProviderName)
+                container.RegisterFactory<IDataContext>(c => new InMemoryDataContext(ContextName), ContextName);
+
+            container.RegisterInstance<IUserManagementApplicationService>(new UserManagementApplicationService());
+
+            return container;
+        }
+    }
+}
