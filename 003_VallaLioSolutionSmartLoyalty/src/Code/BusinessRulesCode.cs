@@ -9,5 +9,21 @@ namespace VallaLio.Solution.SmartLoyalty.Code
     public static class BusinessRulesCode
     {
         public static readonly BusinessRuleItem FailedConnectDatabase = new BusinessRuleItem("FailedConnectDatabase", "The database could not be reached.");
+        public static readonly BusinessRuleItem CardNotExists = new BusinessRuleItem("CardNotExists", "The card does not exist.");
+        public static readonly BusinessRuleItem DeactivatedCard = new BusinessRuleItem("DeactivatedCard", "The card is deactivated.");
+        public static readonly BusinessRuleItem CardAlreadyAssigned = new BusinessRuleItem("CardAlreadyAssigned", "The card is already assigned to a customer.");
+        public static readonly BusinessRuleItem CustomerAllReadyActive = new BusinessRuleItem("CustomerAllReadyActive", "The customer is already active.");
+        public static readonly BusinessRuleItem CustomerExists = new BusinessRuleItem("CustomerExists", "The customer already exists.");
+        public static readonly BusinessRuleItem PendingCustomerNotExists = new BusinessRuleItem("PendingCustomerNotExists", "There is no pending customer.");
+        public static readonly BusinessRuleItem PendingCustomerExists = new BusinessRuleItem("PendingCustomerExists", "A pending card affiliation already exists for the customer.");
+        public static readonly BusinessRuleItem PendingCustomerExistsAndDataInVigency = new BusinessRuleItem("PendingCustomerExistsAndDataInVigency", "The pending customer's data is still in force.");
+        public static readonly BusinessRuleItem NotYetSubscribed = new BusinessRuleItem("NotYetSubscribed", "The customer is not yet subscribed.");
+        public static readonly BusinessRuleItem ProductNotExists = new BusinessRuleItem("ProductNotExists", "The product does not exist.");
+        public static readonly BusinessRuleItem SaleNotExists = new BusinessRuleItem("SaleNotExists", "The sale does not exist.");
+        public static readonly BusinessRuleItem SaleAlreadyInvalidated = new BusinessRuleItem("SaleAlreadyInvalidated", "The sale is already invalidated.");
+        public static readonly BusinessRuleItem ExchangeNotExists = new BusinessRuleItem("ExchangeNotExists", "The exchange does not exist.");
+        public static readonly BusinessRuleItem ExchangeAlreadyInvalidated = new BusinessRuleItem("ExchangeAlreadyInvalidated", "The exchange is already invalidated.");
+        public static readonly BusinessRuleItem ExchangeOptionNotActive = new BusinessRuleItem("ExchangeOptionNotActive", "The exchange option does not exist or is not active.");
+        public static readonly BusinessRuleItem InsufficientPoints = new BusinessRuleItem("InsufficientPoints", "The customer does not have enough points.");
     }
 }

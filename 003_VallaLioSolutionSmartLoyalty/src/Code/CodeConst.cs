@@ -6,5 +6,21 @@ namespace VallaLio.Solution.SmartLoyalty.Code
     /// <summary>Code tables of the SmartLoyalty programme.</summary>
     public static class CodeConst
     {
+        /// <summary>What a sale won (SaleService.GetSaleGift); each code names its receipt message in CommunicationData.xml.</summary>
+        public static class GiftResultTypeTable
+        {
+            public static readonly CodeItem IsPendingCustomer = new CodeItem("IsPendingCustomer", "Pending customer", "A sale for a card whose customer has not completed the sign-up.");
+            public static readonly CodeItem WonPromotionGift = new CodeItem("WonPromotionGift", "Won a promotion", "The sale won a promotion for the customer.");
+            public static readonly CodeItem WonChanceGift = new CodeItem("WonChanceGift", "Won a chance", "The sale won a chance for the customer.");
+        }
+
+        /// <summary>The kinds of promotion limits that set the next time the point of sale asks for promotions.</summary>
+        public static class PromotionQuery
+        {
+            public static readonly CodeItem StartingDate = new CodeItem("StartingDate", "Starting date");
+            public static readonly CodeItem ExpiringDate = new CodeItem("ExpiringDate", "Expiring date");
+            public static readonly CodeItem StartingMinute = new CodeItem("StartingMinute", "Starting minute");
+            public static readonly CodeItem ExpiringMinute = new CodeItem("ExpiringMinute", "Expiring minute");
+        }
     }
 }

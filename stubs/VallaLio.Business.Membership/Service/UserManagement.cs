@@ -16,6 +16,8 @@ namespace VallaLio.Business.Membership.Service.BaseDto
         public string Password { get; set; }
         public string Email { get; set; }
         public bool IsActive { get; set; }
+        /// <summary>Null until the user first signs in.</summary>
+        public DateTimeOffset? LastLoginDate { get; set; }
     }
 
     /// <summary>An identity-document type (DNI, passport, ...).</summary>
@@ -77,7 +79,8 @@ namespace VallaLio.Business.Membership.Service.UserManagement
 
         private static UserDto Copy(UserDto user) => new UserDto
         {
-            Id = user.Id, UserName = user.UserName, Password = user.Password, Email = user.Email, IsActive = user.IsActive
+            Id = user.Id, UserName = user.UserName, Password = user.Password, Email = user.Email, IsActive = user.IsActive,
+            LastLoginDate = user.LastLoginDate
         };
     }
 }
