@@ -3,6 +3,7 @@ using VallaLio.Business.Membership.Service.UserManagement;
 using VallaLio.Seed.Dependency;
 using VallaLio.Seed.NLayer.Data;
 using VallaLio.Seed.NLayer.Data.InMemory;
+using VallaLio.Solution.SmartLoyalty.Service.RegionContext;
 
 namespace VallaLio.Solution.SmartLoyalty.Service
 {
@@ -27,6 +28,8 @@ namespace VallaLio.Solution.SmartLoyalty.Service
                 container.RegisterFactory<IDataContext>(c => new InMemoryDataContext(ContextName), ContextName);
 
             container.RegisterInstance<IUserManagementApplicationService>(new UserManagementApplicationService());
+
+            container.RegisterFactory<IRegionApplicationService>(c => new RegionApplicationService { SmartLoyaltyCtx = c.Resolve<IDataContext>(ContextName) });
 
             return container;
         }

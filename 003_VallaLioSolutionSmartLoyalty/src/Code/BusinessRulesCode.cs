@@ -25,5 +25,8 @@ namespace VallaLio.Solution.SmartLoyalty.Code
         public static readonly BusinessRuleItem ExchangeAlreadyInvalidated = new BusinessRuleItem("ExchangeAlreadyInvalidated", "The exchange is already invalidated.");
         public static readonly BusinessRuleItem ExchangeOptionNotActive = new BusinessRuleItem("ExchangeOptionNotActive", "The exchange option does not exist or is not active.");
         public static readonly BusinessRuleItem InsufficientPoints = new BusinessRuleItem("InsufficientPoints", "The customer does not have enough points.");
+        public static readonly BusinessRuleItem RegionCodeExists = new BusinessRuleItem("RegionCodeExists", "A region with this code already exists.");
+        public static readonly BusinessRuleItem RegionNotExists = new BusinessRuleItem("RegionNotExists", "The region does not exist.");
+        public static readonly BusinessRuleItem LocationInOtherRegion = new BusinessRuleItem("LocationInOtherRegion", "The location already belongs to another region.");
     }
 }
