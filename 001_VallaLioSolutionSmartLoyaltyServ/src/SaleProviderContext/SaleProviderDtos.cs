@@ -51,14 +51,14 @@ namespace VallaLio.Solution.SmartLoyalty.Service.SaleProviderContext
     {
         public Guid Id { get; set; }
         public string Number { get; set; }
-        public DateTimeOffset? ActivatedDate { get; set; }
+        public DateTimeOffset ActivatedDate { get; set; }
         public string DeactivateNote { get; set; }
         public DateTimeOffset? DeactivatedDate { get; set; }
         public string Holder { get; set; }
-        public DateTimeOffset? ValidSince { get; set; }
+        public DateTime ValidSince { get; set; }
         public string VerifyCode { get; set; }
-        public DateTimeOffset? ValidTo { get; set; }
-        public DateTimeOffset? ExchangeActivated { get; set; }
+        public DateTime? ValidTo { get; set; }
+        public bool ExchangeActivated { get; set; }
     }
 
     public class SaleProviderNotificationDto
@@ -82,7 +82,7 @@ namespace VallaLio.Solution.SmartLoyalty.Service.SaleProviderContext
         public string UidCode { get; set; }
         public string UidSerie { get; set; }
         public string CardNumber { get; set; }
-        public DateTimeOffset? TokenDate { get; set; }
+        public DateTimeOffset TokenDate { get; set; }
         public string TokenIdentity { get; set; }
         public Guid CardId { get; set; }
     }
@@ -143,7 +143,7 @@ namespace VallaLio.Solution.SmartLoyalty.Service.SaleProviderContext
         public Guid FranchiseGroupId { get; set; }
         public string FranchiseGroupName { get; set; }
         public string FranchiseGroupCode { get; set; }
-        public DateTimeOffset? ActivatedDate { get; set; }
+        public DateTimeOffset ActivatedDate { get; set; }
         public DateTimeOffset? DeactivatedDate { get; set; }
         /// <summary>The valid-to date of the office's manual exchange, or null.</summary>
         public DateTimeOffset? ManualExchangeEnabled { get; set; }
@@ -170,7 +170,7 @@ namespace VallaLio.Solution.SmartLoyalty.Service.SaleProviderContext
 
     public class SaleProviderSaleDetailDto
     {
-        public Guid Id { get; set; }
+        public int Id { get; set; }
         public int Amount { get; set; }
         public string PosArticleRef { get; set; }
         public int ArticleId { get; set; }
@@ -236,7 +236,7 @@ namespace VallaLio.Solution.SmartLoyalty.Service.SaleProviderContext
 
     public class SaleProviderExchangeDetailDto
     {
-        public Guid Id { get; set; }
+        public int Id { get; set; }
         public int Amount { get; set; }
         public int ArticleId { get; set; }
         public Guid ExchangeExchangeOptionId { get; set; }
@@ -277,7 +277,7 @@ namespace VallaLio.Solution.SmartLoyalty.Service.SaleProviderContext
         public int Id { get; set; }
         public string Name { get; set; }
         public int Points { get; set; }
-        public int? WeightGrams { get; set; }
+        public int WeightGrams { get; set; }
         public bool IsProduct { get; set; }
     }
 
@@ -302,11 +302,11 @@ namespace VallaLio.Solution.SmartLoyalty.Service.SaleProviderContext
 
     public class SaleProviderPromotionDetailedDto : SaleProviderPromotionDto
     {
-        public DateTimeOffset ValidSinceDate { get; set; }
-        public DateTimeOffset ValidToDate { get; set; }
+        public DateTime ValidSinceDate { get; set; }
+        public DateTime ValidToDate { get; set; }
         public DateTimeOffset? ActivatedDate { get; set; }
         public string Description { get; set; }
-        public int? Quantity { get; set; }
+        public int Quantity { get; set; }
         public bool Monday { get; set; }
         public bool Tuesday { get; set; }
         public bool Wednesday { get; set; }
@@ -354,7 +354,7 @@ namespace VallaLio.Solution.SmartLoyalty.Service.SaleProviderContext
         public decimal Price { get; set; }
         public DateTimeOffset? ActivatedDate { get; set; }
         public string Description { get; set; }
-        public int? Quantity { get; set; }
+        public int Quantity { get; set; }
         public DateTime ValidSinceDate { get; set; }
         public DateTime ValidToDate { get; set; }
         public ICollection<SaleProviderComboGroupDto> Groups { get; set; }
