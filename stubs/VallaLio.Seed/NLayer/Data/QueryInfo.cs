@@ -85,11 +85,13 @@ namespace VallaLio.Seed.NLayer.Data
             return query;
         }
 
-        /// <summary>Page pageIndex (from 0) of pageSize rows; a pageSize of 0 or less returns every row.</summary>
+        /// <summary>Page pageIndex of pageSize rows; pages count from 1, and 0 also gives the first page
+        /// (the point-of-sale lists ask for page 1 of Int32.MaxValue rows to get every row).
+        /// A pageSize of 0 or less returns every row.</summary>
         public static IQueryable<T> Page<T>(this IQueryable<T> query, int pageIndex, int pageSize)
         {
             if (pageSize <= 0) return query;
-            return query.Skip(Math.Max(pageIndex, 0) * pageSize).Take(pageSize);
+            return query.Skip(Math.Max(pageIndex - 1, 0) * pageSize).Take(pageSize);
         }
     }
 }
