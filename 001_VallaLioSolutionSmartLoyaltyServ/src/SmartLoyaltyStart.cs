@@ -26,6 +26,8 @@ namespace VallaLio.Solution.SmartLoyalty.Service
             var connection = ConfigurationManager.ConnectionStrings[ContextName];
             if (connection != null && connection.ProviderName == InMemoryDataContext.ProviderName)
                 container.RegisterFactory<IDataContext>(c => new InMemoryDataContext(ContextName), ContextName);
+            else
+                container.RegisterFactory<IDataContext>(c => new Data.Context.SmartLoyaltyContext(), ContextName);
 
             container.RegisterInstance<IUserManagementApplicationService>(new UserManagementApplicationService());
 

@@ -22,5 +22,20 @@ namespace VallaLio.Solution.SmartLoyalty.Code
             public static readonly CodeItem StartingMinute = new CodeItem("StartingMinute", "Starting minute");
             public static readonly CodeItem ExpiringMinute = new CodeItem("ExpiringMinute", "Expiring minute");
         }
+
+        /// <summary>Telephone companies of the phones (seeded into the Telco table).</summary>
+        public static class Telco
+        {
+            public static readonly CodeItem Claro = new CodeItem("CLARO", "Claro", "Claro");
+            public static readonly CodeItem Movistar = new CodeItem("MOVISTAR", "Movistar", "Movistar");
+            public static readonly CodeItem Personal = new CodeItem("PERSONAL", "Personal", "Personal");
+            public static readonly CodeItem Nextel = new CodeItem("NEXTEL", "Nextel", "Nextel");
+            public static readonly CodeItem Other = new CodeItem("OTHER", "Other", "Other company");
+
+            public static IEnumerable<CodeItem> Values()
+            {
+                return new[] { Claro, Movistar, Personal, Nextel, Other };
+            }
+        }
     }
 }

@@ -95,6 +95,7 @@ namespace VallaLio.Solution.SmartLoyalty.Data.Context
             modelBuilder.Configurations.Add(new CardPendingAffiliateConfiguration());
             modelBuilder.Configurations.Add(new StaffConfiguration());
             modelBuilder.Configurations.Add(new SalePendingAffiliateConfiguration());
+            modelBuilder.Configurations.Add(new OperationLoggConfiguration());
         }
 
     }

@@ -187,15 +187,22 @@ namespace VallaLio.Seed.NLayer.Data.InMemory
         {
             var idProperty = entity.GetType().GetProperty("Id");
             if (!IsDefault(idProperty.GetValue(entity)) || !idProperty.CanWrite) return;
-            // A one-to-one partner that already has its key shares it (shared primary key).
-            foreach (var p in References(entity.GetType()))
+            // One-to-one partners (and theirs) share one key (shared primary key): one that already has
+            // its key gives it; else the first of them stored gets a new key, as the principal.
+            var partners = new List<object> { entity };
+            for (int i = 0; i < partners.Count; i++)
+                foreach (var p in References(partners[i].GetType()).Where(r => r.CanWrite))
+                {
+                    var partner = p.GetValue(partners[i]);
+                    if (partner == null || partner.GetType() == partners[i].GetType() || partners.Contains(partner)) continue;
+                    if (partner.GetType().GetProperty("Id").PropertyType != idProperty.PropertyType) continue;
+                    if (BackReference(partners[i].GetType(), partner.GetType()) != null) partners.Add(partner);
+                }
+            var keyed = partners.FirstOrDefault(x => !IsDefault(KeyOf(x)));
+            if (keyed != null)
             {
-                var partner = p.GetValue(entity);
-                if (partner == null || partner.GetType().GetProperty("Id").PropertyType != idProperty.PropertyType) continue;
-                if (BackReference(entity.GetType(), partner.GetType(), partner.GetType() == entity.GetType() ? p : null) == null) continue;
-                if (partner.GetType() == entity.GetType()) continue;
-                if (IsDefault(KeyOf(partner))) AssignKey(partner);
-                if (!IsDefault(KeyOf(partner))) { idProperty.SetValue(entity, KeyOf(partner)); return; }
+                idProperty.SetValue(entity, KeyOf(keyed));
+                return;
             }
             if (idProperty.PropertyType == typeof(Guid))
                 idProperty.SetValue(entity, Guid.NewGuid());

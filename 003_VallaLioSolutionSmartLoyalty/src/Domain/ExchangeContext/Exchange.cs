@@ -1,0 +1,26 @@
+using System;
+using System.Collections.Generic;
+using VallaLio.Solution.SmartLoyalty.Domain.CustomerContext;
+using VallaLio.Solution.SmartLoyalty.Domain.FranchiseContext;
+
+namespace VallaLio.Solution.SmartLoyalty.Domain.ExchangeContext
+{
+    /// <summary>An exchange of points for exchange options at a branch office.</summary>
+    public class Exchange
+    {
+        public int Id { get; set; }
+        public DateTimeOffset ExchangeDate { get; set; }
+        public int? PointsLogId { get; set; }
+        public virtual CustomerPointsLog PointsLog { get; set; }
+        public int? InvalidatedPointsLogId { get; set; }
+        public virtual CustomerPointsLog InvalidatedPointsLog { get; set; }
+        public Guid? CustomerCardId { get; set; }
+        public virtual CustomerCard CustomerCard { get; set; }
+        public Guid CustomerId { get; set; }
+        public virtual Customer Customer { get; set; }
+        public Guid BranchOfficeId { get; set; }
+        public virtual BranchOffice BranchOffice { get; set; }
+        public virtual ICollection<ExchangeExchangeOption> ExchangeOptions { get; set; }
+        public virtual ICollection<ExchangeDetail> Detail { get; set; }
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+using VallaLio.Solution.SmartLoyalty.Domain.ProductContext;
+
+namespace VallaLio.Solution.SmartLoyalty.Domain.ExchangeContext
+{
+    /// <summary>An article given in an exchange.</summary>
+    public class ExchangeDetail
+    {
+        public int Id { get; set; }
+        public int ExchangeId { get; set; }
+        public virtual Exchange Exchange { get; set; }
+        public Guid ExchangeExchangeOptionId { get; set; }
+        public virtual ExchangeExchangeOption ExchangeExchangeOption { get; set; }
+        public int ArticleId { get; set; }
+        public virtual Article Article { get; set; }
+        public int Amount { get; set; }
+    }
+}
