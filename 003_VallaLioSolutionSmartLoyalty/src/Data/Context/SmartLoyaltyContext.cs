@@ -15,6 +15,7 @@ using VallaLio.Solution.SmartLoyalty.Domain.PromotionContext;
 using VallaLio.Solution.SmartLoyalty.Domain.SaleContext;
 using VallaLio.Solution.SmartLoyalty.Domain.StaffContext;
 using VallaLio.Solution.SmartLoyalty.Domain.PhoneContext;
+using VallaLio.Solution.SmartLoyalty.Domain.RegionContext;
 using System.Data.Entity.ModelConfiguration.Conventions;
 
 namespace VallaLio.Solution.SmartLoyalty.Data.Context
@@ -66,6 +67,8 @@ namespace VallaLio.Solution.SmartLoyalty.Data.Context
         public DbSet<SalePromotion> SalePromotion { get; set; }        
         public DbSet<SalePendingAffiliate> SalePendingAffiliate { get; set; }
         public DbSet<Staff> Staff { get; set; }
+        public DbSet<Region> Region { get; set; }
+        public DbSet<RegionLocation> RegionLocation { get; set; }
 
 
         /// <summary>
