@@ -369,7 +369,7 @@ namespace VallaLio.Solution.SmartLoyalty.Service.CustomerContext
             try
             {
                 CustomerService serv = new CustomerService(SmartLoyaltyCtx);
-                return serv.QueryCustomerAccountRecovery(pageIndex, pageSize, sortInfo, filterInfo).Select(r => CustomerAdapter.AdaptToAccountRecoveryDto(r)).ToList();
+                return serv.QueryCustomerAccountRecovery(pageIndex, pageSize, sortInfo, filterInfo).Select(r => CustomerAdapter.AdaptToCustomerAccountRecoveryDto(r)).ToList();
             }
             catch (System.Data.DataException)
             {

@@ -28,5 +28,16 @@ namespace VallaLio.Solution.SmartLoyalty.Code
         public static readonly BusinessRuleItem RegionCodeExists = new BusinessRuleItem("RegionCodeExists", "A region with this code already exists.");
         public static readonly BusinessRuleItem RegionNotExists = new BusinessRuleItem("RegionNotExists", "The region does not exist.");
         public static readonly BusinessRuleItem LocationInOtherRegion = new BusinessRuleItem("LocationInOtherRegion", "The location already belongs to another region.");
+        public static readonly BusinessRuleItem CustomerNotExists = new BusinessRuleItem("CustomerNotExists", "The customer does not exist.");
+        public static readonly BusinessRuleItem NotCustomerForUid = new BusinessRuleItem("NotCustomerForUid", "The card is not a card of the customer with this document.");
+        public static readonly BusinessRuleItem PendingCustomerDataExpired = new BusinessRuleItem("PendingCustomerDataExpired", "The data of the pending sign-up is no longer in force.");
+        public static readonly BusinessRuleItem PendingCardAlreadyAffiliated = new BusinessRuleItem("PendingCardAlreadyAffiliated", "The pending card is already tied to a customer.");
+        public static readonly BusinessRuleItem MovementsNotExists = new BusinessRuleItem("MovementsNotExists", "The customer has no movements.");
+        public static readonly BusinessRuleItem UnsubscriptionNotExists = new BusinessRuleItem("UnsubscriptionNotExists", "The unsubscription does not exist.");
+        public static readonly BusinessRuleItem UnsubscriptionNotInVigency = new BusinessRuleItem("UnsubscriptionNotInVigency", "The unsubscription can no longer be canceled.");
+        public static readonly BusinessRuleItem AccountRecoveryNotExists = new BusinessRuleItem("AccountRecoveryNotExists", "The account recovery request does not exist.");
+        public static readonly BusinessRuleItem AccountRecoveryNotPending = new BusinessRuleItem("AccountRecoveryNotPending", "The account recovery request was already resolved.");
+        public static readonly BusinessRuleItem AccountRecoveryBlocked = new BusinessRuleItem("AccountRecoveryBlocked", "The account recovery request is blocked.");
+        public static readonly BusinessRuleItem InvalidRecoveryCode = new BusinessRuleItem("InvalidRecoveryCode", "The recovery code is not valid.");
     }
 }

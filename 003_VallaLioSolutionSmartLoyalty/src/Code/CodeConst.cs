@@ -37,5 +37,26 @@ namespace VallaLio.Solution.SmartLoyalty.Code
                 return new[] { Claro, Movistar, Personal, Nextel, Other };
             }
         }
+
+        /// <summary>States of an account recovery request.</summary>
+        public static class AccountRecoveryState
+        {
+            public static readonly CodeItem Pending = new CodeItem("Pending");
+            public static readonly CodeItem Accepted = new CodeItem("Accepted");
+            public static readonly CodeItem Discarded = new CodeItem("Discarded");
+        }
+
+        /// <summary>Operations that move points (CustomerMovementDto.OperationType).</summary>
+        public static class MovementOperationType
+        {
+            public static readonly CodeItem Sale = new CodeItem("Sale");
+            public static readonly CodeItem Exchange = new CodeItem("Exchange");
+        }
+
+        /// <summary>Event types of gift points (CustomerPointsLog.EventTypeCode).</summary>
+        public static class PointsEventType
+        {
+            public static readonly CodeItem CampaignBenefit = new CodeItem("CampaignBenefit");
+        }
     }
 }
