@@ -3,6 +3,8 @@ using VallaLio.Business.Membership.Service.UserManagement;
 using VallaLio.Seed.Dependency;
 using VallaLio.Seed.NLayer.Data;
 using VallaLio.Seed.NLayer.Data.InMemory;
+using VallaLio.Solution.SmartLoyalty.Service.CallCenterProviderContext;
+using VallaLio.Solution.SmartLoyalty.Service.CustomerContext;
 using VallaLio.Solution.SmartLoyalty.Service.RegionContext;
 
 namespace VallaLio.Solution.SmartLoyalty.Service
@@ -32,6 +34,8 @@ namespace VallaLio.Solution.SmartLoyalty.Service
             container.RegisterInstance<IUserManagementApplicationService>(new UserManagementApplicationService());
 
             container.RegisterFactory<IRegionApplicationService>(c => new RegionApplicationService { SmartLoyaltyCtx = c.Resolve<IDataContext>(ContextName) });
+            container.RegisterFactory<ICustomerApplicationService>(c => new CustomerApplicationService { SmartLoyaltyCtx = c.Resolve<IDataContext>(ContextName), UserManagementSvc = c.Resolve<IUserManagementApplicationService>() });
+            container.RegisterFactory<ICallCenterProviderApplicationService>(c => new CallCenterProviderApplicationService { SmartLoyaltyCtx = c.Resolve<IDataContext>(ContextName), UserManagementSvc = c.Resolve<IUserManagementApplicationService>() });
 
             return container;
         }

@@ -35,14 +35,14 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.CardContext
         {
             return ctx.Query<CustomerCard>().Where(c => c.Customer != null && c.Customer.Person != null
                     && c.Customer.Person.UidCode == uidCode && c.Customer.Person.UidSerie == uidSerie
-                    && c.Card != null && c.Card.ActivatedDate != null)
+                    && c.Card != null)
                 .Select(c => c.Card).OrderBy(c => c.ActivatedDate).FirstOrDefault();
         }
 
         public DateTimeOffset? GetActivatedDateCard(string uidCode, string uidSerie)
         {
             Card card = GetFirstActivatedCard(uidCode, uidSerie);
-            return card == null ? null : card.ActivatedDate;
+            return card == null ? (DateTimeOffset?)null : card.ActivatedDate;
         }
 
         /// <summary>Lets the customer with the document exchange points with the card; false when the card is not theirs.</summary>

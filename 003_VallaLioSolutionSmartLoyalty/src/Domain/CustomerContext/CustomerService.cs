@@ -148,10 +148,9 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.CustomerContext
         {
             if (card == null)
             {
-                card = new Card { Number = cardInfo.Number, BranchOfficeId = cardInfo.BranchOfficeId };
+                card = new Card { Number = cardInfo.Number, BranchOfficeId = cardInfo.BranchOfficeId, ValidSince = cardInfo.ValidSince ?? DateTime.UtcNow.Date };
                 ctx.Add(card);
             }
-            card.ValidSince = cardInfo.ValidSince ?? card.ValidSince ?? DateTime.UtcNow.Date;
             card.ActivatedDate = DateTimeOffset.UtcNow;
             var customerCard = new CustomerCard { Card = card, Customer = customer };
             customer.Cards.Add(customerCard);
@@ -249,7 +248,7 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.CustomerContext
         #region Points and movements
 
         /// <summary>
-        /// Grants points to the customer for an event and adds them to the balance. Null when the
+        /// Grants points to the customer for an event (a points log, which the balance sums). Null when the
         /// customer does not exist or no points are given; a null logDate is now.
         /// </summary>
         public CustomerPointsLog AddGiftPointsToCustomer(Guid customerId, string eventTypeCode, int? points, DateTimeOffset? logDate, string note)
@@ -265,7 +264,6 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.CustomerContext
                 EventTypeCode = eventTypeCode,
                 Note = note
             };
-            customer.Points += points.Value;
             ctx.Add(log);
             ctx.SaveChanges();
             return log;
