@@ -69,6 +69,12 @@ namespace VallaLio.Solution.SmartLoyalty.Data.Context
         public DbSet<Staff> Staff { get; set; }
         public DbSet<Region> Region { get; set; }
         public DbSet<RegionLocation> RegionLocation { get; set; }
+        public DbSet<CardPendingAffiliatePoints> CardPendingAffiliatePoints { get; set; }
+        public DbSet<CustomerPendingAffiliate> CustomerPendingAffiliate { get; set; }
+        public DbSet<CustomerUnsubscription> CustomerUnsubscription { get; set; }
+        public DbSet<CustomerOutOfRange> CustomerOutOfRange { get; set; }
+        public DbSet<CustomerAccountRecovery> CustomerAccountRecovery { get; set; }
+        public DbSet<CustomerRecoveryCode> CustomerRecoveryCode { get; set; }
 
 
         /// <summary>

@@ -19,5 +19,6 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.CardContext
         public string CustomerUidSerie { get; set; }
         public DateTimeOffset TokenDate { get; set; }
         public string CryptoTokenIdentity { get; set; }
+        public int GiftPoints { get; set; }
     }
 }

@@ -10,5 +10,7 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.CustomerContext
         public virtual Customer Customer { get; set; }
         public int Points { get; set; }
         public DateTimeOffset LogDate { get; set; }
+        public string EventTypeCode { get; set; }
+        public string Note { get; set; }
     }
 }
