@@ -56,7 +56,7 @@ namespace VallaLio.Solution.LoyaltyApplication.Migrations
                                 LocationTypeCode = (CodeConst.LocationType.Country as VallaLio.Seed.CodeTable.CodeItem).Code,
                                 Attributes = new Collection<LocationAttributeData>
                                                  {
-                                                     new LocationAttributeData { AttributeCode = CodeConst.Attribute.PhoneCodeArea.Code, Value = "54" }
+                                                     new LocationAttributeData { AttributeCode = CodeConst.Attribute.PhoneCodeArea.Code, Value = "598" }
                                                  }
                             }
                     });

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Data;
+using System.Data.Entity.Core;
 using System.Linq;
 using VallaLio.Business.Membership.Service.UserManagement;
 using VallaLio.Seed.Adapter;

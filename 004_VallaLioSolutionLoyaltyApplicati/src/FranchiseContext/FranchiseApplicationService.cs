@@ -52,7 +52,7 @@ namespace VallaLio.Solution.LoyaltyApplication.Service.FranchiseContext
 				// Only a provider-incompatibility failure, which Entity Framework raises when it
 				// cannot reach or open the database, becomes the connection service error; any
 				// other SystemException is rethrown unchanged.
-				if (ex is System.Data.ProviderIncompatibleException)
+				if (ex is System.Data.Entity.Core.ProviderIncompatibleException)
 					throw new DistributedServiceException(BusinessRulesCode.FailedConnectDatabase.Message, BusinessRulesCode.FailedConnectDatabase.Code);
 				// A bare throw keeps the original stack trace; "throw ex" would reset it to this
 				// frame.
@@ -80,7 +80,7 @@ namespace VallaLio.Solution.LoyaltyApplication.Service.FranchiseContext
 			}
 			catch (SystemException ex)
 			{
-				if (ex is System.Data.ProviderIncompatibleException)
+				if (ex is System.Data.Entity.Core.ProviderIncompatibleException)
 					throw new DistributedServiceException(BusinessRulesCode.FailedConnectDatabase.Message, BusinessRulesCode.FailedConnectDatabase.Code);
 				throw;
 			}
@@ -148,7 +148,7 @@ namespace VallaLio.Solution.LoyaltyApplication.Service.FranchiseContext
 			}
 			catch (SystemException ex)
 			{
-				if (ex is System.Data.ProviderIncompatibleException)
+				if (ex is System.Data.Entity.Core.ProviderIncompatibleException)
 					throw new DistributedServiceException(BusinessRulesCode.FailedConnectDatabase.Message, BusinessRulesCode.FailedConnectDatabase.Code);
 				throw;
 			}

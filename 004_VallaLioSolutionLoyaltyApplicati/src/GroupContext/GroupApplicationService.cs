@@ -46,7 +46,7 @@ namespace VallaLio.Solution.LoyaltyApplication.Service.GroupContext
 			{
 				// Only a provider-incompatibility failure is turned into the connection service
 				// error; every other SystemException is rethrown with its original stack trace.
-				if (ex is System.Data.ProviderIncompatibleException)
+				if (ex is System.Data.Entity.Core.ProviderIncompatibleException)
 					throw new DistributedServiceException(BusinessRulesCode.FailedConnectDatabase.Message, BusinessRulesCode.FailedConnectDatabase.Code);
 				throw;
 			}

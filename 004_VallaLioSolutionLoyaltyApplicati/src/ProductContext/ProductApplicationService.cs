@@ -8,6 +8,7 @@ using VallaLio.Seed.Adapter;
 using VallaLio.Seed.NLayer.ExceptionHandling;
 using VallaLio.Solution.LoyaltyApplication.Code;
 using System.Data;
+using System.Data.Entity.Core;
 
 namespace VallaLio.Solution.LoyaltyApplication.Service.ProductContext
 {

@@ -5,6 +5,7 @@ using VallaLio.Solution.LoyaltyApplication.Domain.PromotionContext;
 using VallaLio.Seed.NLayer.Data;
 using VallaLio.Seed.Adapter;
 using System.Data;
+using System.Data.Entity.Core;
 using VallaLio.Seed.NLayer.ExceptionHandling;
 using VallaLio.Solution.LoyaltyApplication.Code;
 

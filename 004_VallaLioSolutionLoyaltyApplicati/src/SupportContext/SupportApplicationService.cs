@@ -63,7 +63,7 @@ namespace VallaLio.Solution.LoyaltyApplication.Service.SupportContext
                 var locationService = new LocationService(LoyaltyApplicationCtx);
                 return LocationsToDto(locationService.QueryLocation(pageIndex, pageSize, sortInfo, filterInfo));
             }
-			catch (System.Data.ProviderIncompatibleException) 
+			catch (System.Data.Entity.Core.ProviderIncompatibleException) 
 			{
 				throw new DistributedServiceException(BusinessRulesCode.FailedConnectDatabase.Message, BusinessRulesCode.FailedConnectDatabase.Code);
 			}

@@ -20,6 +20,9 @@ using VallaLio.Solution.LoyaltyApplication.Domain.CustomerContext;
 using VallaLio.Solution.LoyaltyApplication.Domain.SaleContext;
 using VallaLio.Solution.LoyaltyApplication.Domain.GroupContext;
 using VallaLio.Solution.LoyaltyApplication.Domain.ExchangeContext;
+using VallaLio.Solution.LoyaltyApplication.Domain.ExchangeOptionContext;
+using VallaLio.Solution.LoyaltyApplication.Domain.CalendarContext;
+using VallaLio.Solution.LoyaltyApplication.Domain.LoggContext;
 
 namespace VallaLio.Solution.LoyaltyApplication.Data.Context
 {
@@ -47,7 +50,7 @@ namespace VallaLio.Solution.LoyaltyApplication.Data.Context
 
         public System.Data.Entity.DbSet<BranchOffice> BranchOffices { get; set; }
         public System.Data.Entity.DbSet<FranchisePromotion> FranchisePromotions { get; set; }
-        public System.Data.Entity.DbSet<Franchise> Franchises { get; set; }
+        public System.Data.Entity.DbSet<FranchiseGroup> Franchises { get; set; }
         public System.Data.Entity.DbSet<FranchisePhone> FranchisePhones { get; set; }
         public System.Data.Entity.DbSet<FranchiseExchange> FranchiseExchanges { get; set; }
 
@@ -59,12 +62,12 @@ namespace VallaLio.Solution.LoyaltyApplication.Data.Context
 
         public System.Data.Entity.DbSet<Sale> Sales { get; set; }
         public System.Data.Entity.DbSet<SaleDetail> SaleDetails { get; set; }
-        public System.Data.Entity.DbSet<SalePromo> SalePromos { get; set; }
+        public System.Data.Entity.DbSet<SalePromotion> SalePromos { get; set; }
 
         public System.Data.Entity.DbSet<Squad> Squads { get; set; }
 
         public System.Data.Entity.DbSet<CustomerCard> CustomerCards { get; set; }
-        public System.Data.Entity.DbSet<CustomerExchange> CustomerExchanges { get; set; }
+        public System.Data.Entity.DbSet<Exchange> CustomerExchanges { get; set; }
         public System.Data.Entity.DbSet<CustomerPoints> CustomerPoints { get; set; }
         public System.Data.Entity.DbSet<CustomerPointsLog> CustomerPointsLogs { get; set; }
         public System.Data.Entity.DbSet<CustomerPromotion> CustomerPromotions { get; set; }
@@ -90,6 +93,9 @@ namespace VallaLio.Solution.LoyaltyApplication.Data.Context
 
         public System.Data.Entity.DbSet<ProductGroup> ProductGroups { get; set; }
         public System.Data.Entity.DbSet<Product> Products { get; set; }
+
+        public System.Data.Entity.DbSet<Calendar> Calendars { get; set; }
+        public System.Data.Entity.DbSet<OperationLogg> OperationLoggs { get; set; }
 
 
 
@@ -130,6 +136,8 @@ namespace VallaLio.Solution.LoyaltyApplication.Data.Context
             modelBuilder.Configurations.Add(new CustomerConfiguration());
             modelBuilder.Configurations.Add(new CustomerCardConfiguration());
             modelBuilder.Configurations.Add(new StaffConfiguration());
+            modelBuilder.Configurations.Add(new SaleConfiguration());
+            modelBuilder.Configurations.Add(new OperationLoggConfiguration());
 
         }
 

@@ -49,9 +49,9 @@ namespace VallaLio.Solution.LoyaltyApplication.Data.Context.Helper
 
             #region Franchise
 
-            context.CreateIndexEx<Franchise>(new string[] {                
-                MemberHelper.Name<Franchise>(c => c.UidCode),                
-                MemberHelper.Name<Franchise>(c => c.UidSerie),
+            context.CreateIndexEx<FranchiseGroup>(new string[] {                
+                MemberHelper.Name<FranchiseGroup>(c => c.UidCode),                
+                MemberHelper.Name<FranchiseGroup>(c => c.UidSerie),
             }, true);
 
             #endregion
@@ -89,7 +89,7 @@ namespace VallaLio.Solution.LoyaltyApplication.Data.Context.Helper
 
             // This second Franchise index is separate from the composite one above and makes
             // UserId unique per franchise.
-            context.CreateIndexEx<Franchise>(x => x.UserId, true);
+            context.CreateIndexEx<FranchiseGroup>(x => x.UserId, true);
 
             #endregion
         }

@@ -1,0 +1,13 @@
+using VallaLio.Seed.CodeTable;
+
+namespace VallaLio.Solution.LoyaltyApplication.Code
+{
+    /// <summary>
+    /// Business rules of the LoyaltyApplication programme: each item carries the code and the message
+    /// that callers receive when the rule is broken (NewBusinessException).
+    /// </summary>
+    public static class BusinessRulesCode
+    {
+        public static readonly BusinessRuleItem FailedConnectDatabase = new BusinessRuleItem("FailedConnectDatabase", "The database could not be reached.");
+    }
+}

@@ -1,0 +1,37 @@
+using System.Configuration;
+using VallaLio.Business.Membership.Service.UserManagement;
+using VallaLio.Seed.Dependency;
+using VallaLio.Seed.NLayer.Data;
+using VallaLio.Seed.NLayer.Data.InMemory;
+using VallaLio.Solution.LoyaltyApplication.Data.Context;
+
+namespace VallaLio.Solution.LoyaltyApplication.Service
+{
+    /// <summary>
+    /// The start of LoyaltyApplication: registers in the Seed container the data context named
+    /// "LoyaltyApplicationContext" (the name ServiceHelper resolves), the membership service and every
+    /// application service with its dependency properties set. Callers then resolve the
+    /// I*ApplicationService interfaces from DiContainerFactory.CreateDiContainer().
+    /// </summary>
+    public static class LoyaltyApplicationStart
+    {
+        public const string ContextName = "LoyaltyApplicationContext";
+
+        public static IDiContainer Configure()
+        {
+            IDiContainer container = DiContainerFactory.CreateDiContainer();
+
+            // The connection string of the context's name picks the database: the in-memory stand-in
+            // when its providerName asks for it, else SQL Server through the EF6 context.
+            var connection = ConfigurationManager.ConnectionStrings[ContextName];
+            if (connection != null && connection.ProviderName == InMemoryDataContext.ProviderName)
+                container.RegisterFactory<IDataContext>(c => new InMemoryDataContext(ContextName), ContextName);
+            else
+                container.RegisterFactory<IDataContext>(c => new LoyaltyApplicationContext(), ContextName);
+
+            container.RegisterInstance<IUserManagementApplicationService>(new UserManagementApplicationService());
+
+            return container;
+        }
+    }
+}
