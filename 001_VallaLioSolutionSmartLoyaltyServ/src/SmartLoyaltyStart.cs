@@ -5,6 +5,9 @@ using VallaLio.Seed.NLayer.Data;
 using VallaLio.Seed.NLayer.Data.InMemory;
 using VallaLio.Solution.SmartLoyalty.Service.CallCenterProviderContext;
 using VallaLio.Solution.SmartLoyalty.Service.CustomerContext;
+using VallaLio.Solution.SmartLoyalty.Service.ExchangeOptionContext;
+using VallaLio.Solution.SmartLoyalty.Service.ProductContext;
+using VallaLio.Solution.SmartLoyalty.Service.PromotionContext;
 using VallaLio.Solution.SmartLoyalty.Service.RegionContext;
 
 namespace VallaLio.Solution.SmartLoyalty.Service
@@ -36,6 +39,9 @@ namespace VallaLio.Solution.SmartLoyalty.Service
             container.RegisterFactory<IRegionApplicationService>(c => new RegionApplicationService { SmartLoyaltyCtx = c.Resolve<IDataContext>(ContextName) });
             container.RegisterFactory<ICustomerApplicationService>(c => new CustomerApplicationService { SmartLoyaltyCtx = c.Resolve<IDataContext>(ContextName), UserManagementSvc = c.Resolve<IUserManagementApplicationService>() });
             container.RegisterFactory<ICallCenterProviderApplicationService>(c => new CallCenterProviderApplicationService { SmartLoyaltyCtx = c.Resolve<IDataContext>(ContextName), UserManagementSvc = c.Resolve<IUserManagementApplicationService>() });
+            container.RegisterFactory<IProductApplicationService>(c => new ProductApplicationService { SmartLoyaltyCtx = c.Resolve<IDataContext>(ContextName) });
+            container.RegisterFactory<IPromotionApplicationService>(c => new PromotionApplicationService { SmartLoyaltyCtx = c.Resolve<IDataContext>(ContextName) });
+            container.RegisterFactory<IExchangeOptionApplicationService>(c => new ExchangeOptionApplicationService { SmartLoyaltyCtx = c.Resolve<IDataContext>(ContextName) });
 
             return container;
         }

@@ -19,6 +19,9 @@ namespace VallaLio.Solution.SmartLoyalty.Code
         public static readonly BusinessRuleItem PendingCustomerExistsAndDataInVigency = new BusinessRuleItem("PendingCustomerExistsAndDataInVigency", "The pending customer's data is still in force.");
         public static readonly BusinessRuleItem NotYetSubscribed = new BusinessRuleItem("NotYetSubscribed", "The customer is not yet subscribed.");
         public static readonly BusinessRuleItem ProductNotExists = new BusinessRuleItem("ProductNotExists", "The product does not exist.");
+        public static readonly BusinessRuleItem ProductGroupNotExists = new BusinessRuleItem("ProductGroupNotExists", "The product group does not exist.");
+        public static readonly BusinessRuleItem PromotionNotExists = new BusinessRuleItem("PromotionNotExists", "The promotion does not exist.");
+        public static readonly BusinessRuleItem ExchangeOptionNotExists = new BusinessRuleItem("ExchangeOptionNotExists", "The exchange option does not exist.");
         public static readonly BusinessRuleItem SaleNotExists = new BusinessRuleItem("SaleNotExists", "The sale does not exist.");
         public static readonly BusinessRuleItem SaleAlreadyInvalidated = new BusinessRuleItem("SaleAlreadyInvalidated", "The sale is already invalidated.");
         public static readonly BusinessRuleItem ExchangeNotExists = new BusinessRuleItem("ExchangeNotExists", "The exchange does not exist.");
