@@ -28,6 +28,8 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.PromotionContext
         public bool Sunday { get; set; }
         public bool Holiday { get; set; }
         public virtual ICollection<PromotionGroup> Groups { get; set; }
+        public virtual ICollection<PromotionApplyFranchise> PromotionApplyFranchises { get; set; }
+        public virtual ICollection<PromotionApplyCustomer> PromotionApplyCustomers { get; set; }
         public virtual ICollection<GroupMarketingDivision> GroupMarketingDivisions { get; set; }
     }
 }
