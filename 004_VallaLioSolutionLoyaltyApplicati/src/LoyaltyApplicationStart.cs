@@ -4,6 +4,8 @@ using VallaLio.Seed.Dependency;
 using VallaLio.Seed.NLayer.Data;
 using VallaLio.Seed.NLayer.Data.InMemory;
 using VallaLio.Solution.LoyaltyApplication.Data.Context;
+using VallaLio.Solution.LoyaltyApplication.Service.PersonContext;
+using VallaLio.Solution.LoyaltyApplication.Service.SupportContext;
 
 namespace VallaLio.Solution.LoyaltyApplication.Service
 {
@@ -30,6 +32,9 @@ namespace VallaLio.Solution.LoyaltyApplication.Service
                 container.RegisterFactory<IDataContext>(c => new LoyaltyApplicationContext(), ContextName);
 
             container.RegisterInstance<IUserManagementApplicationService>(new UserManagementApplicationService());
+
+            container.RegisterFactory<ISupportApplicationService>(c => new SupportApplicationService { LoyaltyApplicationCtx = c.Resolve<IDataContext>(ContextName), UserManagementSvc = c.Resolve<IUserManagementApplicationService>() });
+            container.RegisterFactory<IPersonApplicationService>(c => new PersonApplicationService { LoyaltyApplicationCtx = c.Resolve<IDataContext>(ContextName) });
 
             return container;
         }

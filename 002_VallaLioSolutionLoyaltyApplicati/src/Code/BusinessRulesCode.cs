@@ -9,5 +9,7 @@ namespace VallaLio.Solution.LoyaltyApplication.Code
     public static class BusinessRulesCode
     {
         public static readonly BusinessRuleItem FailedConnectDatabase = new BusinessRuleItem("FailedConnectDatabase", "The database could not be reached.");
+        public static readonly BusinessRuleItem LocationCodeExists = new BusinessRuleItem("LocationCodeExists", "A location with this code already exists.");
+        public static readonly BusinessRuleItem LocationNotExists = new BusinessRuleItem("LocationNotExists", "The location does not exist.");
     }
 }
