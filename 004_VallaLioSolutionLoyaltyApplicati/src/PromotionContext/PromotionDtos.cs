@@ -1,0 +1,47 @@
+using System;
+using System.Collections.Generic;
+
+namespace VallaLio.Solution.LoyaltyApplication.Service.PromotionContext
+{
+    /// <summary>
+    /// A promotion: groups of products sold at a price or for points, on offer from ActivatedDate, within
+    /// the valid dates, on the marked weekdays from ValidSinceMinute to ValidToMinute of the day.
+    /// </summary>
+    public class PromotionDto
+    {
+        public int Id { get; set; }
+        public string Name { get; set; }
+        public string Description { get; set; }
+        public int Points { get; set; }
+        public decimal Price { get; set; }
+        public int Quantity { get; set; }
+        public bool OnlyLoyal { get; set; }
+        public DateTimeOffset? ActivatedDate { get; set; }
+        public DateTime ValidSinceDate { get; set; }
+        public DateTime ValidToDate { get; set; }
+        public int ValidSinceMinute { get; set; }
+        public int ValidToMinute { get; set; }
+        public bool Monday { get; set; }
+        public bool Tuesday { get; set; }
+        public bool Wednesday { get; set; }
+        public bool Thursday { get; set; }
+        public bool Friday { get; set; }
+        public bool Saturday { get; set; }
+        public bool Sunday { get; set; }
+        public bool Holiday { get; set; }
+        public ICollection<PromotionGroupDto> Groups { get; set; }
+    }
+
+    public class PromotionGroupDto
+    {
+        public int Id { get; set; }
+        public decimal UnitPrice { get; set; }
+        public ICollection<PromotionDetailDto> Details { get; set; }
+    }
+
+    public class PromotionDetailDto
+    {
+        public int Id { get; set; }
+        public int ProductId { get; set; }
+    }
+}
