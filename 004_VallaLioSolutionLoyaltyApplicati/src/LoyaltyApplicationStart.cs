@@ -6,6 +6,12 @@ using VallaLio.Seed.NLayer.Data.InMemory;
 using VallaLio.Solution.LoyaltyApplication.Data.Context;
 using VallaLio.Solution.LoyaltyApplication.Service.PersonContext;
 using VallaLio.Solution.LoyaltyApplication.Service.SupportContext;
+using VallaLio.Solution.LoyaltyApplication.Service.CustomerContext;
+using VallaLio.Solution.LoyaltyApplication.Service.ExchangeOptionContext;
+using VallaLio.Solution.LoyaltyApplication.Service.FranchiseContext;
+using VallaLio.Solution.LoyaltyApplication.Service.GroupContext;
+using VallaLio.Solution.LoyaltyApplication.Service.ProductContext;
+using VallaLio.Solution.LoyaltyApplication.Service.PromotionContext;
 
 namespace VallaLio.Solution.LoyaltyApplication.Service
 {
@@ -35,6 +41,12 @@ namespace VallaLio.Solution.LoyaltyApplication.Service
 
             container.RegisterFactory<ISupportApplicationService>(c => new SupportApplicationService { LoyaltyApplicationCtx = c.Resolve<IDataContext>(ContextName), UserManagementSvc = c.Resolve<IUserManagementApplicationService>() });
             container.RegisterFactory<IPersonApplicationService>(c => new PersonApplicationService { LoyaltyApplicationCtx = c.Resolve<IDataContext>(ContextName) });
+            container.RegisterFactory<ICustomerApplicationService>(c => new CustomerApplicationService { LoyaltyApplicationCtx = c.Resolve<IDataContext>(ContextName), UserManagementSvc = c.Resolve<IUserManagementApplicationService>() });
+            container.RegisterFactory<IFranchiseApplicationService>(c => new FranchiseApplicationService { LoyaltyApplicationCtx = c.Resolve<IDataContext>(ContextName), UserManagementSvc = c.Resolve<IUserManagementApplicationService>() });
+            container.RegisterFactory<IGroupApplicationService>(c => new GroupApplicationService { LoyaltyApplicationCtx = c.Resolve<IDataContext>(ContextName), UserManagementSvc = c.Resolve<IUserManagementApplicationService>() });
+            container.RegisterFactory<IProductApplicationService>(c => new ProductApplicationService { LoyaltyApplicationCtx = c.Resolve<IDataContext>(ContextName) });
+            container.RegisterFactory<IPromotionApplicationService>(c => new PromotionApplicationService { LoyaltyApplicationCtx = c.Resolve<IDataContext>(ContextName) });
+            container.RegisterFactory<IExchangeOptionApplicationService>(c => new ExchangeOptionApplicationService { LoyaltyApplicationCtx = c.Resolve<IDataContext>(ContextName) });
 
             return container;
         }

@@ -11,5 +11,20 @@ namespace VallaLio.Solution.LoyaltyApplication.Code
         public static readonly BusinessRuleItem FailedConnectDatabase = new BusinessRuleItem("FailedConnectDatabase", "The database could not be reached.");
         public static readonly BusinessRuleItem LocationCodeExists = new BusinessRuleItem("LocationCodeExists", "A location with this code already exists.");
         public static readonly BusinessRuleItem LocationNotExists = new BusinessRuleItem("LocationNotExists", "The location does not exist.");
+        public static readonly BusinessRuleItem CustomerNotExists = new BusinessRuleItem("CustomerNotExists", "The customer does not exist.");
+        public static readonly BusinessRuleItem CustomerExists = new BusinessRuleItem("CustomerExists", "A customer with this document already exists.");
+        public static readonly BusinessRuleItem CardAlreadyAssigned = new BusinessRuleItem("CardAlreadyAssigned", "The card is already assigned to a customer.");
+        public static readonly BusinessRuleItem ProductNotExists = new BusinessRuleItem("ProductNotExists", "The product does not exist.");
+        public static readonly BusinessRuleItem ProductGroupNotExists = new BusinessRuleItem("ProductGroupNotExists", "The product group does not exist.");
+        public static readonly BusinessRuleItem PromotionNotExists = new BusinessRuleItem("PromotionNotExists", "The promotion does not exist.");
+        public static readonly BusinessRuleItem ExchangeOptionNotExists = new BusinessRuleItem("ExchangeOptionNotExists", "The exchange option does not exist.");
+        public static readonly BusinessRuleItem BranchOfficeNotExists = new BusinessRuleItem("BranchOfficeNotExists", "The branch office does not exist.");
+        public static readonly BusinessRuleItem BranchOfficeCodeExists = new BusinessRuleItem("BranchOfficeCodeExists", "A branch office with this code already exists.");
+        public static readonly BusinessRuleItem FranchiseGroupNotExists = new BusinessRuleItem("FranchiseGroupNotExists", "The franchise group does not exist.");
+        public static readonly BusinessRuleItem FranchiseGroupCodeExists = new BusinessRuleItem("FranchiseGroupCodeExists", "A franchise group with this code already exists.");
+        public static readonly BusinessRuleItem FranchiseStaffNotExists = new BusinessRuleItem("FranchiseStaffNotExists", "The franchise staff member does not exist.");
+        public static readonly BusinessRuleItem FranchiseStaffExists = new BusinessRuleItem("FranchiseStaffExists", "The person is already staff of the franchise group.");
+        public static readonly BusinessRuleItem GroupStaffNotExists = new BusinessRuleItem("GroupStaffNotExists", "The group staff member does not exist.");
+        public static readonly BusinessRuleItem GroupStaffExists = new BusinessRuleItem("GroupStaffExists", "The person is already group staff.");
     }
 }

@@ -70,6 +70,13 @@ namespace VallaLio.Solution.LoyaltyApplication.Code
             public static readonly CodeItem PopulationDensity = new CodeItem("POPULATION_DENSITY", "Population density");
         }
 
+        /// <summary>The operations that move a customer's points (CustomerMovementDto.OperationType).</summary>
+        public static class MovementOperationType
+        {
+            public static readonly CodeItem Sale = new CodeItem("Sale", "Sale");
+            public static readonly CodeItem Exchange = new CodeItem("Exchange", "Exchange");
+        }
+
         /// <summary>Telephone companies of the phones (seeded into the Telco table).</summary>
         public static class Telco
         {

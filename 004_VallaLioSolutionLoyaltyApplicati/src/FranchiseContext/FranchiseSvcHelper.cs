@@ -11,14 +11,14 @@ namespace VallaLio.Solution.LoyaltyApplication.Service.FranchiseContext
         /// Goes through the same projection as FranchisesToDto so single and list results carry the
         /// same fields.
         /// </summary>
-        public static FranchiseDto FranchiseToDto(Franchise franchise)
+        public static FranchiseDto FranchiseToDto(FranchiseGroup franchise)
         {
             ITypeAdapter typeAdapter = TypeAdapterFactory.CreateTypeAdapter();
 
             return typeAdapter.Adapt<FranchiseDto>(GetFranchiseInfo(franchise));
         }
 
-        public static FranchiseDto[] FranchisesToDto(IEnumerable<Franchise> franchises)
+        public static FranchiseDto[] FranchisesToDto(IEnumerable<FranchiseGroup> franchises)
         {
             ITypeAdapter typeAdapter = TypeAdapterFactory.CreateTypeAdapter();
 
@@ -34,7 +34,7 @@ namespace VallaLio.Solution.LoyaltyApplication.Service.FranchiseContext
         /// Projects only these eight members into an anonymous object, so the adapter maps just
         /// them; a field added to Franchise reaches FranchiseDto only once listed here.
         /// </summary>
-        private static object GetFranchiseInfo(Franchise franchise)
+        private static object GetFranchiseInfo(FranchiseGroup franchise)
         {
             return new
             {

@@ -23,6 +23,7 @@ using VallaLio.Solution.LoyaltyApplication.Domain.ExchangeContext;
 using VallaLio.Solution.LoyaltyApplication.Domain.ExchangeOptionContext;
 using VallaLio.Solution.LoyaltyApplication.Domain.CalendarContext;
 using VallaLio.Solution.LoyaltyApplication.Domain.LoggContext;
+using VallaLio.Solution.LoyaltyApplication.Domain.StaffContext;
 
 namespace VallaLio.Solution.LoyaltyApplication.Data.Context
 {
@@ -66,6 +67,7 @@ namespace VallaLio.Solution.LoyaltyApplication.Data.Context
 
         public System.Data.Entity.DbSet<Squad> Squads { get; set; }
 
+        public System.Data.Entity.DbSet<Customer> Customers { get; set; }
         public System.Data.Entity.DbSet<CustomerCard> CustomerCards { get; set; }
         public System.Data.Entity.DbSet<Exchange> CustomerExchanges { get; set; }
         public System.Data.Entity.DbSet<CustomerPoints> CustomerPoints { get; set; }
@@ -77,6 +79,8 @@ namespace VallaLio.Solution.LoyaltyApplication.Data.Context
 
 
         public System.Data.Entity.DbSet<FranchiseStaff> FranchiseStaffs { get; set; }
+        public System.Data.Entity.DbSet<Staff> Staffs { get; set; }
+        public System.Data.Entity.DbSet<GroupStaff> GroupStaffs { get; set; }
 
 
         public System.Data.Entity.DbSet<Promotion> Promotions { get; set; }

@@ -4,6 +4,7 @@ using System.ComponentModel.DataAnnotations;
 using VallaLio.Solution.LoyaltyApplication.Domain.FranchiseContext;
 using VallaLio.Solution.LoyaltyApplication.Domain.PersonContext;
 using VallaLio.Solution.LoyaltyApplication.Domain.SaleContext;
+using VallaLio.Solution.LoyaltyApplication.Domain.StaffContext;
 
 namespace VallaLio.Solution.LoyaltyApplication.Domain.CustomerContext
 {
@@ -18,6 +19,11 @@ namespace VallaLio.Solution.LoyaltyApplication.Domain.CustomerContext
         public DateTimeOffset? FormDate { get; set; }
         public Guid RegisterById { get; set; }
         public virtual BranchOffice RegisterBy { get; set; }
+        /// <summary>The staff member who enrolled the customer.</summary>
+        public Guid? EnrolledId { get; set; }
+        public virtual Staff Enrolled { get; set; }
+        /// <summary>When the signed sign-up form was checked and filed; null while it is not.</summary>
+        public DateTimeOffset? ArchivedForm { get; set; }
         public virtual ICollection<CustomerCard> Cards { get; set; }
         public virtual ICollection<CustomerPointsLog> PointsLog { get; set; }
         public virtual ICollection<Sale> Sales { get; set; }

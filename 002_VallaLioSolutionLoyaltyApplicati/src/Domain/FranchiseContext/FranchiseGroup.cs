@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using VallaLio.Solution.LoyaltyApplication.Domain.LocationContext;
 
 namespace VallaLio.Solution.LoyaltyApplication.Domain.FranchiseContext
 {
@@ -12,6 +13,10 @@ namespace VallaLio.Solution.LoyaltyApplication.Domain.FranchiseContext
         public string UidCode { get; set; }
         public string UidSerie { get; set; }
         public Guid UserId { get; set; }
+        public DateTimeOffset CreateDate { get; set; }
+        public int? AddressId { get; set; }
+        public virtual Address Address { get; set; }
+        public virtual ICollection<FranchisePhone> Phones { get; set; }
         public virtual ICollection<BranchOffice> BranchOffices { get; set; }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace VallaLio.Solution.LoyaltyApplication.Domain.PromotionContext
 {
@@ -25,5 +26,6 @@ namespace VallaLio.Solution.LoyaltyApplication.Domain.PromotionContext
         public bool Saturday { get; set; }
         public bool Sunday { get; set; }
         public bool Holiday { get; set; }
+        public virtual ICollection<PromotionGroup> Groups { get; set; }
     }
 }

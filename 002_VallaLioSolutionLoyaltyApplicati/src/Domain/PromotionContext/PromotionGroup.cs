@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace VallaLio.Solution.LoyaltyApplication.Domain.PromotionContext
 {
     /// <summary>A group of products of a promotion, at the unit price.</summary>
@@ -7,5 +9,6 @@ namespace VallaLio.Solution.LoyaltyApplication.Domain.PromotionContext
         public int PromotionId { get; set; }
         public virtual Promotion Promotion { get; set; }
         public decimal UnitPrice { get; set; }
+        public virtual ICollection<PromotionDetail> Details { get; set; }
     }
 }
