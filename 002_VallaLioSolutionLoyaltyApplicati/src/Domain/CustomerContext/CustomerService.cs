@@ -220,7 +220,8 @@ namespace VallaLio.Solution.LoyaltyApplication.Domain.CustomerContext
                         query = query.Where(c => c.Person.Email != null && c.Person.Email.Contains(value));
                         break;
                     case SpecificationKeys.CardNumber:
-                        query = query.Where(c => c.Cards.Any(cc => cc.Card.Number == value));
+                        var customerIds = _context.Query<CustomerCard>().Where(cc => cc.Card.Number == value).Select(cc => cc.CustomerId).ToList();
+                        query = query.Where(c => customerIds.Contains(c.Id));
                         break;
                     default:
                         query = query.FilterBy(filter);
