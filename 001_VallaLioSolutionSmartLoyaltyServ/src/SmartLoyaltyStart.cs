@@ -4,6 +4,7 @@ using VallaLio.Seed.Dependency;
 using VallaLio.Seed.NLayer.Data;
 using VallaLio.Seed.NLayer.Data.InMemory;
 using VallaLio.Solution.SmartLoyalty.Service.CallCenterProviderContext;
+using VallaLio.Solution.SmartLoyalty.Service.CampaignContext;
 using VallaLio.Solution.SmartLoyalty.Service.CustomerContext;
 using VallaLio.Solution.SmartLoyalty.Service.ExchangeOptionContext;
 using VallaLio.Solution.SmartLoyalty.Service.ProductContext;
@@ -42,6 +43,8 @@ namespace VallaLio.Solution.SmartLoyalty.Service
             container.RegisterFactory<IProductApplicationService>(c => new ProductApplicationService { SmartLoyaltyCtx = c.Resolve<IDataContext>(ContextName) });
             container.RegisterFactory<IPromotionApplicationService>(c => new PromotionApplicationService { SmartLoyaltyCtx = c.Resolve<IDataContext>(ContextName) });
             container.RegisterFactory<IExchangeOptionApplicationService>(c => new ExchangeOptionApplicationService { SmartLoyaltyCtx = c.Resolve<IDataContext>(ContextName) });
+
+            container.RegisterFactory<ICampaignApplicationService>(c => new CampaignApplicationService { SmartLoyaltyCtx = c.Resolve<IDataContext>(ContextName) });
 
             return container;
         }

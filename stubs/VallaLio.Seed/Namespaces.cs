@@ -5,3 +5,4 @@ namespace VallaLio.Seed.NLayer.Application { internal static class NamespaceMark
 namespace VallaLio.Seed.NLayer.Domain { internal static class NamespaceMarker { } }
 namespace VallaLio.Seed.Common { internal static class NamespaceMarker { } }
 namespace VallaLio.Seed.Core.Util { internal static class NamespaceMarker { } }
+namespace VallaLio.Seed.Business.Core.Crosscutting { internal static class NamespaceMarker { } }

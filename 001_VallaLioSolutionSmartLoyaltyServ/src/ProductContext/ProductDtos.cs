@@ -11,6 +11,12 @@ namespace VallaLio.Solution.SmartLoyalty.Service.ProductContext
         public int WeightGrams { get; set; }
     }
 
+    public class ArticleDto
+    {
+        public int Id { get; set; }
+        public string Name { get; set; }
+    }
+
     public class ProductGroupDto
     {
         public ProductGroupDto()

@@ -41,6 +41,8 @@ namespace VallaLio.Solution.SmartLoyalty.Code
         public static readonly BusinessRuleItem AccountRecoveryNotExists = new BusinessRuleItem("AccountRecoveryNotExists", "The account recovery request does not exist.");
         public static readonly BusinessRuleItem AccountRecoveryNotPending = new BusinessRuleItem("AccountRecoveryNotPending", "The account recovery request was already resolved.");
         public static readonly BusinessRuleItem AccountRecoveryBlocked = new BusinessRuleItem("AccountRecoveryBlocked", "The account recovery request is blocked.");
+        public static readonly BusinessRuleItem CampaignNotExists = new BusinessRuleItem("CampaignNotExists", "The campaign does not exist.");
+        public static readonly BusinessRuleItem ChanceNotExists = new BusinessRuleItem("ChanceNotExists", "The exchange option gives no chance.");
         public static readonly BusinessRuleItem InvalidRecoveryCode = new BusinessRuleItem("InvalidRecoveryCode", "The recovery code is not valid.");
     }
 }

@@ -2,6 +2,7 @@ using System.Data.Entity;
 using VallaLio.Seed.NLayer.Data.EntityFramework;
 using VallaLio.Solution.SmartLoyalty.Data.Context.EntityTypeConfiguration;
 using VallaLio.Solution.SmartLoyalty.Domain.CalendarContext;
+using VallaLio.Solution.SmartLoyalty.Domain.CampaignContext;
 using VallaLio.Solution.SmartLoyalty.Domain.CardContext;
 using VallaLio.Solution.SmartLoyalty.Domain.CustomerContext;
 using VallaLio.Solution.SmartLoyalty.Domain.ExchangeContext;
@@ -75,6 +76,12 @@ namespace VallaLio.Solution.SmartLoyalty.Data.Context
         public DbSet<CustomerOutOfRange> CustomerOutOfRange { get; set; }
         public DbSet<CustomerAccountRecovery> CustomerAccountRecovery { get; set; }
         public DbSet<CustomerRecoveryCode> CustomerRecoveryCode { get; set; }
+        public DbSet<Campaign> Campaign { get; set; }
+        public DbSet<CampaignPromotionalCode> CampaignPromotionalCode { get; set; }
+        public DbSet<Chance> Chance { get; set; }
+        public DbSet<CustomerChance> CustomerChance { get; set; }
+        public DbSet<CustomerPromotion> CustomerPromotion { get; set; }
+        public DbSet<SecondaryGift> SecondaryGift { get; set; }
 
 
         /// <summary>

@@ -158,16 +158,13 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.CampaignContext
         public bool AddBenefit(int campaignId, Guid customerId, string uidCode, string uidSerie, int benefitsPoints, string benefitsDescription)
         {
             var promotionalCode = GetCampaignPromotionalCode(campaignId, uidCode, uidSerie);
-            var customer = _context.Query<Customer>().FirstOrDefault(c => c.Id == customerId);
-            if (promotionalCode == null || promotionalCode.CustomerId != null || customer == null)
+            var customerService = new CustomerService(_context);
+            if (promotionalCode == null || promotionalCode.CustomerId != null || customerService.GetCustomer(customerId) == null)
             {
                 return false;
             }
             promotionalCode.CustomerId = customerId;
-            customer.Points += benefitsPoints;
-            _context.Add(new CustomerPointsLog { Customer = customer, Points = benefitsPoints, LogDate = DateTimeOffset.Now, Note = benefitsDescription });
-            _context.SaveChanges();
-            return true;
+            return customerService.AddGiftPointsToCustomer(customerId, CodeConst.PointsEventType.CampaignBenefit.Code, benefitsPoints, null, benefitsDescription) != null;
         }
 
         #endregion
@@ -214,13 +211,14 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.CampaignContext
                 throw BusinessRulesCode.ChanceNotExists.NewBusinessException();
             }
 
+            var optionLineId = Guid.NewGuid();
             var exchange = new ExchangeService(_context).AddExchange(new ExchangeDto
             {
                 CustomerId = customerId,
                 BranchOfficeId = branchOfficeId,
-                CustomerCardId = customer.ActiveCardId,
-                ExchangeExchangeOptions = new List<ExchangeExchangeOptionDto> { new ExchangeExchangeOptionDto { ExchangeOptionId = exchangeOptionId } },
-                Detail = new List<ExchangeDetailDto> { new ExchangeDetailDto { ArticleId = chanceLine.ArticleId, Amount = chanceLine.Amount } }
+                CustomerCardId = customer.ActiveCard == null ? (Guid?)null : customer.ActiveCard.Id,
+                ExchangeExchangeOptions = new List<ExchangeExchangeOptionDto> { new ExchangeExchangeOptionDto { Id = optionLineId, ExchangeOptionId = exchangeOptionId } },
+                Detail = new List<ExchangeDetailDto> { new ExchangeDetailDto { ArticleId = chanceLine.ArticleId, Amount = chanceLine.Amount, ExchangeExchangeOptionId = optionLineId } }
             });
 
             _context.Add(new CustomerChance { CustomerId = customerId, ChanceId = chanceLine.ChanceId, ExchangeId = exchange.Id, ActivatedDate = DateTimeOffset.Now });

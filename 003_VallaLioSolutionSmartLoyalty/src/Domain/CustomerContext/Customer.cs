@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations.Schema;
 using System.Linq;
+using VallaLio.Solution.SmartLoyalty.Domain.CampaignContext;
 using VallaLio.Solution.SmartLoyalty.Domain.FranchiseContext;
 using VallaLio.Solution.SmartLoyalty.Domain.PersonContext;
 using VallaLio.Solution.SmartLoyalty.Domain.StaffContext;
@@ -23,6 +24,9 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.CustomerContext
         public virtual ICollection<CustomerCard> Cards { get; set; }
         public virtual ICollection<CustomerPointsLog> PointsLog { get; set; }
         public virtual ICollection<CustomerNotification> Notifications { get; set; }
+        public virtual ICollection<CustomerPromotion> CustomerPromotions { get; set; } = new List<CustomerPromotion>();
+        public virtual ICollection<CustomerChance> CustomerChances { get; set; } = new List<CustomerChance>();
+        public virtual SecondaryGift SecondaryGift { get; set; }
 
         /// <summary>The balance: the sum of the points log.</summary>
         [NotMapped]

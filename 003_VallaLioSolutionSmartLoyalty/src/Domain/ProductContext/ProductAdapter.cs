@@ -17,6 +17,12 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.ProductContext
             };
         }
 
+        public static ArticleDto AdaptToArticleDto(Article article)
+        {
+            if (article == null) return null;
+            return new ArticleDto { Id = article.Id, Name = article.Name };
+        }
+
         /// <summary>The subgroups are left out: QueryProductGroup hangs them in ChildProductGroup itself.</summary>
         public static ProductGroupDto AdaptToProductGroupDto(ProductGroup productGroup)
         {
