@@ -97,6 +97,24 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.CardContext
             return pending;
         }
 
+        /// <summary>
+        /// A new identity token (stored encoded) for the card and document: the card's pending
+        /// affiliation is refreshed, or made as in AddCardPendingAffiliate; a card pending for
+        /// another document is refused.
+        /// </summary>
+        public CardPendingAffiliate NewTokenIdentity(string cardNumber, string uidCode, string uidSerie, Guid branchOfficeId)
+        {
+            CardPendingAffiliate pending = GetCardPendingAffiliate(cardNumber);
+            if (pending == null)
+                return AddCardPendingAffiliate(cardNumber, uidCode, uidSerie, branchOfficeId);
+            if (pending.CustomerUidCode != uidCode || pending.CustomerUidSerie != uidSerie)
+                throw BusinessRulesCode.CardAlreadyAssigned.NewBusinessException();
+            pending.TokenDate = DateTimeOffset.UtcNow;
+            pending.CryptoTokenIdentity = Crypto.Encode(RandomNumberGenerator.GetInt32(1000000).ToString("D6"), 0);
+            ctx.SaveChanges();
+            return pending;
+        }
+
         public CardPendingAffiliate GetCardPendingAffiliate(string cardNumber)
         {
             return ctx.Query<CardPendingAffiliate>().FirstOrDefault(p => p.Card != null && p.Card.Number == cardNumber);

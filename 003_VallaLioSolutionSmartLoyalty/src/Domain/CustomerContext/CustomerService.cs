@@ -82,6 +82,30 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.CustomerContext
         }
 
         /// <summary>
+        /// Turns the sign-up into a customer of the branch office with the card (see AddCustomer),
+        /// enrolled by enrolledId, grants the campaign benefit points and drops the sign-up.
+        /// </summary>
+        public Customer AffiliatePendingCustomer(CustomerPendingAffiliate pending, string cardNumber, Guid branchOfficeId, Guid? enrolledId,
+            IUserManagementApplicationService userManagementSvc, int campaignBenefitsPoints, string campaignBenefitsDescription)
+        {
+            Customer customer = AddCustomer(new CustomerAddDto
+            {
+                Person = new PersonDto
+                {
+                    UidCode = pending.UidCode, UidSerie = pending.UidSerie, FirstName = pending.FirstName, LastName = pending.LastName,
+                    Email = pending.Email, GenderCode = pending.GenderCode, BirthDate = pending.BirthDate
+                },
+                CardNumber = cardNumber,
+                RegisterById = branchOfficeId
+            }, userManagementSvc);
+            customer.EnrolledId = enrolledId;
+            if (campaignBenefitsPoints > 0)
+                AddGiftPointsToCustomer(customer.Id, CodeConst.PointsEventType.CampaignBenefit.Code, campaignBenefitsPoints, null, campaignBenefitsDescription);
+            DeleteCustomerPendingAffiliate(pending.Id);
+            return customer;
+        }
+
+        /// <summary>
         /// Saves the person data of the customer (and a changed email in the user account). The
         /// campaign benefit (campaignBenefitsPoints with its description) is granted once per customer.
         /// </summary>

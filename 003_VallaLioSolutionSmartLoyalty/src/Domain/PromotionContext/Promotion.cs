@@ -27,6 +27,8 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.PromotionContext
         public bool Saturday { get; set; }
         public bool Sunday { get; set; }
         public bool Holiday { get; set; }
+        /// <summary>How many times one customer may take the promotion; null means no limit.</summary>
+        public int? EnabledForCustomer { get; set; }
         public virtual ICollection<PromotionGroup> Groups { get; set; }
         public virtual ICollection<PromotionApplyFranchise> PromotionApplyFranchises { get; set; }
         public virtual ICollection<PromotionApplyCustomer> PromotionApplyCustomers { get; set; }

@@ -3,6 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using VallaLio.Seed.NLayer.Data;
 using VallaLio.Solution.SmartLoyalty.Code;
+using VallaLio.Solution.SmartLoyalty.Domain.CustomerContext;
+using VallaLio.Solution.SmartLoyalty.Domain.Query;
+using VallaLio.Solution.SmartLoyalty.Domain.SaleContext;
 using VallaLio.Solution.SmartLoyalty.Service.PromotionContext;
 
 namespace VallaLio.Solution.SmartLoyalty.Domain.PromotionContext
@@ -188,6 +191,71 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.PromotionContext
         public int GetMaxPromotionId()
         {
             return _context.Query<Promotion>().Select(p => (int?)p.Id).Max() ?? 0;
+        }
+
+        /// <summary>
+        /// The promotions in force at the branch office (Active in zoneInfo) that apply to the
+        /// customer of the document, each with how many more times the customer may take it: 0
+        /// when it has no limit (EnabledForCustomer null); those used up are left out.
+        /// </summary>
+        public Dictionary<int, int> PromotionCustomerByAvailibility(string uidCode, string uidSerie, Guid branchOfficeId, string zoneInfo)
+        {
+            var result = new Dictionary<int, int>();
+            Customer customer = _context.Query<Customer>().FirstOrDefault(c => c.Person != null && c.Person.UidCode == uidCode && c.Person.UidSerie == uidSerie);
+            if (customer == null)
+                return result;
+            var filter = new FilterInfo { Spec = SpecificationKeys.Active, Value = zoneInfo };
+            foreach (Promotion promotion in QueryPromotion(0, 0, null, filter, branchOfficeId)
+                         .Where(p => p.PromotionApplyCustomers != null && p.PromotionApplyCustomers.Any(a => a.CustomerId == customer.Id)))
+            {
+                if (!promotion.EnabledForCustomer.HasValue)
+                {
+                    result[promotion.Id] = 0;
+                    continue;
+                }
+                int taken = _context.Query<SalePromotion>().Count(s => s.PromotionId == promotion.Id && s.Sale != null
+                                                                        && s.Sale.CustomerId == customer.Id && s.Sale.InvalidatedPointsLogId == null);
+                if (promotion.EnabledForCustomer.Value > taken)
+                    result[promotion.Id] = promotion.EnabledForCustomer.Value - taken;
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// The limits of the activated promotions in force on localDate that the point of sale's
+        /// next query depends on, each labelled with its code: starting or expiring that day, and
+        /// daily windows starting or ending after minuteOfDay.
+        /// </summary>
+        public IEnumerable<Result032> GetPromotionValidSinceDateForPos(DateTime localDate, int minuteOfDay, string startingDateCode,
+            string expiringDateCode, string startingMinuteCode, string expiringMinuteCode)
+        {
+            DateTime day = localDate.Date, nextDay = localDate.Date.AddDays(1);
+            var results = new List<Result032>();
+            foreach (Promotion promotion in _context.Query<Promotion>()
+                         .Where(p => p.ActivatedDate != null && p.ValidSinceDate < nextDay && p.ValidToDate >= day).ToList())
+            {
+                if (promotion.ValidSinceDate.Date == day)
+                    results.Add(NewResult032(promotion, startingDateCode));
+                if (promotion.ValidToDate.Date == day)
+                    results.Add(NewResult032(promotion, expiringDateCode));
+                if (promotion.ValidSinceMinute > minuteOfDay)
+                    results.Add(NewResult032(promotion, startingMinuteCode));
+                if (promotion.ValidToMinute > minuteOfDay)
+                    results.Add(NewResult032(promotion, expiringMinuteCode));
+            }
+            return results;
+        }
+
+        private static Result032 NewResult032(Promotion promotion, string promotionState)
+        {
+            return new Result032
+            {
+                PromotionState = promotionState,
+                ValidSinceDate = promotion.ValidSinceDate,
+                ValidToDate = promotion.ValidToDate,
+                ValidSinceMinute = promotion.ValidSinceMinute,
+                ValidToMinute = promotion.ValidToMinute
+            };
         }
 
         private static IEnumerable<Promotion> SortAndPage(IQueryable<Promotion> query, int pageIndex, int pageSize, ICollection<SortInfo> sorts)
