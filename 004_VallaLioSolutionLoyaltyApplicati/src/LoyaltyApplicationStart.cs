@@ -12,6 +12,7 @@ using VallaLio.Solution.LoyaltyApplication.Service.FranchiseContext;
 using VallaLio.Solution.LoyaltyApplication.Service.GroupContext;
 using VallaLio.Solution.LoyaltyApplication.Service.ProductContext;
 using VallaLio.Solution.LoyaltyApplication.Service.PromotionContext;
+using VallaLio.Solution.LoyaltyApplication.Service.ReportContext;
 
 namespace VallaLio.Solution.LoyaltyApplication.Service
 {
@@ -47,6 +48,7 @@ namespace VallaLio.Solution.LoyaltyApplication.Service
             container.RegisterFactory<IProductApplicationService>(c => new ProductApplicationService { LoyaltyApplicationCtx = c.Resolve<IDataContext>(ContextName) });
             container.RegisterFactory<IPromotionApplicationService>(c => new PromotionApplicationService { LoyaltyApplicationCtx = c.Resolve<IDataContext>(ContextName) });
             container.RegisterFactory<IExchangeOptionApplicationService>(c => new ExchangeOptionApplicationService { LoyaltyApplicationCtx = c.Resolve<IDataContext>(ContextName) });
+            container.RegisterFactory<IReportApplicationService>(c => new ReportApplicationService { LoyaltyApplicationCtx = c.Resolve<IDataContext>(ContextName) });
 
             return container;
         }

@@ -26,5 +26,13 @@ namespace VallaLio.Solution.LoyaltyApplication.Code
         public static readonly BusinessRuleItem FranchiseStaffExists = new BusinessRuleItem("FranchiseStaffExists", "The person is already staff of the franchise group.");
         public static readonly BusinessRuleItem GroupStaffNotExists = new BusinessRuleItem("GroupStaffNotExists", "The group staff member does not exist.");
         public static readonly BusinessRuleItem GroupStaffExists = new BusinessRuleItem("GroupStaffExists", "The person is already group staff.");
+        public static readonly BusinessRuleItem BranchOfficeNotForCode = new BusinessRuleItem("BranchOfficeNotForCode", "The branch office does not belong to the group code.");
+        public static readonly BusinessRuleItem DeactivatedCard = new BusinessRuleItem("DeactivatedCard", "The card is deactivated.");
+        public static readonly BusinessRuleItem SaleNotExists = new BusinessRuleItem("SaleNotExists", "The sale does not exist at the branch office.");
+        public static readonly BusinessRuleItem SaleAlreadyInvalidated = new BusinessRuleItem("SaleAlreadyInvalidated", "The sale is already invalidated.");
+        public static readonly BusinessRuleItem ExchangeNotExists = new BusinessRuleItem("ExchangeNotExists", "The exchange does not exist at the branch office.");
+        public static readonly BusinessRuleItem ExchangeAlreadyInvalidated = new BusinessRuleItem("ExchangeAlreadyInvalidated", "The exchange is already invalidated.");
+        public static readonly BusinessRuleItem ExchangeOptionNotAvailable = new BusinessRuleItem("ExchangeOptionNotAvailable", "The exchange option does not exist or is not available.");
+        public static readonly BusinessRuleItem InsufficientPoints = new BusinessRuleItem("InsufficientPoints", "The customer does not have enough points.");
     }
 }

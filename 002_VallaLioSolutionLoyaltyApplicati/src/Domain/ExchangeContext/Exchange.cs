@@ -12,6 +12,8 @@ namespace VallaLio.Solution.LoyaltyApplication.Domain.ExchangeContext
         public DateTimeOffset ExchangeDate { get; set; }
         public int? PointsLogId { get; set; }
         public virtual CustomerPointsLog PointsLog { get; set; }
+        public int? InvalidatedPointsLogId { get; set; }
+        public virtual CustomerPointsLog InvalidatedPointsLog { get; set; }
         public Guid? CustomerCardId { get; set; }
         public virtual CustomerCard CustomerCard { get; set; }
         public Guid CustomerId { get; set; }

@@ -1,3 +1,5 @@
+using System;
+
 namespace VallaLio.Solution.LoyaltyApplication.Domain.SaleContext
 {
     /// <summary>The points of a sale made for no registered customer; shares the sale's key.</summary>
@@ -6,5 +8,6 @@ namespace VallaLio.Solution.LoyaltyApplication.Domain.SaleContext
         public int Id { get; set; }
         public virtual Sale Sale { get; set; }
         public int Points { get; set; }
+        public DateTimeOffset? InvalidatedDate { get; set; }
     }
 }
