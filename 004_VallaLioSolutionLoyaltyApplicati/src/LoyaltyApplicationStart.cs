@@ -13,6 +13,7 @@ using VallaLio.Solution.LoyaltyApplication.Service.GroupContext;
 using VallaLio.Solution.LoyaltyApplication.Service.ProductContext;
 using VallaLio.Solution.LoyaltyApplication.Service.PromotionContext;
 using VallaLio.Solution.LoyaltyApplication.Service.ReportContext;
+using VallaLio.Solution.LoyaltyApplication.Service.SaleProviderContext;
 
 namespace VallaLio.Solution.LoyaltyApplication.Service
 {
@@ -49,6 +50,7 @@ namespace VallaLio.Solution.LoyaltyApplication.Service
             container.RegisterFactory<IPromotionApplicationService>(c => new PromotionApplicationService { LoyaltyApplicationCtx = c.Resolve<IDataContext>(ContextName) });
             container.RegisterFactory<IExchangeOptionApplicationService>(c => new ExchangeOptionApplicationService { LoyaltyApplicationCtx = c.Resolve<IDataContext>(ContextName) });
             container.RegisterFactory<IReportApplicationService>(c => new ReportApplicationService { LoyaltyApplicationCtx = c.Resolve<IDataContext>(ContextName) });
+            container.RegisterFactory<ISaleProviderApplicationService>(c => new SaleProviderApplicationService { LoyaltyApplicationCtx = c.Resolve<IDataContext>(ContextName) });
 
             return container;
         }

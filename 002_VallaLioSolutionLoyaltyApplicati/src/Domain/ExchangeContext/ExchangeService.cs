@@ -32,7 +32,7 @@ namespace VallaLio.Solution.LoyaltyApplication.Domain.ExchangeContext
             var today = DateTime.Today;
             var exchange = new Exchange
             {
-                ExchangeDate = exchangeInfo.ExchangeDate ?? DateTimeOffset.Now,
+                ExchangeDate = exchangeInfo.ExchangeDate ?? DateTimeOffset.UtcNow,
                 BranchOfficeId = exchangeInfo.BranchOfficeId,
                 CustomerId = customer.Id,
                 Customer = customer,
@@ -76,7 +76,7 @@ namespace VallaLio.Solution.LoyaltyApplication.Domain.ExchangeContext
             if (exchange.InvalidatedPointsLogId != null)
                 throw BusinessRulesCode.ExchangeAlreadyInvalidated.NewBusinessException();
 
-            exchange.InvalidatedPointsLog = new CustomerPointsLog { CustomerId = exchange.CustomerId, Customer = exchange.Customer, Points = -exchange.PointsLog.Points, LogDate = DateTimeOffset.Now };
+            exchange.InvalidatedPointsLog = new CustomerPointsLog { CustomerId = exchange.CustomerId, Customer = exchange.Customer, Points = -exchange.PointsLog.Points, LogDate = DateTimeOffset.UtcNow };
             _context.SaveChanges();
             return exchange;
         }

@@ -34,7 +34,7 @@ namespace VallaLio.Solution.LoyaltyApplication.Domain.SaleContext
 
             var sale = new Sale
             {
-                SaleDate = saleInfo.SaleDate ?? DateTimeOffset.Now,
+                SaleDate = saleInfo.SaleDate ?? DateTimeOffset.UtcNow,
                 Delivery = saleInfo.Delivery,
                 PaymentTypeCode = saleInfo.PaymentTypeCode,
                 BranchOfficeId = saleInfo.BranchOfficeId,
@@ -81,9 +81,9 @@ namespace VallaLio.Solution.LoyaltyApplication.Domain.SaleContext
                 throw BusinessRulesCode.SaleAlreadyInvalidated.NewBusinessException();
 
             if (sale.PointsLog != null)
-                sale.InvalidatedPointsLog = new CustomerPointsLog { CustomerId = sale.PointsLog.CustomerId, Customer = sale.PointsLog.Customer, Points = -sale.PointsLog.Points, LogDate = DateTimeOffset.Now };
+                sale.InvalidatedPointsLog = new CustomerPointsLog { CustomerId = sale.PointsLog.CustomerId, Customer = sale.PointsLog.Customer, Points = -sale.PointsLog.Points, LogDate = DateTimeOffset.UtcNow };
             if (sale.SalePendingAffiliate != null)
-                sale.SalePendingAffiliate.InvalidatedDate = DateTimeOffset.Now;
+                sale.SalePendingAffiliate.InvalidatedDate = DateTimeOffset.UtcNow;
             _context.SaveChanges();
             return sale;
         }
