@@ -10,6 +10,7 @@ using VallaLio.Solution.SmartLoyalty.Service.ExchangeOptionContext;
 using VallaLio.Solution.SmartLoyalty.Service.ProductContext;
 using VallaLio.Solution.SmartLoyalty.Service.PromotionContext;
 using VallaLio.Solution.SmartLoyalty.Service.RegionContext;
+using VallaLio.Solution.SmartLoyalty.Service.FranchiseContext;
 
 namespace VallaLio.Solution.SmartLoyalty.Service
 {
@@ -36,6 +37,7 @@ namespace VallaLio.Solution.SmartLoyalty.Service
                 container.RegisterFactory<IDataContext>(c => new Data.Context.SmartLoyaltyContext(), ContextName);
 
             container.RegisterInstance<IUserManagementApplicationService>(new UserManagementApplicationService());
+            container.RegisterFactory<IFranchiseApplicationService>(c => new FranchiseApplicationService { SmartLoyaltyCtx = c.Resolve<IDataContext>(ContextName), UserManagementSvc = c.Resolve<IUserManagementApplicationService>() });
 
             container.RegisterFactory<IRegionApplicationService>(c => new RegionApplicationService { SmartLoyaltyCtx = c.Resolve<IDataContext>(ContextName) });
             container.RegisterFactory<ICustomerApplicationService>(c => new CustomerApplicationService { SmartLoyaltyCtx = c.Resolve<IDataContext>(ContextName), UserManagementSvc = c.Resolve<IUserManagementApplicationService>() });

@@ -44,5 +44,14 @@ namespace VallaLio.Solution.SmartLoyalty.Code
         public static readonly BusinessRuleItem CampaignNotExists = new BusinessRuleItem("CampaignNotExists", "The campaign does not exist.");
         public static readonly BusinessRuleItem ChanceNotExists = new BusinessRuleItem("ChanceNotExists", "The exchange option gives no chance.");
         public static readonly BusinessRuleItem InvalidRecoveryCode = new BusinessRuleItem("InvalidRecoveryCode", "The recovery code is not valid.");
+        public static readonly BusinessRuleItem FranchiseGroupCodeExists = new BusinessRuleItem("FranchiseGroupCodeExists", "A franchise group with this code already exists.");
+        public static readonly BusinessRuleItem FranchiseGroupNotExists = new BusinessRuleItem("FranchiseGroupNotExists", "The franchise group does not exist.");
+        public static readonly BusinessRuleItem BranchOfficeCodeExists = new BusinessRuleItem("BranchOfficeCodeExists", "A branch office with this code already exists.");
+        public static readonly BusinessRuleItem BranchOfficeNotExists = new BusinessRuleItem("BranchOfficeNotExists", "The branch office does not exist.");
+        public static readonly BusinessRuleItem BranchOfficeNotValid = new BusinessRuleItem("BranchOfficeNotValid", "The branch office and franchise group ids and codes do not match.");
+        public static readonly BusinessRuleItem FranchiseStaffExists = new BusinessRuleItem("FranchiseStaffExists", "The person is already staff of the franchise group.");
+        public static readonly BusinessRuleItem FranchiseStaffNotExists = new BusinessRuleItem("FranchiseStaffNotExists", "The franchise staff member does not exist.");
+        public static readonly BusinessRuleItem GroupStaffExists = new BusinessRuleItem("GroupStaffExists", "The person is already group staff.");
+        public static readonly BusinessRuleItem GroupStaffNotExists = new BusinessRuleItem("GroupStaffNotExists", "The group staff member does not exist.");
     }
 }
