@@ -47,6 +47,7 @@ namespace VallaLio.Solution.SmartLoyalty.Data.Context
         public DbSet<FranchiseGroup> FranchiseGroup { get; set; }
         public DbSet<FranchiseGroupPhone> FranchiseGroupPhone { get; set; }
         public DbSet<FranchiseStaff> FranchiseStaff { get; set; }
+        public DbSet<ManualExchangeEnabled> ManualExchangeEnabled { get; set; }
         public DbSet<GroupMarketingDivision> GroupMarketingDivision { get; set; }
         public DbSet<Address> Address { get; set; }
         public DbSet<Location> Location { get; set; }
