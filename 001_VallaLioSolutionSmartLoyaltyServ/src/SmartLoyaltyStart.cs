@@ -11,6 +11,7 @@ using VallaLio.Solution.SmartLoyalty.Service.ProductContext;
 using VallaLio.Solution.SmartLoyalty.Service.PromotionContext;
 using VallaLio.Solution.SmartLoyalty.Service.RegionContext;
 using VallaLio.Solution.SmartLoyalty.Service.FranchiseContext;
+using VallaLio.Solution.SmartLoyalty.Service.GroupContext;
 
 namespace VallaLio.Solution.SmartLoyalty.Service
 {
@@ -37,7 +38,6 @@ namespace VallaLio.Solution.SmartLoyalty.Service
                 container.RegisterFactory<IDataContext>(c => new Data.Context.SmartLoyaltyContext(), ContextName);
 
             container.RegisterInstance<IUserManagementApplicationService>(new UserManagementApplicationService());
-            container.RegisterFactory<IFranchiseApplicationService>(c => new FranchiseApplicationService { SmartLoyaltyCtx = c.Resolve<IDataContext>(ContextName), UserManagementSvc = c.Resolve<IUserManagementApplicationService>() });
 
             container.RegisterFactory<IRegionApplicationService>(c => new RegionApplicationService { SmartLoyaltyCtx = c.Resolve<IDataContext>(ContextName) });
             container.RegisterFactory<ICustomerApplicationService>(c => new CustomerApplicationService { SmartLoyaltyCtx = c.Resolve<IDataContext>(ContextName), UserManagementSvc = c.Resolve<IUserManagementApplicationService>() });
@@ -45,6 +45,8 @@ namespace VallaLio.Solution.SmartLoyalty.Service
             container.RegisterFactory<IProductApplicationService>(c => new ProductApplicationService { SmartLoyaltyCtx = c.Resolve<IDataContext>(ContextName) });
             container.RegisterFactory<IPromotionApplicationService>(c => new PromotionApplicationService { SmartLoyaltyCtx = c.Resolve<IDataContext>(ContextName) });
             container.RegisterFactory<IExchangeOptionApplicationService>(c => new ExchangeOptionApplicationService { SmartLoyaltyCtx = c.Resolve<IDataContext>(ContextName) });
+            container.RegisterFactory<IFranchiseApplicationService>(c => new FranchiseApplicationService { SmartLoyaltyCtx = c.Resolve<IDataContext>(ContextName), UserManagementSvc = c.Resolve<IUserManagementApplicationService>() });
+            container.RegisterFactory<IGroupApplicationService>(c => new GroupApplicationService { SmartLoyaltyCtx = c.Resolve<IDataContext>(ContextName), UserManagementSvc = c.Resolve<IUserManagementApplicationService>(), CustomerSvc = c.Resolve<ICustomerApplicationService>() });
 
             container.RegisterFactory<ICampaignApplicationService>(c => new CampaignApplicationService { SmartLoyaltyCtx = c.Resolve<IDataContext>(ContextName) });
 

@@ -4,7 +4,9 @@ using System.Linq;
 using VallaLio.Business.Membership.Service.UserManagement;
 using VallaLio.Seed.NLayer.Data;
 using VallaLio.Seed.NLayer.Exception;
+using VallaLio.Solution.SmartLoyalty.Service.CustomerContext;
 using VallaLio.Solution.SmartLoyalty.Service.FranchiseContext;
+using VallaLio.Solution.SmartLoyalty.Service.GroupContext;
 using Xunit;
 
 namespace VallaLio.Solution.SmartLoyalty.Tests
@@ -12,11 +14,15 @@ namespace VallaLio.Solution.SmartLoyalty.Tests
     [Collection("Start")]
     public class FranchiseGroupJobsTests
     {
+        private readonly StartFixture _start;
         private readonly IFranchiseApplicationService _franchise;
+        private readonly IGroupApplicationService _group;
         private readonly IUserManagementApplicationService _users;
 
         public FranchiseGroupJobsTests(StartFixture start)
         {
+            _start = start;
+            _group = start.Resolve<IGroupApplicationService>();
             _franchise = start.Resolve<IFranchiseApplicationService>();
             _users = start.Resolve<IUserManagementApplicationService>();
         }
@@ -180,6 +186,63 @@ namespace VallaLio.Solution.SmartLoyalty.Tests
             Assert.NotEqual(first.Id, _franchise.AddFranchiseStaff(info).Id);
             Assert.Equal("FranchiseStaffNotExists", Assert.Throws<BusinessRulesException>(
                 () => _franchise.ModifyFranchiseStaff(new FranchiseStaffSaveDto { Id = Guid.NewGuid() })).Code);
+        }
+
+        private GroupStaffDto NewGroupStaff(string uidSerie, Guid? dependOfId = null)
+        {
+            return _group.AddGroupStaff(new GroupStaffSaveDto { DependOfId = dependOfId, UidCode = "DNI", UidSerie = uidSerie, FirstName = "Leo", LastName = uidSerie, UserName = uidSerie, Password = "p" });
+        }
+
+        [Fact]
+        public void GroupStaff()
+        {
+            string tag = StartFixture.NewCode("GS");
+            var boss = NewGroupStaff(tag + "B");
+            var employee = NewGroupStaff(tag + "E", boss.Id);
+            Assert.Equal(tag + "E", _users.GetUser(employee.UserId).UserName);
+            var filter = new FilterInfo { Spec = "DependOfId", Value = boss.Id.ToString() };
+            Assert.Equal(employee.Id, _group.QueryGroupStaff(0, 10, null, filter).Single().Id);
+            Assert.Equal(1, _group.CountGroupStaff(filter));
+
+            _group.ModifyGroupStaff(new GroupStaffSaveDto { Id = employee.Id, FirstName = "Leo", LastName = "Gil", Email = "g@x", UserName = tag + "F" });
+            var modified = _group.GetGroupStaff(employee.Id);
+            Assert.Equal(new[] { "DNI", "Gil", "g@x" }, new[] { modified.UidCode, modified.LastName, modified.Email });
+            Assert.Null(modified.DependOfId);
+            Assert.Equal(tag + "F", _users.GetUser(employee.UserId).UserName);
+            Assert.Equal("Gil", _group.GetGroupStaffCustomerInfo(employee.Id).LastName);
+            Assert.Equal(0, _group.CountGroupStaff(filter));
+        }
+
+        [Fact]
+        public void GroupStaffOnceAndDependingOnAnExistingMember()
+        {
+            string tag = StartFixture.NewCode("GO");
+            var member = NewGroupStaff(tag);
+            Assert.Equal("GroupStaffExists", Assert.Throws<BusinessRulesException>(() => NewGroupStaff(tag)).Code);
+            Assert.Equal("GroupStaffNotExists", Assert.Throws<BusinessRulesException>(() => NewGroupStaff(tag + "2", Guid.NewGuid())).Code);
+            Assert.Equal("GroupStaffNotExists", Assert.Throws<BusinessRulesException>(() => _group.ModifyGroupStaff(
+                new GroupStaffSaveDto { Id = member.Id, DependOfId = member.Id })).Code);
+        }
+
+        [Fact]
+        public void MasivePointsAsignmentGivesPointsToEmployeesWhoAreCustomers()
+        {
+            string tag = StartFixture.NewCode("MP");
+            var customers = _start.Resolve<ICustomerApplicationService>();
+            Guid office = CustomerJobsTests.NewBranchOffice(_start, tag).Id;
+            CustomerDto employee = CustomerJobsTests.NewCustomer(customers, tag + "E", office);
+            CustomerJobsTests.NewCustomer(customers, tag + "C", office);
+            NewGroupStaff(tag + "E");
+            NewGroupStaff(tag + "N");
+            int points = customers.GetCustomer(employee.Id).Points;
+
+            var result = _group.MasivePointsAsignment(new MasiveEmployeePointsAsignationDto
+            {
+                Note = "Bonus",
+                Employees = new[] { tag + "E", tag + "N", tag + "C" }.Select(s => new EmployeePointsAsignationDto { UidCode = "DNI", UidSerie = s, Points = 50 }).ToList()
+            });
+            Assert.Equal(new[] { true, false, false }, result.Employees.Select(e => e.Asigned));
+            Assert.Equal(points + 50, customers.GetCustomer(employee.Id).Points);
         }
     }
 }

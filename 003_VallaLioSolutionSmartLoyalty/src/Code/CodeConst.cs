@@ -57,6 +57,7 @@ namespace VallaLio.Solution.SmartLoyalty.Code
         public static class PointsEventType
         {
             public static readonly CodeItem CampaignBenefit = new CodeItem("CampaignBenefit");
+            public static readonly CodeItem EmployeePoints = new CodeItem("EmployeePoints");
         }
     }
 }
