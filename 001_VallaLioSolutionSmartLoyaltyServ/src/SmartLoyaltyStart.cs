@@ -12,6 +12,7 @@ using VallaLio.Solution.SmartLoyalty.Service.PromotionContext;
 using VallaLio.Solution.SmartLoyalty.Service.RegionContext;
 using VallaLio.Solution.SmartLoyalty.Service.FranchiseContext;
 using VallaLio.Solution.SmartLoyalty.Service.GroupContext;
+using VallaLio.Solution.SmartLoyalty.Service.ReportContext;
 
 namespace VallaLio.Solution.SmartLoyalty.Service
 {
@@ -49,6 +50,7 @@ namespace VallaLio.Solution.SmartLoyalty.Service
             container.RegisterFactory<IGroupApplicationService>(c => new GroupApplicationService { SmartLoyaltyCtx = c.Resolve<IDataContext>(ContextName), UserManagementSvc = c.Resolve<IUserManagementApplicationService>(), CustomerSvc = c.Resolve<ICustomerApplicationService>() });
 
             container.RegisterFactory<ICampaignApplicationService>(c => new CampaignApplicationService { SmartLoyaltyCtx = c.Resolve<IDataContext>(ContextName) });
+            container.RegisterFactory<IReportApplicationService>(c => new ReportApplicationService { SmartLoyaltyCtx = c.Resolve<IDataContext>(ContextName) });
 
             return container;
         }

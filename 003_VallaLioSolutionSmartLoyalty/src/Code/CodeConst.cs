@@ -53,6 +53,13 @@ namespace VallaLio.Solution.SmartLoyalty.Code
             public static readonly CodeItem Exchange = new CodeItem("Exchange");
         }
 
+        /// <summary>The objectives of the cards indicator (ReportService.QueryReportCardsIndicator).</summary>
+        public static class CardIndicatorType
+        {
+            public static readonly CodeItem Customers = new CodeItem("Customers", "New customers");
+            public static readonly CodeItem PendingCards = new CodeItem("PendingCards", "New pending cards");
+        }
+
         /// <summary>Event types of gift points (CustomerPointsLog.EventTypeCode).</summary>
         public static class PointsEventType
         {
