@@ -13,6 +13,8 @@ using VallaLio.Solution.SmartLoyalty.Service.RegionContext;
 using VallaLio.Solution.SmartLoyalty.Service.FranchiseContext;
 using VallaLio.Solution.SmartLoyalty.Service.GroupContext;
 using VallaLio.Solution.SmartLoyalty.Service.ReportContext;
+using VallaLio.Solution.SmartLoyalty.Service.LocationContext;
+using VallaLio.Solution.SmartLoyalty.Service.SupportContext;
 
 namespace VallaLio.Solution.SmartLoyalty.Service
 {
@@ -51,6 +53,9 @@ namespace VallaLio.Solution.SmartLoyalty.Service
 
             container.RegisterFactory<ICampaignApplicationService>(c => new CampaignApplicationService { SmartLoyaltyCtx = c.Resolve<IDataContext>(ContextName) });
             container.RegisterFactory<IReportApplicationService>(c => new ReportApplicationService { SmartLoyaltyCtx = c.Resolve<IDataContext>(ContextName) });
+            container.RegisterFactory<ILocationApplicationService>(c => new LocationApplicationService { SmartLoyaltyCtx = c.Resolve<IDataContext>(ContextName), UserManagementSvc = c.Resolve<IUserManagementApplicationService>() });
+            // FranchiseAuthSvc is set once IFranchiseApplicationService is registered here.
+            container.RegisterFactory<ISupportApplicationService>(c => new SupportApplicationService { SmartLoyaltyCtx = c.Resolve<IDataContext>(ContextName), UserManagementSvc = c.Resolve<IUserManagementApplicationService>() });
 
             return container;
         }
