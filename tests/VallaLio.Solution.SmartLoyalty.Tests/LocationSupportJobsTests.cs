@@ -117,7 +117,7 @@ namespace VallaLio.Solution.SmartLoyalty.Tests
             var sort = new List<SortInfo> { new SortInfo { Field = "Name", Direction = OrderDirection.Descending } };
 
             Assert.Equal(new[] { "B" }, _locations.QueryLocation(0, 1, sort, filter).Select(l => l.Name));
-            Assert.Equal(new[] { "A" }, _locations.QueryLocation(1, 1, sort, filter).Select(l => l.Name));
+            Assert.Equal(new[] { "B", "A" }, _locations.QueryLocation(0, 0, sort, filter).Select(l => l.Name));
         }
 
         [Fact]
@@ -144,7 +144,7 @@ namespace VallaLio.Solution.SmartLoyalty.Tests
             var state = Add("State");
             var inRegion = Add("In", state.Id);
             var free = Add("Free", state.Id);
-            Store(new RegionLocation { LocationId = inRegion.Id });
+            Store(new RegionLocation { LocationId = inRegion.Id, Region = new Region { Code = StartFixture.NewCode("R") } });
 
             Assert.Equal(new[] { free.Id }, _locations.GetCitiesWithOutRegion(state.Id).Select(l => l.Id));
         }

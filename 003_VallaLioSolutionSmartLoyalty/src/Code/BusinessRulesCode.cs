@@ -12,7 +12,6 @@ namespace VallaLio.Solution.SmartLoyalty.Code
         public static readonly BusinessRuleItem LocationCodeExists = new BusinessRuleItem("LocationCodeExists", "Another location has this code.");
         public static readonly BusinessRuleItem LocationParentInvalid = new BusinessRuleItem("LocationParentInvalid", "The parent location does not exist or lies under the location itself.");
         public static readonly BusinessRuleItem CalendarDateExists = new BusinessRuleItem("CalendarDateExists", "The day is already in the calendar.");
-        public static readonly BusinessRuleItem ProductNotExists = new BusinessRuleItem("ProductNotExists", "The product does not exist.");
         public static readonly BusinessRuleItem FailedConnectDatabase = new BusinessRuleItem("FailedConnectDatabase", "The database could not be reached.");
         public static readonly BusinessRuleItem CardNotExists = new BusinessRuleItem("CardNotExists", "The card does not exist.");
         public static readonly BusinessRuleItem DeactivatedCard = new BusinessRuleItem("DeactivatedCard", "The card is deactivated.");

@@ -104,7 +104,7 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.LocationContext
         private IQueryable<Location> CitiesWithClub()
         {
             var cityIds = from b in _context.Query<BranchOffice>()
-                          join a in _context.Query<Address>() on b.AddressId equals a.Id
+                          join a in _context.Query<Address>() on b.AddressId equals (int?)a.Id
                           select a.LocationId;
             return _context.Query<Location>().Where(l => cityIds.Contains(l.Id));
         }
