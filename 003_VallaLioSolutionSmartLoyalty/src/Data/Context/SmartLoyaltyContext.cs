@@ -17,6 +17,7 @@ using VallaLio.Solution.SmartLoyalty.Domain.SaleContext;
 using VallaLio.Solution.SmartLoyalty.Domain.StaffContext;
 using VallaLio.Solution.SmartLoyalty.Domain.PhoneContext;
 using VallaLio.Solution.SmartLoyalty.Domain.RegionContext;
+using VallaLio.Solution.SmartLoyalty.Domain.SupportContext;
 using System.Data.Entity.ModelConfiguration.Conventions;
 
 namespace VallaLio.Solution.SmartLoyalty.Data.Context
@@ -83,6 +84,10 @@ namespace VallaLio.Solution.SmartLoyalty.Data.Context
         public DbSet<CustomerChance> CustomerChance { get; set; }
         public DbSet<CustomerPromotion> CustomerPromotion { get; set; }
         public DbSet<SecondaryGift> SecondaryGift { get; set; }
+        public DbSet<Orphan> Orphan { get; set; }
+        public DbSet<OrphanPatched> OrphanPatched { get; set; }
+        public DbSet<WebServiceAuth> WebServiceAuth { get; set; }
+        public DbSet<WebServiceAccess> WebServiceAccess { get; set; }
 
 
         /// <summary>

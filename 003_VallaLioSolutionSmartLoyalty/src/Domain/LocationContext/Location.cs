@@ -14,5 +14,6 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.LocationContext
         public virtual Location ParentLocation { get; set; }
         public virtual ICollection<Location> Locations { get; set; }
         public virtual ICollection<LocationAttributeValue> Attributes { get; set; }
+        public Poi Poi { get; set; }
     }
 }
