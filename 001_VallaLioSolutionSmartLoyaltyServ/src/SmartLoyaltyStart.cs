@@ -54,8 +54,7 @@ namespace VallaLio.Solution.SmartLoyalty.Service
             container.RegisterFactory<ICampaignApplicationService>(c => new CampaignApplicationService { SmartLoyaltyCtx = c.Resolve<IDataContext>(ContextName) });
             container.RegisterFactory<IReportApplicationService>(c => new ReportApplicationService { SmartLoyaltyCtx = c.Resolve<IDataContext>(ContextName) });
             container.RegisterFactory<ILocationApplicationService>(c => new LocationApplicationService { SmartLoyaltyCtx = c.Resolve<IDataContext>(ContextName), UserManagementSvc = c.Resolve<IUserManagementApplicationService>() });
-            // FranchiseAuthSvc is set once IFranchiseApplicationService is registered here.
-            container.RegisterFactory<ISupportApplicationService>(c => new SupportApplicationService { SmartLoyaltyCtx = c.Resolve<IDataContext>(ContextName), UserManagementSvc = c.Resolve<IUserManagementApplicationService>() });
+            container.RegisterFactory<ISupportApplicationService>(c => new SupportApplicationService { SmartLoyaltyCtx = c.Resolve<IDataContext>(ContextName), UserManagementSvc = c.Resolve<IUserManagementApplicationService>(), FranchiseAuthSvc = c.Resolve<IFranchiseApplicationService>() });
 
             return container;
         }
