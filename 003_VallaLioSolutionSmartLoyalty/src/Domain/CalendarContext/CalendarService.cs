@@ -30,7 +30,7 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.CalendarContext
             }
             var calendar = new Calendar
             {
-                CalendarDate = day,
+                CalendarDate = calendarInfo.CalendarDate,
                 CalendarDateType = calendarInfo.CalendarDateType
             };
             _context.Add(calendar);
