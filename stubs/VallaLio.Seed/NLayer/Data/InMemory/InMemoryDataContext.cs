@@ -2,7 +2,8 @@
 // IDataContext. One store per context name is shared by every instance, like one database. What is
 // added or removed is stored at SaveChanges; the graph reachable from an added entity is added with it;
 // int Id keys are numbered and empty Guid keys are given there; one-to-one partners share their key;
-// foreign-key ids (XId) and navigation properties (both ends) are kept in step.
+// foreign-key ids (XId) and navigation properties (both ends) are kept in step; a stored entity's
+// collections are never null (as EF loads them).
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
@@ -140,12 +141,12 @@ namespace VallaLio.Seed.NLayer.Data.InMemory
         }
         #endregion
 
-        private static void AddTo(object owner, PropertyInfo collection, object item)
+        /// <summary>The collection, made empty where it is null (as EF loads a stored entity's collections).</summary>
+        private static object CollectionOf(object owner, PropertyInfo collection)
         {
             var items = collection.GetValue(owner);
-            if (items == null)
+            if (items == null && collection.CanWrite)
             {
-                if (!collection.CanWrite) return;
                 var element = ElementOf(collection.PropertyType);
                 var listType = typeof(List<>).MakeGenericType(element);
                 if (!collection.PropertyType.IsAssignableFrom(listType))
@@ -153,6 +154,13 @@ namespace VallaLio.Seed.NLayer.Data.InMemory
                 items = Activator.CreateInstance(listType);
                 collection.SetValue(owner, items);
             }
+            return items;
+        }
+
+        private static void AddTo(object owner, PropertyInfo collection, object item)
+        {
+            var items = CollectionOf(owner, collection);
+            if (items == null) return;
             if (!((IEnumerable)items).Cast<object>().Any(x => ReferenceEquals(x, item)))
                 items.GetType().GetMethod("Add").Invoke(items, new[] { item });
         }
@@ -160,6 +168,7 @@ namespace VallaLio.Seed.NLayer.Data.InMemory
         private static void LinkInverses(object entity)
         {
             var type = entity.GetType();
+            foreach (var p in Collections(type)) CollectionOf(entity, p);
             foreach (var p in References(type))
             {
                 var target = p.GetValue(entity);
