@@ -151,7 +151,8 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.LocationContext
             location.LocationTypeCode = locationInfo.LocationTypeCode;
             location.ParentLocationId = locationInfo.ParentLocationId;
             location.ParentLocation = parent;
-            location.Poi = locationInfo.Poi == null ? null : new Poi
+            // A complex type is never null in EF6: a location without a point of interest stores an empty one.
+            location.Poi = locationInfo.Poi == null ? new Poi() : new Poi
             {
                 Lat = locationInfo.Poi.Lat,
                 Lng = locationInfo.Poi.Lng,
