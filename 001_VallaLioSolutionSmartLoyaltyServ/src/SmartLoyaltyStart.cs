@@ -1,3 +1,4 @@
+using System;
 using System.Configuration;
 using VallaLio.Business.Membership.Service.UserManagement;
 using VallaLio.Seed.Dependency;
@@ -15,6 +16,7 @@ using VallaLio.Solution.SmartLoyalty.Service.GroupContext;
 using VallaLio.Solution.SmartLoyalty.Service.ReportContext;
 using VallaLio.Solution.SmartLoyalty.Service.LocationContext;
 using VallaLio.Solution.SmartLoyalty.Service.SupportContext;
+using VallaLio.Solution.SmartLoyalty.Service.SaleProviderContext;
 
 namespace VallaLio.Solution.SmartLoyalty.Service
 {
@@ -42,6 +44,10 @@ namespace VallaLio.Solution.SmartLoyalty.Service
 
             container.RegisterInstance<IUserManagementApplicationService>(new UserManagementApplicationService());
 
+            // The folder of the data files the services read (CommunicationData.xml): the host's, or the program's.
+            if (AppDomain.CurrentDomain.GetData("DataDirectory") == null)
+                AppDomain.CurrentDomain.SetData("DataDirectory", AppContext.BaseDirectory);
+
             container.RegisterFactory<IRegionApplicationService>(c => new RegionApplicationService { SmartLoyaltyCtx = c.Resolve<IDataContext>(ContextName) });
             container.RegisterFactory<ICustomerApplicationService>(c => new CustomerApplicationService { SmartLoyaltyCtx = c.Resolve<IDataContext>(ContextName), UserManagementSvc = c.Resolve<IUserManagementApplicationService>() });
             container.RegisterFactory<ICallCenterProviderApplicationService>(c => new CallCenterProviderApplicationService { SmartLoyaltyCtx = c.Resolve<IDataContext>(ContextName), UserManagementSvc = c.Resolve<IUserManagementApplicationService>() });
@@ -55,6 +61,8 @@ namespace VallaLio.Solution.SmartLoyalty.Service
             container.RegisterFactory<IReportApplicationService>(c => new ReportApplicationService { SmartLoyaltyCtx = c.Resolve<IDataContext>(ContextName) });
             container.RegisterFactory<ILocationApplicationService>(c => new LocationApplicationService { SmartLoyaltyCtx = c.Resolve<IDataContext>(ContextName), UserManagementSvc = c.Resolve<IUserManagementApplicationService>() });
             container.RegisterFactory<ISupportApplicationService>(c => new SupportApplicationService { SmartLoyaltyCtx = c.Resolve<IDataContext>(ContextName), UserManagementSvc = c.Resolve<IUserManagementApplicationService>(), FranchiseAuthSvc = c.Resolve<IFranchiseApplicationService>() });
+            container.RegisterFactory<ISaleProviderApplicationService>(c => new SaleProviderApplicationService { SmartLoyaltyCtx = c.Resolve<IDataContext>(ContextName), UserManagementSvc = c.Resolve<IUserManagementApplicationService>() });
+            container.RegisterFactory<ISaleManagementProviderApplicationService>(c => new SaleManagementProviderApplicationService { SmartLoyaltyCtx = c.Resolve<IDataContext>(ContextName) });
 
             return container;
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using VallaLio.Solution.SmartLoyalty.Service.CampaignContext;
 
 namespace VallaLio.Solution.SmartLoyalty.Service.SaleContext
 {
@@ -33,5 +34,16 @@ namespace VallaLio.Solution.SmartLoyalty.Service.SaleContext
         public string PosArticleRef { get; set; }
         public int ArticleId { get; set; }
         public Guid? SalePromotionId { get; set; }
+    }
+
+    /// <summary>
+    /// What a sale won: Result is a CodeConst.GiftResultTypeTable code; GiftDto names the won
+    /// promotion (CustomerPromotionId) or chance (ChanceId).
+    /// </summary>
+    public class SaleGiftDto
+    {
+        public string Result { get; set; }
+        public CustomerGiftDto GiftDto { get; set; }
+        public CustomerGiftDto SecondaryGiftDto { get; set; }
     }
 }

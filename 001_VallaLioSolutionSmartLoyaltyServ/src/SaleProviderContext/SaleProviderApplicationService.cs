@@ -825,12 +825,12 @@ namespace VallaLio.Solution.SmartLoyalty.Service.SaleProviderContext
 
         /// <summary>
         /// The template path is built from the AppDomain's DataDirectory setting. If that setting
-        /// is unset, the path starts with "\".
+        /// is unset, the file is looked up in the working folder.
         /// </summary>
         private static string GetValueXml()
         {
 
-            return AppDomain.CurrentDomain.GetData("DataDirectory") + "\\CommunicationData.xml";
+            return System.IO.Path.Combine(Convert.ToString(AppDomain.CurrentDomain.GetData("DataDirectory")), "CommunicationData.xml");
         }
 
         #region AuxMethods
@@ -1244,7 +1244,7 @@ namespace VallaLio.Solution.SmartLoyalty.Service.SaleProviderContext
             // Every html entry whose name matches is applied in turn. When the template has
             // duplicates, the last one sets the text and autoStart. A matching entry without an
             // autoStartAction attribute throws.
-            foreach (var item in html.Where(item => !item.Attribute("name").Equals(null) && item.Attribute("name").Value.Trim().Equals(htmlName.Trim()))
+            foreach (var item in html.Where(item => item.Attribute("name") != null && item.Attribute("name").Value.Trim().Equals(htmlName.Trim()))
                 )
             {
                 htmlText = item.Value.Trim();
@@ -1295,7 +1295,7 @@ namespace VallaLio.Solution.SmartLoyalty.Service.SaleProviderContext
             var actions = from c in xmlDoc.Elements("CommunicationData").Elements("Actions").Elements("Action")
                           select c;
             // Every matching Action becomes one entry in DataActions, in document order.
-            foreach (var item in actions.Where(item => !item.Attribute("name").Equals(null)
+            foreach (var item in actions.Where(item => item.Attribute("name") != null
                                                             && item.Attribute("name").Value.Trim().Equals(actionName.Trim())))
             {
                 var data = string.Empty;

@@ -10,6 +10,6 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.CustomerContext
         public virtual Customer Customer { get; set; }
         public int PromotionId { get; set; }
         public DateTimeOffset ActivatedDate { get; set; }
-        public DateTimeOffset? ValidToDate { get; set; }
+        public DateTime? ValidToDate { get; set; }
     }
 }

@@ -135,6 +135,12 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.CustomerContext
             return customer;
         }
 
+        /// <summary>The promotion a customer won, or null.</summary>
+        public CustomerPromotion GetCustomerPromotionsById(int id)
+        {
+            return ctx.Query<CustomerPromotion>().FirstOrDefault(p => p.Id == id);
+        }
+
         public Customer GetCustomer(Guid customerId)
         {
             return ctx.Query<Customer>().FirstOrDefault(c => c.Id == customerId);

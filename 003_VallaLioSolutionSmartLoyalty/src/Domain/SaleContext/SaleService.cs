@@ -83,6 +83,20 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.SaleContext
         }
 
         /// <summary>
+        /// The gift won with the sale, or null. A sale on a card pending affiliation wins the
+        /// message that asks to complete the sign-up (IsPendingCustomer).
+        /// </summary>
+        public SaleGiftDto GetSaleGift(int saleId)
+        {
+            var sale = _context.Query<Sale>().FirstOrDefault(r => r.Id == saleId);
+            if (sale == null || sale.SalePendingAffiliate == null)
+            {
+                return null;
+            }
+            return new SaleGiftDto { Result = CodeConst.GiftResultTypeTable.IsPendingCustomer.Code };
+        }
+
+        /// <summary>
         /// Invalidates a sale of the branch office made by the customer (or pending card) of the
         /// uid pair: a customer's points come back out through InvalidatedPointsLog, a pending
         /// card's held points are marked invalidated.
