@@ -23,7 +23,7 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.CustomerContext
         public virtual Staff Enrolled { get; set; }
         public virtual ICollection<CustomerCard> Cards { get; set; }
         public virtual ICollection<CustomerPointsLog> PointsLog { get; set; }
-        public virtual ICollection<CustomerNotification> Notifications { get; set; }
+        public virtual ICollection<CustomerNotification> Notifications { get; set; } = new List<CustomerNotification>();
         public virtual ICollection<CustomerPromotion> CustomerPromotions { get; set; } = new List<CustomerPromotion>();
         public virtual ICollection<CustomerChance> CustomerChances { get; set; } = new List<CustomerChance>();
         public virtual SecondaryGift SecondaryGift { get; set; }
