@@ -10,6 +10,7 @@ using VallaLio.Solution.SmartLoyalty.Domain.ProductContext;
 using VallaLio.Solution.SmartLoyalty.Service;
 using VallaLio.Solution.SmartLoyalty.Service.CampaignContext;
 using VallaLio.Solution.SmartLoyalty.Service.CustomerContext;
+using VallaLio.Solution.SmartLoyalty.Service.SaleProviderContext;
 using Xunit;
 
 namespace VallaLio.Solution.SmartLoyalty.Tests
@@ -169,6 +170,9 @@ namespace VallaLio.Solution.SmartLoyalty.Tests
             CustomerBenefitsDto benefits = _campaigns.GetCustomerBenefits(customer.Id);
             Assert.Equal(5, benefits.ChancesWon);
             Assert.Empty(benefits.CustomerPromotions);
+            // Invalidating the exchange gives the points back and takes the chances away.
+            _start.Resolve<ISaleProviderApplicationService>().InvalidateExchange(exchange.Id, "DNI", tag, office);
+            Assert.Equal(0, _campaigns.GetCustomerBenefits(customer.Id).ChancesWon);
         }
     }
 }

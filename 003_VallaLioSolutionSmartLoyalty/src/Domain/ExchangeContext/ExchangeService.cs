@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using VallaLio.Seed.NLayer.Data;
 using VallaLio.Solution.SmartLoyalty.Code;
+using VallaLio.Solution.SmartLoyalty.Domain.CampaignContext;
 using VallaLio.Solution.SmartLoyalty.Domain.CustomerContext;
 using VallaLio.Solution.SmartLoyalty.Domain.ExchangeOptionContext;
 using VallaLio.Solution.SmartLoyalty.Service.ExchangeContext;
@@ -75,7 +76,7 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.ExchangeContext
 
         /// <summary>
         /// Invalidates an exchange of the branch office made by the customer of the uid pair: the
-        /// points spent come back through InvalidatedPointsLog.
+        /// points spent come back through InvalidatedPointsLog, and the chances taken in it are invalidated.
         /// </summary>
         public Exchange InvalidateExchange(int exchangeId, string uidCode, string uidSerie, Guid branchOfficeId)
         {
@@ -90,6 +91,10 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.ExchangeContext
             }
 
             exchange.InvalidatedPointsLog = new CustomerPointsLog { CustomerId = exchange.CustomerId, Customer = exchange.Customer, Points = -exchange.PointsLog.Points, LogDate = DateTimeOffset.UtcNow };
+            foreach (var chance in _context.Query<CustomerChance>().Where(c => c.ExchangeId == exchange.Id).ToList())
+            {
+                chance.InvalidatedDate = exchange.InvalidatedPointsLog.LogDate;
+            }
             _context.SaveChanges();
             return exchange;
         }
