@@ -196,7 +196,7 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.CustomerContext
 
         public IEnumerable<Customer> QueryCustomer(int pageIndex, int pageSize, ICollection<SortInfo> sortInfo, ICollection<FilterInfo> filterInfo)
         {
-            return FilterCustomers(filterInfo).SortBy(sortInfo).Page(pageIndex, pageSize);
+            return Sorted(FilterCustomers(filterInfo), sortInfo).Page(pageIndex, pageSize);
         }
 
         public int CountCustomer(ICollection<FilterInfo> filterInfo)
@@ -213,7 +213,7 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.CustomerContext
         /// <summary>A page of the mailing list; without pageIndex and pageSize, the whole list.</summary>
         public CustomerMailingListDto GetCustomerForMailingResult(int? pageIndex, int? pageSize, ICollection<SortInfo> sortInfo, ICollection<FilterInfo> filterInfo)
         {
-            IQueryable<Customer> query = GetCustomerForMailing(filterInfo).AsQueryable().SortBy(sortInfo);
+            IQueryable<Customer> query = Sorted(GetCustomerForMailing(filterInfo).AsQueryable(), sortInfo);
             int total = query.Count();
             if (pageIndex.HasValue && pageSize.HasValue)
                 query = query.Page(pageIndex.Value, pageSize.Value);
@@ -260,6 +260,12 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.CustomerContext
                 }
             }
             return query;
+        }
+
+        /// <summary>Sorted as asked, else by Id: EF pages sorted queries only.</summary>
+        internal static IQueryable<T> Sorted<T>(IQueryable<T> query, ICollection<SortInfo> sortInfo)
+        {
+            return query.SortBy(sortInfo != null && sortInfo.Any() ? sortInfo : new List<SortInfo> { new SortInfo { Field = "Id" } });
         }
 
         private static void CopyPerson(PersonDto source, Person person)
@@ -643,7 +649,7 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.CustomerContext
 
         public IEnumerable<CustomerUnsubscription> QueryCustomerUnsubscription(int pageIndex, int pageSize, ICollection<SortInfo> sortInfo, ICollection<FilterInfo> filterInfo)
         {
-            return ctx.Query<CustomerUnsubscription>().FilterBy(filterInfo).SortBy(sortInfo).Page(pageIndex, pageSize);
+            return Sorted(ctx.Query<CustomerUnsubscription>().FilterBy(filterInfo), sortInfo).Page(pageIndex, pageSize);
         }
 
         #endregion
@@ -679,7 +685,7 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.CustomerContext
 
         public IEnumerable<CustomerAccountRecovery> QueryCustomerAccountRecovery(int pageIndex, int pageSize, ICollection<SortInfo> sortInfo, ICollection<FilterInfo> filterInfo)
         {
-            return ctx.Query<CustomerAccountRecovery>().FilterBy(filterInfo).SortBy(sortInfo).Page(pageIndex, pageSize);
+            return Sorted(ctx.Query<CustomerAccountRecovery>().FilterBy(filterInfo), sortInfo).Page(pageIndex, pageSize);
         }
 
         public int CountCustomerAccountRecovery(ICollection<FilterInfo> filterInfo)
