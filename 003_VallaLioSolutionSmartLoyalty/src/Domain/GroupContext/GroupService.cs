@@ -60,7 +60,7 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.GroupContext
                 throw BusinessRulesCode.GroupStaffNotExists.NewBusinessException();
             CheckDependOf(groupStaffInfo);
 
-            if (groupStaff.DependOf != null && groupStaff.DependOf.Dependents != null)
+            if (groupStaff.DependOfId != groupStaffInfo.DependOfId && groupStaff.DependOf != null && groupStaff.DependOf.Dependents != null)
                 groupStaff.DependOf.Dependents.Remove(groupStaff);
             groupStaff.DependOf = groupStaffInfo.DependOfId.HasValue ? GetGroupStaff(groupStaffInfo.DependOfId.Value) : null;
             groupStaff.DependOfId = groupStaffInfo.DependOfId;
