@@ -126,6 +126,7 @@ namespace VallaLio.Solution.LoyaltyApplication.Tests
             Assert.Equal(55, invalidated.Points);
             Assert.Equal(55, invalidated.CustomerPoints);
             Assert.Equal(BusinessRulesCode.SaleAlreadyInvalidated.Code, Code(() => _pos.InvalidateSale(sale.Id, _office.Id)));
+            Assert.Equal(new[] { 55, -55 }, _customers.GetCustomerMovementsByCode(customer.Id, sale.Id.ToString(), CodeConst.MovementOperationType.Sale.Code).Movements.Select(m => m.Points));
         }
 
         [Fact]

@@ -250,7 +250,7 @@ namespace VallaLio.Solution.LoyaltyApplication.Domain.CustomerContext
             return ToMovements(customerId, Movements(customerId).Where(m => m.OperationType == operationType && m.OperationId == operationId));
         }
 
-        /// <summary>Every points log of the customer, oldest first, named after the sale or exchange that wrote it.</summary>
+        /// <summary>Every points log of the customer, oldest first, named after the sale or exchange that wrote it (or its invalidation).</summary>
         private List<CustomerMovementDto> Movements(Guid customerId)
         {
             GetExistingCustomer(customerId);
@@ -259,6 +259,10 @@ namespace VallaLio.Solution.LoyaltyApplication.Domain.CustomerContext
                 operations[sale.PointsLogId.Value] = new KeyValuePair<string, int>(CodeConst.MovementOperationType.Sale.Code, sale.Id);
             foreach (Exchange exchange in _context.Query<Exchange>().Where(e => e.CustomerId == customerId && e.PointsLogId != null))
                 operations[exchange.PointsLogId.Value] = new KeyValuePair<string, int>(CodeConst.MovementOperationType.Exchange.Code, exchange.Id);
+            foreach (Sale sale in _context.Query<Sale>().Where(s => s.CustomerId == customerId && s.InvalidatedPointsLogId != null))
+                operations[sale.InvalidatedPointsLogId.Value] = new KeyValuePair<string, int>(CodeConst.MovementOperationType.Sale.Code, sale.Id);
+            foreach (Exchange exchange in _context.Query<Exchange>().Where(e => e.CustomerId == customerId && e.InvalidatedPointsLogId != null))
+                operations[exchange.InvalidatedPointsLogId.Value] = new KeyValuePair<string, int>(CodeConst.MovementOperationType.Exchange.Code, exchange.Id);
 
             return _context.Query<CustomerPointsLog>().Where(l => l.CustomerId == customerId).OrderBy(l => l.LogDate).ToList()
                 .Select(l => new CustomerMovementDto

@@ -17,6 +17,5 @@ namespace VallaLio.Solution.LoyaltyApplication.Domain.FranchiseContext
         public int? AddressId { get; set; }
         public virtual Address Address { get; set; }
         public virtual ICollection<FranchisePhone> Phones { get; set; }
-        public virtual ICollection<BranchOffice> BranchOffices { get; set; }
     }
 }
