@@ -53,7 +53,7 @@ namespace VallaLio.Solution.LoyaltyApplication.Domain.GroupContext
                 throw BusinessRulesCode.GroupStaffNotExists.NewBusinessException();
 
             FranchiseService.ModifyPerson(groupStaff.Staff.Person, groupStaffInfo.FirstName, groupStaffInfo.LastName, groupStaffInfo.Email);
-            if (groupStaff.DependOf != null && groupStaff.DependOf.Dependents != null)
+            if (groupStaff.DependOfId != groupStaffInfo.DependOfId && groupStaff.DependOf != null && groupStaff.DependOf.Dependents != null)
                 groupStaff.DependOf.Dependents.Remove(groupStaff);
             groupStaff.DependOf = GetDependOf(groupStaffInfo.DependOfId);
             groupStaff.DependOfId = groupStaffInfo.DependOfId;
