@@ -40,7 +40,11 @@ namespace VallaLio.Solution.SmartLoyalty.Service
             if (connection != null && connection.ProviderName == InMemoryDataContext.ProviderName)
                 container.RegisterFactory<IDataContext>(c => new InMemoryDataContext(ContextName), ContextName);
             else
+            {
+                // SmartLoyaltyMigration is the context's initializer: it applies the pending migrations on first use.
+                System.Data.Entity.Database.SetInitializer(new Data.Migrations.SmartLoyaltyMigration());
                 container.RegisterFactory<IDataContext>(c => new Data.Context.SmartLoyaltyContext(), ContextName);
+            }
 
             container.RegisterInstance<IUserManagementApplicationService>(new UserManagementApplicationService());
 
