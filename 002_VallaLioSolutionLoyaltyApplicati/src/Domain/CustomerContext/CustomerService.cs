@@ -53,13 +53,14 @@ namespace VallaLio.Solution.LoyaltyApplication.Domain.CustomerContext
                 Email = personInfo.Email,
                 IsActive = true
             });
-            Person person = _context.Query<Person>().FirstOrDefault(p => p.UidCode == personInfo.UidCode && p.UidSerie == personInfo.UidSerie) ?? new Person();
+            Person person = _context.Query<Person>().FirstOrDefault(p => p.UidCode == personInfo.UidCode && p.UidSerie == personInfo.UidSerie) ?? new Person { Id = Guid.NewGuid() };
             person.UidCode = personInfo.UidCode;
             person.UidSerie = personInfo.UidSerie;
             CopyPerson(personInfo, person);
 
             var customer = new Customer
             {
+                Id = person.Id,
                 Person = person,
                 UserId = user.Id,
                 RegisterById = customerInfo.RegisterById,
@@ -167,12 +168,12 @@ namespace VallaLio.Solution.LoyaltyApplication.Domain.CustomerContext
         {
             if (card == null)
             {
-                card = new Card { Number = cardNumber };
+                card = new Card { Id = Guid.NewGuid(), Number = cardNumber };
                 _context.Add(card);
             }
             card.ActivatedDate = DateTimeOffset.UtcNow;
             card.DeactivatedDate = null;
-            var customerCard = new CustomerCard { Card = card, Customer = customer };
+            var customerCard = new CustomerCard { Id = card.Id, Card = card, Customer = customer };
             card.CustomerCard = customerCard;
             customer.Cards.Add(customerCard);
             _context.Add(customerCard);

@@ -26,7 +26,7 @@ namespace VallaLio.Solution.LoyaltyApplication.Domain.FranchiseContext
         /// <summary>A branch office code is unique; the office belongs to an existing group.</summary>
         public BranchOffice AddBranchOffice(BranchOfficeDto branchOfficeInfo)
         {
-            var branchOffice = new BranchOffice();
+            var branchOffice = new BranchOffice { Id = Guid.NewGuid() };
             Apply(branchOffice, branchOfficeInfo);
             _context.Add(branchOffice);
             _context.SaveChanges();
@@ -94,7 +94,7 @@ namespace VallaLio.Solution.LoyaltyApplication.Domain.FranchiseContext
 
             Staff staff = GetOrAddStaff(franchiseStaffInfo.UidCode, franchiseStaffInfo.UidSerie, franchiseStaffInfo.FirstName, franchiseStaffInfo.LastName, franchiseStaffInfo.Email);
             UserDto user = AddUser(userManagementSvc, franchiseStaffInfo.UserName, franchiseStaffInfo.Password, franchiseStaffInfo.Email);
-            var franchiseStaff = new FranchiseStaff { Staff = staff, FranchiseGroupId = franchiseStaffInfo.FranchiseGroupId, UserId = user.Id };
+            var franchiseStaff = new FranchiseStaff { Id = Guid.NewGuid(), Staff = staff, FranchiseGroupId = franchiseStaffInfo.FranchiseGroupId, UserId = user.Id };
             _context.Add(franchiseStaff);
             _context.SaveChanges();
             return franchiseStaff;
@@ -142,11 +142,11 @@ namespace VallaLio.Solution.LoyaltyApplication.Domain.FranchiseContext
             Person person = _context.Query<Person>().FirstOrDefault(p => p.UidCode == uidCode && p.UidSerie == uidSerie);
             if (person == null)
             {
-                person = new Person { UidCode = uidCode, UidSerie = uidSerie, FirstName = firstName, LastName = lastName, Email = email };
+                person = new Person { Id = Guid.NewGuid(), UidCode = uidCode, UidSerie = uidSerie, FirstName = firstName, LastName = lastName, Email = email };
                 _context.Add(person);
             }
             if (person.Staff == null)
-                person.Staff = new Staff { Person = person };
+                person.Staff = new Staff { Id = person.Id, Person = person };
             return person.Staff;
         }
 
@@ -184,7 +184,7 @@ namespace VallaLio.Solution.LoyaltyApplication.Domain.FranchiseContext
                 throw BusinessRulesCode.FranchiseGroupCodeExists.NewBusinessException();
 
             UserDto user = AddUser(userManagementSvc, franchiseInfo.UserName, franchiseInfo.Password, franchiseInfo.Email);
-            var franchiseGroup = new FranchiseGroup { UserId = user.Id, CreateDate = DateTimeOffset.UtcNow };
+            var franchiseGroup = new FranchiseGroup { Id = Guid.NewGuid(), UserId = user.Id, CreateDate = DateTimeOffset.UtcNow };
             Apply(franchiseGroup, franchiseInfo);
             _context.Add(franchiseGroup);
             _context.SaveChanges();

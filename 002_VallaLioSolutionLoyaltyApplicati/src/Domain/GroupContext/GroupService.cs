@@ -35,6 +35,7 @@ namespace VallaLio.Solution.LoyaltyApplication.Domain.GroupContext
             var franchiseService = new FranchiseService(_context);
             var groupStaff = new GroupStaff
             {
+                Id = Guid.NewGuid(),
                 Staff = franchiseService.GetOrAddStaff(groupStaffInfo.UidCode, groupStaffInfo.UidSerie, groupStaffInfo.FirstName, groupStaffInfo.LastName, groupStaffInfo.Email),
                 DependOf = GetDependOf(groupStaffInfo.DependOfId),
                 DependOfId = groupStaffInfo.DependOfId,
