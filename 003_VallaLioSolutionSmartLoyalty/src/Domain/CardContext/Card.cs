@@ -7,7 +7,7 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.CardContext
     /// <summary>A loyalty card, issued by a branch office; assigned to a customer (CustomerCard) or pending affiliation (CardPendingAffiliate), both sharing its key.</summary>
     public class Card
     {
-        public Guid Id { get; set; }
+        public Guid Id { get; set; } = Guid.NewGuid();
         public string Number { get; set; }
         public DateTimeOffset ActivatedDate { get; set; }
         public DateTimeOffset? DeactivatedDate { get; set; }

@@ -5,7 +5,7 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.CustomerContext
     /// <summary>The data of a sign-up not yet tied to a card; in force for a number of days from ActivatedDate (UTC).</summary>
     public class CustomerPendingAffiliate
     {
-        public Guid Id { get; set; }
+        public Guid Id { get; set; } = Guid.NewGuid();
         public string UidCode { get; set; }
         public string UidSerie { get; set; }
         public string FirstName { get; set; }

@@ -8,7 +8,7 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.FranchiseContext
     /// <summary>A branch office of a franchise group.</summary>
     public class BranchOffice
     {
-        public Guid Id { get; set; }
+        public Guid Id { get; set; } = Guid.NewGuid();
         public string Code { get; set; }
         public string Name { get; set; }
         public DateTimeOffset ActivatedDate { get; set; }

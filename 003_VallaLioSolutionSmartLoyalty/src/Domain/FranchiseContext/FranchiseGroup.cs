@@ -7,7 +7,7 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.FranchiseContext
     /// <summary>A franchise group, which runs branch offices.</summary>
     public class FranchiseGroup
     {
-        public Guid Id { get; set; }
+        public Guid Id { get; set; } = Guid.NewGuid();
         public string Code { get; set; }
         public string Name { get; set; }
         public Guid UserId { get; set; }

@@ -6,7 +6,7 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.FranchiseContext
     /// <summary>A staff member of a franchise group, with a user account.</summary>
     public class FranchiseStaff
     {
-        public Guid Id { get; set; }
+        public Guid Id { get; set; } = Guid.NewGuid();
         public Guid StaffId { get; set; }
         public virtual Staff Staff { get; set; }
         public Guid FranchiseGroupId { get; set; }

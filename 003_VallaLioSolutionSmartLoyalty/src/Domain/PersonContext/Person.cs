@@ -9,7 +9,7 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.PersonContext
     /// <summary>A person, identified by document type and number (UidCode, UidSerie); customers and staff share its key.</summary>
     public class Person
     {
-        public Guid Id { get; set; }
+        public Guid Id { get; set; } = Guid.NewGuid();
         public string UidCode { get; set; }
         public string UidSerie { get; set; }
         public string FirstName { get; set; }
