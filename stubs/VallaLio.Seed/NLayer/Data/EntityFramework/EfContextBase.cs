@@ -46,15 +46,6 @@ namespace VallaLio.Seed.NLayer.Data.EntityFramework
         {
         }
 
-        protected EfContextBase(string nameOrConnectionString) : base(nameOrConnectionString)
-        {
-        }
-
-        protected override void OnModelCreating(DbModelBuilder modelBuilder)
-        {
-            base.OnModelCreating(modelBuilder);
-        }
-
         public IQueryable<T> Query<T>() where T : class => Set<T>();
 
         public void Add<T>(T entity) where T : class => Set<T>().Add(entity);
