@@ -18,22 +18,32 @@ namespace VallaLio.Seed.NLayer.Data.InMemory
         /// <summary>The providerName of a connection string that asks for this stand-in.</summary>
         public const string ProviderName = "VallaLio.Seed.InMemory";
 
-        private static readonly ConcurrentDictionary<string, List<object>> Stores = new ConcurrentDictionary<string, List<object>>();
+        /// <summary>The stored entities, and each one's navigations and foreign-key ids as of the last save.</summary>
+        private class Store : List<object>
+        {
+            public readonly Dictionary<object, object[]> Saved = new Dictionary<object, object[]>(ReferenceEqualityComparer.Instance);
+        }
 
-        private readonly List<object> _store;
+        private static readonly ConcurrentDictionary<string, Store> Stores = new ConcurrentDictionary<string, Store>();
+
+        private readonly Store _store;
         private readonly List<object> _added = new List<object>();
         private readonly List<object> _removed = new List<object>();
 
         public InMemoryDataContext(string name)
         {
-            _store = Stores.GetOrAdd(name, n => new List<object>());
+            _store = Stores.GetOrAdd(name, n => new Store());
         }
 
         /// <summary>Empties the store of the name (a new, empty database).</summary>
         public static void Clear(string name)
         {
-            var store = Stores.GetOrAdd(name, n => new List<object>());
-            lock (store) store.Clear();
+            var store = Stores.GetOrAdd(name, n => new Store());
+            lock (store)
+            {
+                store.Clear();
+                store.Saved.Clear();
+            }
         }
 
         public IQueryable<T> Query<T>() where T : class
@@ -53,6 +63,7 @@ namespace VallaLio.Seed.NLayer.Data.InMemory
                 foreach (var entity in _removed.Distinct())
                 {
                     if (_store.Remove(entity)) changes++;
+                    _store.Saved.Remove(entity);
                     foreach (var other in _store) Detach(other, entity);
                 }
                 var known = new HashSet<object>(_store, ReferenceEqualityComparer.Instance);
@@ -72,10 +83,12 @@ namespace VallaLio.Seed.NLayer.Data.InMemory
                 _added.Clear();
                 _removed.Clear();
 
+                foreach (var entity in _store.ToList()) ApplyReferenceChanges(entity);
                 foreach (var entity in _store.ToList()) LinkInverses(entity);
                 foreach (var entity in _store.ToList()) AssignKey(entity);
                 foreach (var entity in _store.ToList()) SyncForeignKeys(entity);
                 foreach (var entity in _store.ToList()) LinkInverses(entity);
+                foreach (var entity in _store) _store.Saved[entity] = ReferenceState(entity);
                 return changes;
             }
         }
@@ -220,6 +233,39 @@ namespace VallaLio.Seed.NLayer.Data.InMemory
                 var root = RootOf(entity.GetType());
                 long max = _store.Where(e => root.IsInstanceOfType(e)).Select(e => Convert.ToInt64(KeyOf(e))).DefaultIfEmpty(0).Max();
                 idProperty.SetValue(entity, Convert.ChangeType(max + 1, idProperty.PropertyType));
+            }
+        }
+
+        private static object[] ReferenceState(object entity) =>
+            References(entity.GetType()).SelectMany(nav => new[] { nav.GetValue(entity), entity.GetType().GetProperty(nav.Name + "Id")?.GetValue(entity) }).ToArray();
+
+        /// <summary>
+        /// As EF's change detection does since the last save: a foreign-key id changed under an unchanged
+        /// navigation moves the navigation, a navigation set to null clears an optional foreign-key id,
+        /// and an entity whose navigation changed leaves the old parent's collection.
+        /// </summary>
+        private void ApplyReferenceChanges(object entity)
+        {
+            if (!_store.Saved.TryGetValue(entity, out var saved)) return;
+            var type = entity.GetType();
+            int i = 0;
+            foreach (var nav in References(type))
+            {
+                object oldTarget = saved[i++], oldKey = saved[i++];
+                var target = nav.GetValue(entity);
+                var fk = type.GetProperty(nav.Name + "Id");
+                if (ReferenceEquals(target, oldTarget) && fk != null && nav.CanWrite && !Equals(fk.GetValue(entity), oldKey))
+                {
+                    var key = fk.GetValue(entity);
+                    target = IsDefault(key) ? null : _store.FirstOrDefault(e => nav.PropertyType.IsInstanceOfType(e) && Equals(KeyOf(e), key));
+                    nav.SetValue(entity, target);
+                }
+                else if (target == null && oldTarget != null && fk != null && fk.CanWrite && Nullable.GetUnderlyingType(fk.PropertyType) != null)
+                    fk.SetValue(entity, null);
+                var back = oldTarget == null || ReferenceEquals(target, oldTarget) ? null : BackCollection(type, oldTarget.GetType());
+                var items = back == null ? null : back.GetValue(oldTarget);
+                if (items != null)
+                    items.GetType().GetMethod("Remove")?.Invoke(items, new[] { entity });
             }
         }
 
