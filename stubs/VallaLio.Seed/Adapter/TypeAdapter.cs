@@ -29,7 +29,7 @@ namespace VallaLio.Seed.Adapter
         private static TypeAdapterConfig CreateConfig()
         {
             var config = new TypeAdapterConfig();
-            config.Default.PreserveReference(true).MaxDepth(4);
+            config.Default.PreserveReference(true);
             return config;
         }
 
