@@ -68,7 +68,7 @@ namespace VallaLio.Solution.LoyaltyApplication.Domain.ExchangeOptionContext
         public IEnumerable<ExchangeOption> QueryExchangeOption(int pageIndex, int pageSize, ICollection<SortInfo> sortInfo, FilterInfo filterInfo)
         {
             var query = Filter(filterInfo);
-            query = sortInfo != null && sortInfo.Any() ? query.SortBy(sortInfo) : query.OrderBy(e => e.Id);
+            query = query.SortBy(sortInfo);
             return query.Page(pageIndex, pageSize).ToList();
         }
 

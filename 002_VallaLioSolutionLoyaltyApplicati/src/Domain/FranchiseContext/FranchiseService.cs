@@ -116,7 +116,7 @@ namespace VallaLio.Solution.LoyaltyApplication.Domain.FranchiseContext
         public IEnumerable<FranchiseStaff> QueryFranchiseStaff(Guid franchiseGroupId, int pageIndex, int pageSize, ICollection<SortInfo> sortInfo, FilterInfo filterInfo)
         {
             var query = _context.Query<FranchiseStaff>().Where(s => s.FranchiseGroupId == franchiseGroupId).FilterBy(filterInfo);
-            return (sortInfo != null && sortInfo.Any() ? query.SortBy(sortInfo) : query.OrderBy(s => s.Id)).Page(pageIndex, pageSize).ToList();
+            return query.SortBy(sortInfo).Page(pageIndex, pageSize).ToList();
         }
 
         public int CountFranchiseStaff(Guid franchiseGroupId, FilterInfo filterInfo)

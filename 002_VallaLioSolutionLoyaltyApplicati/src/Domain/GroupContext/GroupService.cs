@@ -76,7 +76,7 @@ namespace VallaLio.Solution.LoyaltyApplication.Domain.GroupContext
         public IEnumerable<GroupStaff> QueryGroupStaff(int pageIndex, int pageSize, ICollection<SortInfo> sortInfo, FilterInfo filterInfo)
         {
             var query = _context.Query<GroupStaff>().FilterBy(filterInfo);
-            return (sortInfo != null && sortInfo.Any() ? query.SortBy(sortInfo) : query.OrderBy(s => s.Id)).Page(pageIndex, pageSize).ToList();
+            return query.SortBy(sortInfo).Page(pageIndex, pageSize).ToList();
         }
 
         public int CountGroupStaff(FilterInfo filterInfo)

@@ -55,7 +55,7 @@ namespace VallaLio.Solution.LoyaltyApplication.Domain.LocationContext
         public IEnumerable<Location> QueryLocation(int pageIndex, int pageSize, ICollection<SortInfo> sortInfo, ICollection<FilterInfo> filterInfo)
         {
             var query = _context.Query<Location>().FilterBy(filterInfo);
-            query = sortInfo != null && sortInfo.Any() ? query.SortBy(sortInfo) : query.OrderBy(l => l.Id);
+            query = query.SortBy(sortInfo);
             return query.Page(pageIndex, pageSize).ToList();
         }
 

@@ -119,14 +119,14 @@ namespace VallaLio.Solution.LoyaltyApplication.Domain.ProductContext
         public IEnumerable<Product> QueryProduct(int pageIndex, int pageSize, ICollection<SortInfo> sortInfo, FilterInfo filterInfo)
         {
             var query = FilterProduct(filterInfo);
-            query = sortInfo != null && sortInfo.Any() ? query.SortBy(sortInfo) : query.OrderBy(p => p.Id);
+            query = query.SortBy(sortInfo);
             return query.Page(pageIndex, pageSize).ToList();
         }
 
         public IEnumerable<ProductGroup> QueryProductGroup(int pageIndex, int pageSize, ICollection<SortInfo> sortInfo, FilterInfo filterInfo)
         {
             var query = _context.Query<ProductGroup>().FilterBy(filterInfo);
-            query = sortInfo != null && sortInfo.Any() ? query.SortBy(sortInfo) : query.OrderBy(g => g.Id);
+            query = query.SortBy(sortInfo);
             return query.Page(pageIndex, pageSize).ToList();
         }
 

@@ -93,7 +93,7 @@ namespace VallaLio.Solution.LoyaltyApplication.Domain.PromotionContext
         public IEnumerable<Promotion> QueryPromotion(int pageIndex, int pageSize, ICollection<SortInfo> sortInfo, FilterInfo filterInfo)
         {
             var query = Filter(filterInfo);
-            query = sortInfo != null && sortInfo.Any() ? query.SortBy(sortInfo) : query.OrderBy(p => p.Id);
+            query = query.SortBy(sortInfo);
             return query.Page(pageIndex, pageSize).ToList();
         }
 

@@ -35,8 +35,7 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.CampaignContext
         public IEnumerable<Campaign> QueryCampaign(int pageIndex, int pageSize, ICollection<SortInfo> sortInfo, FilterInfo filterInfo)
         {
             var query = _context.Query<Campaign>().FilterBy(filterInfo);
-            query = sortInfo != null && sortInfo.Count > 0 ? query.SortBy(sortInfo) : query.OrderBy(c => c.Id);
-            return query.Page(pageIndex, pageSize);
+            return query.SortBy(sortInfo).Page(pageIndex, pageSize);
         }
 
         public Campaign AddCampaign(CampaignDto campaignInfo)

@@ -215,7 +215,7 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.CardContext
 
         public IEnumerable<CardPendingAffiliatePoints> QueryCardPendingAffiliatePoints(int pageIndex, int pageSize, ICollection<SortInfo> sortInfo, FilterInfo filterInfo)
         {
-            return CustomerService.Sorted(ctx.Query<CardPendingAffiliatePoints>().FilterBy(filterInfo), sortInfo).Page(pageIndex, pageSize);
+            return ctx.Query<CardPendingAffiliatePoints>().FilterBy(filterInfo).SortBy(sortInfo).Page(pageIndex, pageSize);
         }
 
         /// <summary>Invalidates the held points (once); null when they do not exist.</summary>

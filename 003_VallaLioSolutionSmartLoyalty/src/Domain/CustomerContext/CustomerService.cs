@@ -196,7 +196,7 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.CustomerContext
 
         public IEnumerable<Customer> QueryCustomer(int pageIndex, int pageSize, ICollection<SortInfo> sortInfo, ICollection<FilterInfo> filterInfo)
         {
-            return Sorted(FilterCustomers(filterInfo), sortInfo).Page(pageIndex, pageSize);
+            return FilterCustomers(filterInfo).SortBy(sortInfo).Page(pageIndex, pageSize);
         }
 
         public int CountCustomer(ICollection<FilterInfo> filterInfo)
@@ -213,10 +213,10 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.CustomerContext
         /// <summary>A page of the mailing list; without pageIndex and pageSize, the whole list.</summary>
         public CustomerMailingListDto GetCustomerForMailingResult(int? pageIndex, int? pageSize, ICollection<SortInfo> sortInfo, ICollection<FilterInfo> filterInfo)
         {
-            IQueryable<Customer> query = Sorted(GetCustomerForMailing(filterInfo).AsQueryable(), sortInfo);
+            IQueryable<Customer> query = GetCustomerForMailing(filterInfo).AsQueryable().SortBy(sortInfo);
             int total = query.Count();
-            if (pageIndex.HasValue && pageSize.HasValue)
-                query = query.Page(pageIndex.Value, pageSize.Value);
+            // Without both pageIndex and pageSize, every row (a page size of 0).
+            query = query.Page(pageIndex ?? 0, pageIndex.HasValue && pageSize.HasValue ? pageSize.Value : 0);
             return new CustomerMailingListDto
             {
                 TotalCount = total,
@@ -260,12 +260,6 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.CustomerContext
                 }
             }
             return query;
-        }
-
-        /// <summary>Sorted as asked, else by Id: EF pages sorted queries only.</summary>
-        internal static IQueryable<T> Sorted<T>(IQueryable<T> query, ICollection<SortInfo> sortInfo)
-        {
-            return query.SortBy(sortInfo != null && sortInfo.Any() ? sortInfo : new List<SortInfo> { new SortInfo { Field = "Id" } });
         }
 
         private static void CopyPerson(PersonDto source, Person person)
@@ -649,7 +643,7 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.CustomerContext
 
         public IEnumerable<CustomerUnsubscription> QueryCustomerUnsubscription(int pageIndex, int pageSize, ICollection<SortInfo> sortInfo, ICollection<FilterInfo> filterInfo)
         {
-            return Sorted(ctx.Query<CustomerUnsubscription>().FilterBy(filterInfo), sortInfo).Page(pageIndex, pageSize);
+            return ctx.Query<CustomerUnsubscription>().FilterBy(filterInfo).SortBy(sortInfo).Page(pageIndex, pageSize);
         }
 
         #endregion
@@ -685,7 +679,7 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.CustomerContext
 
         public IEnumerable<CustomerAccountRecovery> QueryCustomerAccountRecovery(int pageIndex, int pageSize, ICollection<SortInfo> sortInfo, ICollection<FilterInfo> filterInfo)
         {
-            return Sorted(ctx.Query<CustomerAccountRecovery>().FilterBy(filterInfo), sortInfo).Page(pageIndex, pageSize);
+            return ctx.Query<CustomerAccountRecovery>().FilterBy(filterInfo).SortBy(sortInfo).Page(pageIndex, pageSize);
         }
 
         public int CountCustomerAccountRecovery(ICollection<FilterInfo> filterInfo)

@@ -119,7 +119,7 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.ExchangeOptionContext
         public IEnumerable<ExchangeOption> QueryExchangeOption(int pageIndex, int pageSize, ICollection<SortInfo> sorts, FilterInfo filter)
         {
             var query = Filter(filter);
-            query = sorts != null && sorts.Any() ? query.SortBy(sorts) : query.OrderBy(e => e.Id);
+            query = query.SortBy(sorts);
             return query.Page(pageIndex, pageSize);
         }
 

@@ -244,7 +244,7 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.FranchiseContext
         public IEnumerable<FranchiseStaff> QueryFranchiseStaff(Guid franchiseGroupId, int pageIndex, int pageSize, ICollection<SortInfo> sortInfo, FilterInfo filterInfo)
         {
             IQueryable<FranchiseStaff> query = _context.Query<FranchiseStaff>().Where(s => s.FranchiseGroupId == franchiseGroupId).FilterBy(filterInfo);
-            return (sortInfo != null && sortInfo.Any() ? query.SortBy(sortInfo) : query.OrderBy(s => s.Id)).Page(pageIndex, pageSize);
+            return query.SortBy(sortInfo).Page(pageIndex, pageSize);
         }
 
         public int CountFranchiseStaff(Guid franchiseGroupId, FilterInfo filterInfo)

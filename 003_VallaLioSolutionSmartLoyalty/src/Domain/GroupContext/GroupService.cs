@@ -80,7 +80,7 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.GroupContext
         public IEnumerable<GroupStaff> QueryGroupStaff(int pageIndex, int pageSize, ICollection<SortInfo> sortInfo, FilterInfo filterInfo)
         {
             IQueryable<GroupStaff> query = _context.Query<GroupStaff>().FilterBy(filterInfo);
-            return (sortInfo != null && sortInfo.Any() ? query.SortBy(sortInfo) : query.OrderBy(g => g.Id)).Page(pageIndex, pageSize);
+            return query.SortBy(sortInfo).Page(pageIndex, pageSize);
         }
 
         public int CountGroupStaff(FilterInfo filterInfo)

@@ -124,14 +124,14 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.ProductContext
         public IEnumerable<Product> QueryProduct(int pageIndex, int pageSize, ICollection<SortInfo> sorts, FilterInfo filter = null)
         {
             var query = Filter(filter);
-            query = sorts != null && sorts.Any() ? query.SortBy(sorts) : query.OrderBy(p => p.Id);
+            query = query.SortBy(sorts);
             return query.Page(pageIndex, pageSize);
         }
 
         public IEnumerable<ProductGroup> QueryProductGroup(int pageIndex, int pageSize, ICollection<SortInfo> sorts, FilterInfo filter)
         {
             var query = _context.Query<ProductGroup>().FilterBy(filter);
-            query = sorts != null && sorts.Any() ? query.SortBy(sorts) : query.OrderBy(g => g.Id);
+            query = query.SortBy(sorts);
             return query.Page(pageIndex, pageSize);
         }
 

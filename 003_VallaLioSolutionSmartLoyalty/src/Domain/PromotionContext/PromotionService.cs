@@ -161,7 +161,7 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.PromotionContext
 
         public IEnumerable<Promotion> QueryPromotion(int pageIndex, int pageSize, ICollection<SortInfo> sorts, FilterInfo filter = null)
         {
-            return SortAndPage(Filter(filter), pageIndex, pageSize, sorts);
+            return Filter(filter).SortBy(sorts).Page(pageIndex, pageSize);
         }
 
         /// <summary>Only the promotions that apply to the branch office.</summary>
@@ -169,7 +169,7 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.PromotionContext
         {
             var promotionIds = _context.Query<PromotionApplyFranchise>().Where(a => a.BranchOfficeId == branchOfficeId)
                                        .Select(a => a.PromotionId).ToList();
-            return SortAndPage(Filter(filter).Where(p => promotionIds.Contains(p.Id)), pageIndex, pageSize, sorts);
+            return Filter(filter).Where(p => promotionIds.Contains(p.Id)).SortBy(sorts).Page(pageIndex, pageSize);
         }
 
         public int CountPromotion(FilterInfo filter)
@@ -256,12 +256,6 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.PromotionContext
                 ValidSinceMinute = promotion.ValidSinceMinute,
                 ValidToMinute = promotion.ValidToMinute
             };
-        }
-
-        private static IEnumerable<Promotion> SortAndPage(IQueryable<Promotion> query, int pageIndex, int pageSize, ICollection<SortInfo> sorts)
-        {
-            query = sorts != null && sorts.Any() ? query.SortBy(sorts) : query.OrderBy(p => p.Id);
-            return query.Page(pageIndex, pageSize);
         }
 
         private IQueryable<Promotion> Filter(FilterInfo filter)

@@ -64,10 +64,7 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.RegionContext
 
         public IEnumerable<Region> QueryRegion(int pageIndex, int pageSize, ICollection<SortInfo> sortInfo, FilterInfo filterInfo)
         {
-            var regions = _context.Query<Region>().FilterBy(filterInfo);
-            // EF pages only sorted queries: without a sort, regions come by id.
-            regions = sortInfo == null || sortInfo.Count == 0 ? regions.OrderBy(r => r.Id) : regions.SortBy(sortInfo);
-            return regions.Page(pageIndex, pageSize);
+            return _context.Query<Region>().FilterBy(filterInfo).SortBy(sortInfo).Page(pageIndex, pageSize);
         }
 
         public IEnumerable<Region> QueryRegion()

@@ -87,12 +87,13 @@ namespace VallaLio.Seed.NLayer.Data
 
         /// <summary>Page pageIndex of pageSize rows; pages count from 1, and 0 also gives the first page
         /// (the point-of-sale lists ask for page 1 of Int32.MaxValue rows to get every row).
-        /// A pageSize of 0 or less returns every row. EF6 pages sorted input only: an unsorted query is sorted by Id.</summary>
+        /// A pageSize of 0 or less returns every row. EF6 pages sorted input only: an unsorted query is sorted by Id
+        /// (every row too, so that a query's order does not hang on its paging).</summary>
         public static IQueryable<T> Page<T>(this IQueryable<T> query, int pageIndex, int pageSize)
         {
-            if (pageSize <= 0) return query;
             if (!IsSorted(query.Expression) && typeof(T).GetProperty("Id") != null)
                 query = query.SortBy(new[] { new SortInfo { Field = "Id" } });
+            if (pageSize <= 0) return query;
             return query.Skip(Math.Max(pageIndex - 1, 0) * pageSize).Take(pageSize);
         }
 
