@@ -358,22 +358,25 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.CustomerContext
         /// <summary>The movements of a document that is not a customer yet: sales on its pending cards and points held for them.</summary>
         public CustomerMovementsDto GetPengindCustomerMovements(string uidCode, string uidSerie, int? optionalCant)
         {
-            IEnumerable<CustomerMovementDto> movements = PendingMovements(uidCode, uidSerie).OrderByDescending(m => m.Date);
+            List<CustomerMovementDto> all = PendingMovements(uidCode, uidSerie);
+            IEnumerable<CustomerMovementDto> movements = all.OrderByDescending(m => m.Date);
             if (optionalCant.HasValue)
                 movements = movements.Take(optionalCant.Value);
-            return ToPendingMovements(uidCode, uidSerie, movements);
+            return ToPendingMovements(uidCode, uidSerie, all, movements);
         }
 
         /// <summary>Pending movements between the dates; a null bound is open.</summary>
         public CustomerMovementsDto GetPendingCustomerMovementsByDate(string uidCode, string uidSerie, DateTimeOffset? fromDate, DateTimeOffset? toDate)
         {
-            return ToPendingMovements(uidCode, uidSerie, PendingMovements(uidCode, uidSerie)
+            List<CustomerMovementDto> all = PendingMovements(uidCode, uidSerie);
+            return ToPendingMovements(uidCode, uidSerie, all, all
                 .Where(m => (!fromDate.HasValue || m.Date >= fromDate.Value) && (!toDate.HasValue || m.Date <= toDate.Value)));
         }
 
         public CustomerMovementsDto GetPendingCustomerMovementsByCode(string uidCode, string uidSerie, string operationId, string operationType)
         {
-            return ToPendingMovements(uidCode, uidSerie, PendingMovements(uidCode, uidSerie)
+            List<CustomerMovementDto> all = PendingMovements(uidCode, uidSerie);
+            return ToPendingMovements(uidCode, uidSerie, all, all
                 .Where(m => m.OperationType == operationType && m.OperationId == operationId));
         }
 
@@ -428,7 +431,7 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.CustomerContext
                 && s.CardPendingAffiliate.CustomerUidCode == uidCode && s.CardPendingAffiliate.CustomerUidSerie == uidSerie);
         }
 
-        private IEnumerable<CustomerMovementDto> PendingMovements(string uidCode, string uidSerie)
+        private List<CustomerMovementDto> PendingMovements(string uidCode, string uidSerie)
         {
             var sales = PendingSales(uidCode, uidSerie).ToList().Select(s => new CustomerMovementDto
             {
@@ -456,13 +459,14 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.CustomerContext
             };
         }
 
-        private CustomerMovementsDto ToPendingMovements(string uidCode, string uidSerie, IEnumerable<CustomerMovementDto> movements)
+        /// <summary>The movements listed, with the balance of all the document's pending movements.</summary>
+        private static CustomerMovementsDto ToPendingMovements(string uidCode, string uidSerie, List<CustomerMovementDto> all, IEnumerable<CustomerMovementDto> movements)
         {
             return new CustomerMovementsDto
             {
                 UidCode = uidCode,
                 UidSerie = uidSerie,
-                Points = PendingMovements(uidCode, uidSerie).Sum(m => m.Points),
+                Points = all.Sum(m => m.Points),
                 Movements = movements.ToList()
             };
         }
