@@ -60,7 +60,6 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.CampaignContext
             var promotionalCode = new CampaignPromotionalCode
             {
                 Campaign = campaign,
-                CampaignId = campaign.Id,
                 Code = campaignPromotionalCodeInfo.Code,
                 UidCode = campaignPromotionalCodeInfo.UidCode,
                 UidSerie = campaignPromotionalCodeInfo.UidSerie,
