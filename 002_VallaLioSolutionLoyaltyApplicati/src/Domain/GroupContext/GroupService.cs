@@ -54,8 +54,6 @@ namespace VallaLio.Solution.LoyaltyApplication.Domain.GroupContext
                 throw BusinessRulesCode.GroupStaffNotExists.NewBusinessException();
 
             FranchiseService.ModifyPerson(groupStaff.Staff.Person, groupStaffInfo.FirstName, groupStaffInfo.LastName, groupStaffInfo.Email);
-            if (groupStaff.DependOfId != groupStaffInfo.DependOfId && groupStaff.DependOf != null && groupStaff.DependOf.Dependents != null)
-                groupStaff.DependOf.Dependents.Remove(groupStaff);
             groupStaff.DependOf = GetDependOf(groupStaffInfo.DependOfId);
             groupStaff.DependOfId = groupStaffInfo.DependOfId;
             FranchiseService.ModifyUser(userManagementSvc, groupStaff.UserId, groupStaffInfo.UserName, groupStaffInfo.Password, groupStaffInfo.Email);
