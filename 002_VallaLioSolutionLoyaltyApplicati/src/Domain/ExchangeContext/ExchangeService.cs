@@ -34,14 +34,12 @@ namespace VallaLio.Solution.LoyaltyApplication.Domain.ExchangeContext
             {
                 ExchangeDate = exchangeInfo.ExchangeDate ?? DateTimeOffset.UtcNow,
                 BranchOfficeId = exchangeInfo.BranchOfficeId,
-                CustomerId = customer.Id,
                 Customer = customer,
                 CustomerCardId = exchangeInfo.CustomerCardId,
             };
             var exchangeOptions = exchangeInfo.ExchangeExchangeOptions.Select(r => new ExchangeExchangeOption
             {
                 Id = r.Id,
-                ExchangeOptionId = r.ExchangeOptionId,
                 ExchangeOption = _context.Query<ExchangeOption>().FirstOrDefault(o => o.Id == r.ExchangeOptionId && o.ActivatedDate != null && o.ValidToDate >= today),
                 Exchange = exchange
             }).ToList();
@@ -61,7 +59,7 @@ namespace VallaLio.Solution.LoyaltyApplication.Domain.ExchangeContext
                 ExchangeExchangeOption = exchangeOptions.FirstOrDefault(o => o.Id == r.ExchangeExchangeOptionId),
                 Exchange = exchange
             }).ToList();
-            exchange.PointsLog = new CustomerPointsLog { CustomerId = customer.Id, Customer = customer, Points = -points, LogDate = exchange.ExchangeDate };
+            exchange.PointsLog = new CustomerPointsLog { Customer = customer, Points = -points, LogDate = exchange.ExchangeDate };
             _context.Add(exchange);
             _context.SaveChanges();
             return exchange;
@@ -76,7 +74,7 @@ namespace VallaLio.Solution.LoyaltyApplication.Domain.ExchangeContext
             if (exchange.InvalidatedPointsLogId != null)
                 throw BusinessRulesCode.ExchangeAlreadyInvalidated.NewBusinessException();
 
-            exchange.InvalidatedPointsLog = new CustomerPointsLog { CustomerId = exchange.CustomerId, Customer = exchange.Customer, Points = -exchange.PointsLog.Points, LogDate = DateTimeOffset.UtcNow };
+            exchange.InvalidatedPointsLog = new CustomerPointsLog { Customer = exchange.Customer, Points = -exchange.PointsLog.Points, LogDate = DateTimeOffset.UtcNow };
             _context.SaveChanges();
             return exchange;
         }

@@ -55,7 +55,6 @@ namespace VallaLio.Solution.LoyaltyApplication.Domain.FranchiseContext
             branchOffice.Code = branchOfficeInfo.Code;
             branchOffice.Name = branchOfficeInfo.Name;
             branchOffice.FranchiseGroup = franchiseGroup;
-            branchOffice.FranchiseGroupId = franchiseGroup.Id;
         }
 
         public IEnumerable<BranchOffice> QueryBranchOffice(int pageIndex, int pageSize, ICollection<SortInfo> sortInfo, ICollection<FilterInfo> filterInfo)

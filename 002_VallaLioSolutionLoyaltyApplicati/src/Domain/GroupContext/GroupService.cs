@@ -38,7 +38,6 @@ namespace VallaLio.Solution.LoyaltyApplication.Domain.GroupContext
                 Id = Guid.NewGuid(),
                 Staff = franchiseService.GetOrAddStaff(groupStaffInfo.UidCode, groupStaffInfo.UidSerie, groupStaffInfo.FirstName, groupStaffInfo.LastName, groupStaffInfo.Email),
                 DependOf = GetDependOf(groupStaffInfo.DependOfId),
-                DependOfId = groupStaffInfo.DependOfId,
                 UserId = FranchiseService.AddUser(userManagementSvc, groupStaffInfo.UserName, groupStaffInfo.Password, groupStaffInfo.Email).Id
             };
             _context.Add(groupStaff);

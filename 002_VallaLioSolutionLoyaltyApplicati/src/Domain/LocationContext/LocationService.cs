@@ -35,7 +35,6 @@ namespace VallaLio.Solution.LoyaltyApplication.Domain.LocationContext
                 Name = locationInfo.Name,
                 Description = locationInfo.Description,
                 LocationTypeCode = locationInfo.LocationTypeCode,
-                ParentLocationId = locationInfo.ParentLocationId,
                 ParentLocation = parent,
                 Attributes = (locationInfo.Attributes ?? new List<AttributeValueDto>())
                     .Select(a => new LocationAttributeData { AttributeCode = a.AttributeCode, Value = a.Value }).ToList()

@@ -56,7 +56,6 @@ namespace VallaLio.Solution.LoyaltyApplication.Domain.ProductContext
             product.Name = productInfo.Name;
             product.Points = productInfo.Points;
             product.ProductGroup = productGroup;
-            product.ProductGroupId = productGroup.Id;
             product.ParentProduct = parent;
             product.ParentProductId = productInfo.ParentProductId;
         }

@@ -53,11 +53,9 @@ namespace VallaLio.Solution.LoyaltyApplication.Domain.SaleContext
             int points = GetPoints(sale.Detail, salePromotions);
             if (customer != null)
             {
-                sale.CustomerId = customer.Id;
                 sale.Customer = customer;
-                sale.CustomerCardId = customerCard != null ? (Guid?)customerCard.Id : null;
                 sale.CustomerCard = customerCard;
-                sale.PointsLog = new CustomerPointsLog { CustomerId = customer.Id, Customer = customer, Points = points, LogDate = sale.SaleDate };
+                sale.PointsLog = new CustomerPointsLog { Customer = customer, Points = points, LogDate = sale.SaleDate };
             }
             else if (!string.IsNullOrEmpty(saleInfo.CardNumber) || !string.IsNullOrEmpty(saleInfo.CustomerUidCode))
             {
@@ -81,7 +79,7 @@ namespace VallaLio.Solution.LoyaltyApplication.Domain.SaleContext
                 throw BusinessRulesCode.SaleAlreadyInvalidated.NewBusinessException();
 
             if (sale.PointsLog != null)
-                sale.InvalidatedPointsLog = new CustomerPointsLog { CustomerId = sale.PointsLog.CustomerId, Customer = sale.PointsLog.Customer, Points = -sale.PointsLog.Points, LogDate = DateTimeOffset.UtcNow };
+                sale.InvalidatedPointsLog = new CustomerPointsLog { Customer = sale.PointsLog.Customer, Points = -sale.PointsLog.Points, LogDate = DateTimeOffset.UtcNow };
             if (sale.SalePendingAffiliate != null)
                 sale.SalePendingAffiliate.InvalidatedDate = DateTimeOffset.UtcNow;
             _context.SaveChanges();
