@@ -236,19 +236,19 @@ namespace VallaLio.Solution.LoyaltyApplication.Domain.CustomerContext
 
         public CustomerMovementsDto GetCustomerMovements(Guid customerId)
         {
-            return ToMovements(customerId, Movements(customerId));
+            return ToMovements(customerId, m => true);
         }
 
         /// <summary>The movements from the day fromDate to the day toDate, both included.</summary>
         public CustomerMovementsDto GetCustomerMovementsByDate(Guid customerId, DateTime fromDate, DateTime toDate)
         {
-            return ToMovements(customerId, Movements(customerId).Where(m => m.Date.Date >= fromDate.Date && m.Date.Date <= toDate.Date));
+            return ToMovements(customerId, m => m.Date.Date >= fromDate.Date && m.Date.Date <= toDate.Date);
         }
 
         /// <summary>The movements of one operation: operationType names a sale or an exchange (CodeConst.MovementOperationType), operationId its id.</summary>
         public CustomerMovementsDto GetCustomerMovementsByCode(Guid customerId, string operationId, string operationType)
         {
-            return ToMovements(customerId, Movements(customerId).Where(m => m.OperationType == operationType && m.OperationId == operationId));
+            return ToMovements(customerId, m => m.OperationType == operationType && m.OperationId == operationId);
         }
 
         /// <summary>Every points log of the customer, oldest first, named after the sale or exchange that wrote it (or its invalidation).</summary>
@@ -276,13 +276,15 @@ namespace VallaLio.Solution.LoyaltyApplication.Domain.CustomerContext
                 }).ToList();
         }
 
-        private CustomerMovementsDto ToMovements(Guid customerId, IEnumerable<CustomerMovementDto> movements)
+        /// <summary>The movements that pass the filter, with the balance of all of them.</summary>
+        private CustomerMovementsDto ToMovements(Guid customerId, Func<CustomerMovementDto, bool> filter)
         {
+            List<CustomerMovementDto> movements = Movements(customerId);
             return new CustomerMovementsDto
             {
                 CustomerId = customerId,
-                Points = _context.Query<CustomerPointsLog>().Where(l => l.CustomerId == customerId).Sum(l => (int?)l.Points) ?? 0,
-                Movements = movements.ToList()
+                Points = movements.Sum(m => m.Points),
+                Movements = movements.Where(filter).ToList()
             };
         }
 
