@@ -53,7 +53,7 @@ namespace VallaLio.Solution.LoyaltyApplication.Domain.CustomerContext
                 Email = personInfo.Email,
                 IsActive = true
             });
-            Person person = _context.Query<Person>().FirstOrDefault(p => p.UidCode == personInfo.UidCode && p.UidSerie == personInfo.UidSerie) ?? new Person { Id = Guid.NewGuid() };
+            Person person = new PersonService(_context).GetPerson(personInfo.UidCode, personInfo.UidSerie) ?? new Person { Id = Guid.NewGuid() };
             person.UidCode = personInfo.UidCode;
             person.UidSerie = personInfo.UidSerie;
             CopyPerson(personInfo, person);

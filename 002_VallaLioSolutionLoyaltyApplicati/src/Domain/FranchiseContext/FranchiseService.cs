@@ -138,7 +138,7 @@ namespace VallaLio.Solution.LoyaltyApplication.Domain.FranchiseContext
         /// <summary>The staff of the person with the document; the person and the staff are added when missing.</summary>
         internal Staff GetOrAddStaff(string uidCode, string uidSerie, string firstName, string lastName, string email)
         {
-            Person person = _context.Query<Person>().FirstOrDefault(p => p.UidCode == uidCode && p.UidSerie == uidSerie);
+            Person person = new PersonService(_context).GetPerson(uidCode, uidSerie);
             if (person == null)
             {
                 person = new Person { Id = Guid.NewGuid(), UidCode = uidCode, UidSerie = uidSerie, FirstName = firstName, LastName = lastName, Email = email };
