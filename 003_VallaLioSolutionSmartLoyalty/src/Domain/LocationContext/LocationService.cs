@@ -26,9 +26,9 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.LocationContext
         public Location AddLocation(LocationDto locationInfo)
         {
             CheckCode(locationInfo.Code, 0);
-            var parent = CheckParent(locationInfo.ParentLocationId, 0);
+            CheckParent(locationInfo.ParentLocationId, 0);
             var location = new Location();
-            Assign(location, locationInfo, parent);
+            Assign(location, locationInfo);
             _context.Add(location);
             _context.SaveChanges();
             return location;
@@ -42,8 +42,8 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.LocationContext
                 throw BusinessRulesCode.LocationNotExists.NewBusinessException();
             }
             CheckCode(locationInfo.Code, location.Id);
-            var parent = CheckParent(locationInfo.ParentLocationId, location.Id);
-            Assign(location, locationInfo, parent);
+            CheckParent(locationInfo.ParentLocationId, location.Id);
+            Assign(location, locationInfo);
             _context.SaveChanges();
             return location;
         }
@@ -119,16 +119,15 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.LocationContext
 
         /// <summary>
         /// The parent must exist and must not be the location itself or one of its descendants,
-        /// which would make the tree a loop. Returns the parent (null for a top-level location).
+        /// which would make the tree a loop.
         /// </summary>
-        private Location CheckParent(int? parentLocationId, int locationId)
+        private void CheckParent(int? parentLocationId, int locationId)
         {
             if (!parentLocationId.HasValue)
             {
-                return null;
+                return;
             }
-            var parent = GetLocation(parentLocationId.Value);
-            var ancestor = parent;
+            var ancestor = GetLocation(parentLocationId.Value);
             while (ancestor != null && ancestor.Id != locationId && ancestor.ParentLocationId.HasValue)
             {
                 ancestor = GetLocation(ancestor.ParentLocationId.Value);
@@ -137,20 +136,19 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.LocationContext
             {
                 throw BusinessRulesCode.LocationParentInvalid.NewBusinessException();
             }
-            return parent;
         }
 
         /// <summary>
-        /// Copies the fields; an attribute replaces the value of the same code or is added.
+        /// Copies the fields (the context sets ParentLocation from ParentLocationId at
+        /// SaveChanges); an attribute replaces the value of the same code or is added.
         /// </summary>
-        private static void Assign(Location location, LocationDto locationInfo, Location parent)
+        private static void Assign(Location location, LocationDto locationInfo)
         {
             location.Code = locationInfo.Code;
             location.Name = locationInfo.Name;
             location.Description = locationInfo.Description;
             location.LocationTypeCode = locationInfo.LocationTypeCode;
             location.ParentLocationId = locationInfo.ParentLocationId;
-            location.ParentLocation = parent;
             // A complex type is never null in EF6: a location without a point of interest stores an empty one.
             location.Poi = locationInfo.Poi == null ? new Poi() : new Poi
             {
