@@ -54,12 +54,9 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.RegionContext
                 throw BusinessRulesCode.LocationInOtherRegion.NewBusinessException();
 
             foreach (var link in region.RegionLocations.Where(l => !locationIds.Contains(l.LocationId)).ToList())
-            {
-                region.RegionLocations.Remove(link);
                 _context.Remove(link);
-            }
             foreach (var locationId in locationIds.Where(id => region.RegionLocations.All(l => l.LocationId != id)))
-                region.RegionLocations.Add(new RegionLocation { Region = region, LocationId = locationId });
+                region.RegionLocations.Add(new RegionLocation { LocationId = locationId });
         }
 
         public IEnumerable<Region> QueryRegion(int pageIndex, int pageSize, ICollection<SortInfo> sortInfo, FilterInfo filterInfo)
