@@ -64,6 +64,13 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.ReportContext
                 && (sinceDate == null || e.ExchangeDate >= sinceDate) && (toDate == null || e.ExchangeDate <= toDate));
         }
 
+        /// <summary>The cards of the offices activated between the bounds.</summary>
+        private IQueryable<Card> Cards(IQueryable<Guid> officeIds, DateTimeOffset? sinceDate, DateTimeOffset? toDate)
+        {
+            return _context.Query<Card>().Where(c => officeIds.Contains(c.BranchOfficeId)
+                && (sinceDate == null || c.ActivatedDate >= sinceDate) && (toDate == null || c.ActivatedDate <= toDate));
+        }
+
         private IQueryable<Customer> NewCustomers(DateTimeOffset? sinceDate, DateTimeOffset? toDate)
         {
             return _context.Query<Customer>().Where(c => (sinceDate == null || c.CreatedDate >= sinceDate) && (toDate == null || c.CreatedDate <= toDate));
@@ -263,7 +270,7 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.ReportContext
         public Report001 GetReport001(DateTimeOffset sinceDate, DateTimeOffset toDate, int? regionId)
         {
             var officeIds = OfficeIds(null, regionId);
-            var cards = CountByDay(_context.Query<Card>().Where(c => officeIds.Contains(c.BranchOfficeId) && c.ActivatedDate >= sinceDate && c.ActivatedDate <= toDate).Select(c => c.ActivatedDate), false);
+            var cards = CountByDay(Cards(officeIds, sinceDate, toDate).Select(c => c.ActivatedDate), false);
             var coupons = CountByDay(Coupons(officeIds, sinceDate, toDate).Select(s => s.SaleDate), false);
             return new Report001
             {
@@ -398,7 +405,7 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.ReportContext
         {
             var officeIds = OfficeIds(franchiseGroupId, null);
             var pendingIds = _context.Query<CardPendingAffiliate>().Where(p => p.CustomerCardId == null).Select(p => p.Id);
-            var cards = _context.Query<Card>().Where(c => officeIds.Contains(c.BranchOfficeId) && c.ActivatedDate >= sinceDate && c.ActivatedDate <= toDate);
+            var cards = Cards(officeIds, sinceDate, toDate);
             var sales = Sales(officeIds, sinceDate, toDate);
             var coupons = Coupons(officeIds, sinceDate, toDate);
             return new Report013
@@ -438,7 +445,7 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.ReportContext
             var officeIds = OfficeIds(franchiseGroupId, regionId);
             int total = 0;
             var rows = new List<Report015Row>();
-            foreach (var month in CountByDay(_context.Query<Card>().Where(c => officeIds.Contains(c.BranchOfficeId)).Select(c => c.ActivatedDate), true).OrderBy(p => p.Key))
+            foreach (var month in CountByDay(Cards(officeIds, null, null).Select(c => c.ActivatedDate), true).OrderBy(p => p.Key))
             {
                 total += month.Value;
                 rows.Add(new Report015Row { Year = month.Key.Year, Month = month.Key.Month, Cards = month.Value, TotalCards = total });
