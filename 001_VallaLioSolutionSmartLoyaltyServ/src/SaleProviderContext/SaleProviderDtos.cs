@@ -324,12 +324,9 @@ namespace VallaLio.Solution.SmartLoyalty.Service.SaleProviderContext
         public ICollection<SaleProviderPromotionDetailedDto> Promotions { get; set; }
     }
 
-    public class SaleProviderPromotionGroupDto
+    public class SaleProviderPromotionGroupDto : SaleProviderComboGroupDto
     {
-        public int Id { get; set; }
-        public int Amount { get; set; }
         public decimal UnitPrice { get; set; }
-        public ICollection<SaleProviderComboDetailDto> Details { get; set; }
     }
 
     public class SaleProviderComboGroupDto
