@@ -36,7 +36,6 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.ExchangeContext
             var exchangeOptions = exchangeInfo.ExchangeExchangeOptions.Select(r => new ExchangeExchangeOption
             {
                 Id = r.Id,
-                ExchangeOptionId = r.ExchangeOptionId,
                 ExchangeOption = _context.Query<ExchangeOption>().FirstOrDefault(o => o.Id == r.ExchangeOptionId
                     && o.ActivatedDate != null && o.ValidSinceDate <= today && o.ValidToDate >= today)
             }).ToList();
@@ -56,7 +55,6 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.ExchangeContext
             {
                 ExchangeDate = exchangeDate,
                 BranchOfficeId = exchangeInfo.BranchOfficeId,
-                CustomerId = customer.Id,
                 Customer = customer,
                 CustomerCardId = exchangeInfo.CustomerCardId,
                 ExchangeOptions = exchangeOptions,
@@ -67,7 +65,7 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.ExchangeContext
                     ExchangeExchangeOptionId = r.ExchangeExchangeOptionId,
                     ExchangeExchangeOption = exchangeOptions.FirstOrDefault(o => o.Id == r.ExchangeExchangeOptionId)
                 }).ToList(),
-                PointsLog = new CustomerPointsLog { CustomerId = customer.Id, Customer = customer, Points = -points, LogDate = exchangeDate }
+                PointsLog = new CustomerPointsLog { Customer = customer, Points = -points, LogDate = exchangeDate }
             };
             _context.Add(exchange);
             _context.SaveChanges();
@@ -90,7 +88,7 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.ExchangeContext
                 throw BusinessRulesCode.ExchangeAlreadyInvalidated.NewBusinessException();
             }
 
-            exchange.InvalidatedPointsLog = new CustomerPointsLog { CustomerId = exchange.CustomerId, Customer = exchange.Customer, Points = -exchange.PointsLog.Points, LogDate = DateTimeOffset.UtcNow };
+            exchange.InvalidatedPointsLog = new CustomerPointsLog { Customer = exchange.Customer, Points = -exchange.PointsLog.Points, LogDate = DateTimeOffset.UtcNow };
             foreach (var chance in _context.Query<CustomerChance>().Where(c => c.ExchangeId == exchange.Id).ToList())
             {
                 chance.InvalidatedDate = exchange.InvalidatedPointsLog.LogDate;

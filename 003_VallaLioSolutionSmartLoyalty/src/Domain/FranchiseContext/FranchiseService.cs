@@ -103,12 +103,10 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.FranchiseContext
         public BranchOffice MigrateBranchOfficeToFranchiseGroup(MigrateBranchOfficeDto branchOfficeInfo)
         {
             BranchOffice branchOffice = GetExistingBranchOffice(branchOfficeInfo.BranchOfficeId);
-            FranchiseGroup franchiseGroup = GetFranchiseGroup(branchOfficeInfo.FranchiseGroupId);
-            if (franchiseGroup == null)
+            if (GetFranchiseGroup(branchOfficeInfo.FranchiseGroupId) == null)
                 throw BusinessRulesCode.FranchiseGroupNotExists.NewBusinessException();
 
-            branchOffice.FranchiseGroup = franchiseGroup;
-            branchOffice.FranchiseGroupId = franchiseGroup.Id;
+            branchOffice.FranchiseGroupId = branchOfficeInfo.FranchiseGroupId;
             _context.SaveChanges();
             return branchOffice;
         }

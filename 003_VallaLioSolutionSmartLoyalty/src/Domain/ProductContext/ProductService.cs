@@ -50,15 +50,13 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.ProductContext
 
         private void Apply(Product product, ProductDto productInfo)
         {
-            var productGroup = GetProductGroup(productInfo.ProductGroupId);
-            if (productGroup == null)
+            if (GetProductGroup(productInfo.ProductGroupId) == null)
                 throw BusinessRulesCode.ProductGroupNotExists.NewBusinessException();
 
             product.Name = productInfo.Name;
             product.Points = productInfo.Points;
             product.WeightGrams = productInfo.WeightGrams;
-            product.ProductGroup = productGroup;
-            product.ProductGroupId = productGroup.Id;
+            product.ProductGroupId = productInfo.ProductGroupId;
         }
 
         /// <summary>A subgroup hangs under an existing group; no parent makes a root group.</summary>
@@ -84,15 +82,9 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.ProductContext
 
         private void Apply(ProductGroup productGroup, ProductGroupDto productGroupInfo)
         {
-            ProductGroup parent = null;
-            if (productGroupInfo.ParentProductGroupId.HasValue)
-            {
-                parent = GetProductGroup(productGroupInfo.ParentProductGroupId.Value);
-                if (parent == null)
-                    throw BusinessRulesCode.ProductGroupNotExists.NewBusinessException();
-            }
+            if (productGroupInfo.ParentProductGroupId.HasValue && GetProductGroup(productGroupInfo.ParentProductGroupId.Value) == null)
+                throw BusinessRulesCode.ProductGroupNotExists.NewBusinessException();
             productGroup.Name = productGroupInfo.Name;
-            productGroup.ParentProductGroup = parent;
             productGroup.ParentProductGroupId = productGroupInfo.ParentProductGroupId;
         }
 

@@ -64,11 +64,9 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.SaleContext
 
             if (customerCard != null)
             {
-                sale.CustomerCardId = customerCard.Id;
                 sale.CustomerCard = customerCard;
-                sale.CustomerId = customerCard.CustomerId;
                 sale.Customer = customerCard.Customer;
-                sale.PointsLog = new CustomerPointsLog { CustomerId = customerCard.CustomerId, Customer = customerCard.Customer, Points = points, LogDate = sale.SaleDate };
+                sale.PointsLog = new CustomerPointsLog { Customer = customerCard.Customer, Points = points, LogDate = sale.SaleDate };
             }
             _context.Add(sale);
             _context.SaveChanges();
@@ -76,7 +74,7 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.SaleContext
             if (cardPending != null)
             {
                 // Stored once the sale has its key, which the pending record shares.
-                sale.SalePendingAffiliate = new SalePendingAffiliate { Id = sale.Id, Sale = sale, CardPendingAffiliateId = cardPending.Id, CardPendingAffiliate = cardPending, Points = points };
+                sale.SalePendingAffiliate = new SalePendingAffiliate { Id = sale.Id, Sale = sale, CardPendingAffiliate = cardPending, Points = points };
                 _context.SaveChanges();
             }
             return sale;
@@ -117,7 +115,7 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.SaleContext
 
             if (sale.PointsLog != null)
             {
-                sale.InvalidatedPointsLog = new CustomerPointsLog { CustomerId = sale.PointsLog.CustomerId, Customer = sale.PointsLog.Customer, Points = -sale.PointsLog.Points, LogDate = DateTimeOffset.UtcNow };
+                sale.InvalidatedPointsLog = new CustomerPointsLog { Customer = sale.PointsLog.Customer, Points = -sale.PointsLog.Points, LogDate = DateTimeOffset.UtcNow };
             }
             if (sale.SalePendingAffiliate != null)
             {
