@@ -60,9 +60,6 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.GroupContext
                 throw BusinessRulesCode.GroupStaffNotExists.NewBusinessException();
             CheckDependOf(groupStaffInfo);
 
-            if (groupStaff.DependOfId != groupStaffInfo.DependOfId && groupStaff.DependOf != null && groupStaff.DependOf.Dependents != null)
-                groupStaff.DependOf.Dependents.Remove(groupStaff);
-            groupStaff.DependOf = groupStaffInfo.DependOfId.HasValue ? GetGroupStaff(groupStaffInfo.DependOfId.Value) : null;
             groupStaff.DependOfId = groupStaffInfo.DependOfId;
             FranchiseService.ModifyPerson(groupStaff.Staff.Person, groupStaffInfo.FirstName, groupStaffInfo.LastName, groupStaffInfo.Email);
             FranchiseService.ModifyUser(userManagementSvc, groupStaff.UserId, groupStaffInfo.UserName, groupStaffInfo.Password, groupStaffInfo.Email);
