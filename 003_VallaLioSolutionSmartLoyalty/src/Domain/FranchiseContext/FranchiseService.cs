@@ -272,7 +272,7 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.FranchiseContext
                 _context.Add(person);
             }
             if (person.Staff == null)
-                person.Staff = new Staff { Person = person };
+                person.Staff = new Staff();
             return person.Staff;
         }
 

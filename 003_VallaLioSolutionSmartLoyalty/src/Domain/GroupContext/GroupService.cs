@@ -46,7 +46,6 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.GroupContext
             Staff staff = new FranchiseService(_context).GetOrAddStaff(groupStaffInfo.UidCode, groupStaffInfo.UidSerie, groupStaffInfo.FirstName, groupStaffInfo.LastName, groupStaffInfo.Email);
             UserDto user = FranchiseService.AddUser(userManagementSvc, groupStaffInfo.UserName, groupStaffInfo.Password, groupStaffInfo.Email);
             var groupStaff = new GroupStaff { Staff = staff, DependOfId = groupStaffInfo.DependOfId, UserId = user.Id };
-            staff.GroupStaff = groupStaff;
             _context.Add(groupStaff);
             _context.SaveChanges();
             return groupStaff;
