@@ -69,7 +69,6 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.ExchangeOptionContext
             foreach (var groupInfo in exchangeOptionInfo.Groups ?? new List<ExchangeOptionGroupDto>())
                 exchangeOption.Groups.Add(new ExchangeOptionGroup
                 {
-                    ExchangeOption = exchangeOption,
                     Amount = groupInfo.Amount,
                     Details = (groupInfo.Details ?? new List<ExchangeOptionDetailDto>())
                         .Select(d => new ExchangeOptionDetail { ArticleId = d.ArticleId }).ToList()

@@ -100,7 +100,6 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.PromotionContext
             foreach (var groupInfo in promotionInfo.Groups ?? new List<PromotionGroupDto>())
                 promotion.Groups.Add(new PromotionGroup
                 {
-                    Promotion = promotion,
                     Amount = groupInfo.Amount,
                     UnitPrice = groupInfo.UnitPrice,
                     Details = (groupInfo.Details ?? new List<PromotionDetailDto>())
@@ -118,10 +117,10 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.PromotionContext
             promotion.PromotionApplyCustomers.Clear();
             foreach (var branchOfficeId in (promotionInfo.PromotionApplyFranchises ?? new List<PromotionApplyFranchiseDto>())
                          .Select(a => a.BranchOfficeId).Distinct())
-                promotion.PromotionApplyFranchises.Add(new PromotionApplyFranchise { Promotion = promotion, BranchOfficeId = branchOfficeId });
+                promotion.PromotionApplyFranchises.Add(new PromotionApplyFranchise { BranchOfficeId = branchOfficeId });
             foreach (var customerId in (promotionInfo.PromotionApplyCustomers ?? new List<PromotionApplyCustomerDto>())
                          .Select(a => a.CustomerId).Distinct())
-                promotion.PromotionApplyCustomers.Add(new PromotionApplyCustomer { Promotion = promotion, CustomerId = customerId });
+                promotion.PromotionApplyCustomers.Add(new PromotionApplyCustomer { CustomerId = customerId });
         }
 
         /// <summary>False when the promotion is already active.</summary>
