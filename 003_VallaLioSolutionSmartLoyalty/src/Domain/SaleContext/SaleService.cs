@@ -68,15 +68,12 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.SaleContext
                 sale.Customer = customerCard.Customer;
                 sale.PointsLog = new CustomerPointsLog { Customer = customerCard.Customer, Points = points, LogDate = sale.SaleDate };
             }
-            _context.Add(sale);
-            _context.SaveChanges();
-
             if (cardPending != null)
             {
-                // Stored once the sale has its key, which the pending record shares.
-                sale.SalePendingAffiliate = new SalePendingAffiliate { Id = sale.Id, Sale = sale, CardPendingAffiliate = cardPending, Points = points };
-                _context.SaveChanges();
+                sale.SalePendingAffiliate = new SalePendingAffiliate { CardPendingAffiliate = cardPending, Points = points };
             }
+            _context.Add(sale);
+            _context.SaveChanges();
             return sale;
         }
 
