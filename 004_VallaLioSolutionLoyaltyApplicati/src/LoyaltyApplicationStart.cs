@@ -37,7 +37,11 @@ namespace VallaLio.Solution.LoyaltyApplication.Service
             if (connection != null && connection.ProviderName == InMemoryDataContext.ProviderName)
                 container.RegisterFactory<IDataContext>(c => new InMemoryDataContext(ContextName), ContextName);
             else
+            {
+                // LoyaltyApplicationMigration is the context's initializer: Migrate() applies the pending migrations.
+                new Data.Migrations.LoyaltyApplicationMigration().Migrate();
                 container.RegisterFactory<IDataContext>(c => new LoyaltyApplicationContext(), ContextName);
+            }
 
             container.RegisterInstance<IUserManagementApplicationService>(new UserManagementApplicationService());
 
