@@ -174,7 +174,10 @@ namespace VallaLio.Solution.SmartLoyalty.Tests
             // The pending card goes to a customer registered under another document.
             _customers.AddCustomer(new CustomerAddDto { Person = new PersonDto { UidCode = "DNI", UidSerie = tag + "Q" }, CardNumber = tag + "-P", RegisterById = office });
             Assert.Equal("NotCustomerForUid", Assert.Throws<BusinessRulesException>(() => callCentre.GetCustomer("DNI", tag + "P")).Code);
-            Assert.Null(callCentre.GetCustomer("DNI", tag + "Q"));
+            CallCenterProviderCustomerResponse found = callCentre.GetCustomer("DNI", tag + "Q");
+            Assert.False(found.Pending);
+            Assert.Equal(tag + "Q", found.Customer.Person.UidSerie);
+            Assert.Equal(tag + "-P", found.CardNumber);
         }
     }
 }

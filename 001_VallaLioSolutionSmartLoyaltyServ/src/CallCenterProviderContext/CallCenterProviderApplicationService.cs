@@ -26,8 +26,8 @@ namespace VallaLio.Solution.SmartLoyalty.Service.CallCenterProviderContext {
         }
 
         /// <summary>
-        /// Looks up by card code and series. It returns null both when a customer is found and
-        /// never returns that customer; only the pending sign-up path gives data.
+        /// Looks up by card code and series: the customer found, not pending, with its active card's
+        /// number, or else the pending sign-up for the codes.
         /// </summary>
         public CallCenterProviderCustomerResponse GetCustomer(string uidCode, string uidSerie) {
             var service = new CustomerService(SmartLoyaltyCtx);
@@ -56,7 +56,13 @@ namespace VallaLio.Solution.SmartLoyalty.Service.CallCenterProviderContext {
                     };
                 }
             } else {
-                return null;
+                return new CallCenterProviderCustomerResponse {
+                    Customer = CustomerAdapter.AdaptToCustomerDto(customer),
+                    Pending = false,
+                    UidCode = uidCode,
+                    UidSerie = uidSerie,
+                    CardNumber = customer.ActiveCard == null ? null : customer.ActiveCard.Card.Number
+                };
             }
         }
     }
