@@ -163,6 +163,7 @@ namespace VallaLio.Solution.SmartLoyalty.Tests
             Assert.Equal("Sol", _franchise.GetFranchiseStaff(staff.Id).LastName);
             Assert.Equal(staff.Id, _franchise.GetFranchiseStaff("DNI", tag).Id);
             Assert.Equal("b@x", _franchise.GetFranchiseStaffCustomerInfo(staff.Id).Email);
+            Assert.False(_franchise.GetFranchiseStaffCustomerInfo(staff.Id).IsCustomer);
             Assert.Equal(tag + "t", _users.GetUser(staff.UserId).UserName);
 
             Assert.Equal(staff.Id, _franchise.QueryFranchiseStaff(group.Id, 0, 10, null).Single().Id);
@@ -210,6 +211,8 @@ namespace VallaLio.Solution.SmartLoyalty.Tests
             Assert.Null(modified.DependOfId);
             Assert.Equal(tag + "F", _users.GetUser(employee.UserId).UserName);
             Assert.Equal("Gil", _group.GetGroupStaffCustomerInfo(employee.Id).LastName);
+            CustomerJobsTests.NewCustomer(_start.Resolve<ICustomerApplicationService>(), tag + "E", CustomerJobsTests.NewBranchOffice(_start, tag).Id);
+            Assert.True(_group.GetGroupStaffCustomerInfo(employee.Id).IsCustomer);
             Assert.Equal(0, _group.CountGroupStaff(filter));
         }
 

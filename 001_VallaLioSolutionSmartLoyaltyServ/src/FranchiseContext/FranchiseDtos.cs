@@ -10,6 +10,8 @@ namespace VallaLio.Solution.SmartLoyalty.Service.FranchiseContext
         public Guid FranchiseGroupId { get; set; }
         public DateTimeOffset? ActivatedDate { get; set; }
         public DateTimeOffset? DeactivatedDate { get; set; }
+        /// <summary>The city of the office's address, or null.</summary>
+        public int? LocationId { get; set; }
         /// <summary>Valid-to date of the office's manual exchange; QueryBranchOffice fills it while it is in force.</summary>
         public DateTimeOffset? ValidToDateManualExchange { get; set; }
     }
@@ -60,6 +62,7 @@ namespace VallaLio.Solution.SmartLoyalty.Service.FranchiseContext
         public string FirstName { get; set; }
         public string LastName { get; set; }
         public string Email { get; set; }
+        public bool IsCustomer { get; set; }
     }
 
     /// <summary>A franchise staff member, its person and its user account (Password null keeps the current one on modify).</summary>

@@ -13,6 +13,7 @@ namespace VallaLio.Solution.SmartLoyalty.Service.GroupContext
         public string FirstName { get; set; }
         public string LastName { get; set; }
         public string Email { get; set; }
+        public bool IsCustomer { get; set; }
     }
 
     /// <summary>A group staff member, its person and its user account (Password null keeps the current one on modify).</summary>

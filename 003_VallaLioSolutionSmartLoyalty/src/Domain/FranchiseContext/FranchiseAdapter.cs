@@ -16,7 +16,8 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.FranchiseContext
                 Name = branchOffice.Name,
                 FranchiseGroupId = branchOffice.FranchiseGroupId,
                 ActivatedDate = branchOffice.ActivatedDate,
-                DeactivatedDate = branchOffice.DeactivatedDate
+                DeactivatedDate = branchOffice.DeactivatedDate,
+                LocationId = branchOffice.Address == null ? (int?)null : branchOffice.Address.LocationId
             };
         }
 
@@ -58,7 +59,8 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.FranchiseContext
                 UidSerie = person == null ? null : person.UidSerie,
                 FirstName = person == null ? null : person.FirstName,
                 LastName = person == null ? null : person.LastName,
-                Email = person == null ? null : person.Email
+                Email = person == null ? null : person.Email,
+                IsCustomer = person != null && person.Customer != null
             };
         }
     }

@@ -5,6 +5,7 @@ using VallaLio.Business.Membership.Service.BaseDto;
 using VallaLio.Business.Membership.Service.UserManagement;
 using VallaLio.Seed.NLayer.Data;
 using VallaLio.Solution.SmartLoyalty.Code;
+using VallaLio.Solution.SmartLoyalty.Domain.LocationContext;
 using VallaLio.Solution.SmartLoyalty.Domain.PersonContext;
 using VallaLio.Solution.SmartLoyalty.Domain.StaffContext;
 using VallaLio.Solution.SmartLoyalty.Service.FranchiseContext;
@@ -49,12 +50,13 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.FranchiseContext
                 FranchiseGroupId = branchOfficeInfo.FranchiseGroupId,
                 ActivatedDate = DateTimeOffset.UtcNow
             };
+            SetAddress(branchOffice, branchOfficeInfo.LocationId);
             _context.Add(branchOffice);
             _context.SaveChanges();
             return branchOffice;
         }
 
-        /// <summary>Changes the code and name; MigrateBranchOfficeToFranchiseGroup changes the group.</summary>
+        /// <summary>Changes the code, name and city; MigrateBranchOfficeToFranchiseGroup changes the group.</summary>
         public BranchOffice ModifyBranchOffice(BranchOfficeDto branchOfficeInfo)
         {
             BranchOffice branchOffice = GetExistingBranchOffice(branchOfficeInfo.Id);
@@ -63,8 +65,17 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.FranchiseContext
 
             branchOffice.Code = branchOfficeInfo.Code;
             branchOffice.Name = branchOfficeInfo.Name;
+            SetAddress(branchOffice, branchOfficeInfo.LocationId);
             _context.SaveChanges();
             return branchOffice;
+        }
+
+        /// <summary>The office's address is in the city given (none when null).</summary>
+        private static void SetAddress(BranchOffice branchOffice, int? locationId)
+        {
+            if (locationId == null) branchOffice.Address = null;
+            else if (branchOffice.Address == null) branchOffice.Address = new Address { LocationId = locationId.Value };
+            else branchOffice.Address.LocationId = locationId.Value;
         }
 
         /// <summary>False when the office is already deactivated.</summary>

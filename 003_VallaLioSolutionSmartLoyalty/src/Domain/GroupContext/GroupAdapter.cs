@@ -18,7 +18,8 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.GroupContext
                 UidSerie = person == null ? null : person.UidSerie,
                 FirstName = person == null ? null : person.FirstName,
                 LastName = person == null ? null : person.LastName,
-                Email = person == null ? null : person.Email
+                Email = person == null ? null : person.Email,
+                IsCustomer = person != null && person.Customer != null
             };
         }
     }
