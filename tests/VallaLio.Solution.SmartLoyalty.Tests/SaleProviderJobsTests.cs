@@ -9,9 +9,9 @@ using VallaLio.Solution.SmartLoyalty.Domain.CustomerContext;
 using VallaLio.Solution.SmartLoyalty.Domain.ExchangeOptionContext;
 using VallaLio.Solution.SmartLoyalty.Domain.FranchiseContext;
 using VallaLio.Solution.SmartLoyalty.Domain.ProductContext;
-using VallaLio.Solution.SmartLoyalty.Domain.PromotionContext;
 using VallaLio.Solution.SmartLoyalty.Service;
 using VallaLio.Solution.SmartLoyalty.Service.CustomerContext;
+using VallaLio.Solution.SmartLoyalty.Service.PromotionContext;
 using VallaLio.Solution.SmartLoyalty.Service.SaleProviderContext;
 using Xunit;
 
@@ -24,6 +24,7 @@ namespace VallaLio.Solution.SmartLoyalty.Tests
         private readonly ISaleProviderApplicationService _pos;
         private readonly ISaleManagementProviderApplicationService _management;
         private readonly ICustomerApplicationService _customers;
+        private readonly IPromotionApplicationService _promotions;
         private readonly IUserManagementApplicationService _users;
         private readonly IDataContext _ctx;
         private readonly string _tag = StartFixture.NewCode("S");
@@ -34,6 +35,7 @@ namespace VallaLio.Solution.SmartLoyalty.Tests
             _pos = start.Resolve<ISaleProviderApplicationService>();
             _management = start.Resolve<ISaleManagementProviderApplicationService>();
             _customers = start.Resolve<ICustomerApplicationService>();
+            _promotions = start.Resolve<IPromotionApplicationService>();
             _users = start.Resolve<IUserManagementApplicationService>();
             _ctx = start.Container.Resolve<IDataContext>(SmartLoyaltyStart.ContextName);
             _office = new BranchOffice { Code = _tag, Name = _tag, ActivatedDate = DateTimeOffset.UtcNow, FranchiseGroup = new FranchiseGroup { Code = _tag, Name = "Group " + _tag } };
@@ -57,19 +59,19 @@ namespace VallaLio.Solution.SmartLoyalty.Tests
             return Add(new Product { Name = _tag, Points = points, WeightGrams = 100 });
         }
 
-        /// <summary>A promotion of the office in force all day from yesterday to tomorrow.</summary>
-        private Promotion NewPromotion(int points, int? enabledForCustomer = null, Guid? customerId = null)
+        /// <summary>A promotion of the office in force all day from yesterday to tomorrow, added and activated through its service.</summary>
+        private PromotionDto NewPromotion(int points, int? enabledForCustomer = null, Guid? customerId = null)
         {
-            var promotion = new Promotion
+            var promotion = _promotions.AddPromotion(new PromotionDto
             {
-                Name = _tag, Points = points, ActivatedDate = DateTimeOffset.UtcNow, EnabledForCustomer = enabledForCustomer,
+                Name = _tag, Points = points, EnabledForCustomer = enabledForCustomer,
                 ValidSinceDate = DateTime.Today.AddDays(-1), ValidToDate = DateTime.Today.AddDays(1), ValidToMinute = 1440,
                 Monday = true, Tuesday = true, Wednesday = true, Thursday = true, Friday = true, Saturday = true, Sunday = true,
-                Groups = new List<PromotionGroup>(),
-                PromotionApplyFranchises = new List<PromotionApplyFranchise> { new PromotionApplyFranchise { BranchOfficeId = _office.Id } },
-                PromotionApplyCustomers = customerId == null ? new List<PromotionApplyCustomer>() : new List<PromotionApplyCustomer> { new PromotionApplyCustomer { CustomerId = customerId.Value } }
-            };
-            return Add(promotion);
+                PromotionApplyFranchises = new List<PromotionApplyFranchiseDto> { new PromotionApplyFranchiseDto { BranchOfficeId = _office.Id } },
+                PromotionApplyCustomers = customerId == null ? null : new List<PromotionApplyCustomerDto> { new PromotionApplyCustomerDto { CustomerId = customerId.Value } }
+            });
+            _promotions.ActivatePromotion(promotion);
+            return promotion;
         }
 
         private ExchangeOption NewOption(int points, bool activated = true, int id = 0)
@@ -105,7 +107,7 @@ namespace VallaLio.Solution.SmartLoyalty.Tests
         public void IdentifiesCustomersByCardAndDocumentWithTheirPromotions()
         {
             CustomerDto ana = NewCustomer(_tag);
-            Promotion exclusive = NewPromotion(5, 2, ana.Id);
+            PromotionDto exclusive = NewPromotion(5, 2, ana.Id);
             NewPromotion(5);
 
             SaleProviderCustomerResponse byCard = _pos.GetCustomer(_tag + "-1", _office.Id);
@@ -118,6 +120,8 @@ namespace VallaLio.Solution.SmartLoyalty.Tests
             Assert.Equal(_tag, withPromotions.UidSerie);
             Assert.Equal(2, withPromotions.Promotions.Single().AmountForSale);
             Assert.Equal(exclusive.Id, _pos.QueryActiveCustomerPromotion(ana.Id, Zone, _office.Id).Promotions.Single().Id);
+            Sell(null, ana.ActiveCard.Id, new SaleProviderSaleDetailDto { ArticleId = NewProduct(1).Id, Amount = 1, SalePromotionId = Guid.NewGuid(), PromotionId = exclusive.Id });
+            Assert.Equal(1, _pos.GetCustomerAndPromotionList(null, null, _tag + "-1", Zone, _office.Id).Promotions.Single().AmountForSale);
 
             Assert.Equal("CardNotExists", Refusal(() => _pos.GetCustomer(_tag + "-X", _office.Id)));
             Assert.Equal("CustomerNotExists", Refusal(() => _pos.GetCustomer("DNI", _tag + "X", _office.Id)));
@@ -184,7 +188,7 @@ namespace VallaLio.Solution.SmartLoyalty.Tests
         {
             CustomerDto ana = NewCustomer(_tag);
             Product coffee = NewProduct(10);
-            Promotion combo = NewPromotion(25);
+            PromotionDto combo = NewPromotion(25);
             var salePromotion = Guid.NewGuid();
 
             SaleProviderSaleResponse sale = Sell(null, ana.ActiveCard.Id,
@@ -243,7 +247,7 @@ namespace VallaLio.Solution.SmartLoyalty.Tests
         public void ListsArticlesPromotionsAndExchangeOptionsForThePointOfSale()
         {
             Product coffee = NewProduct(10);
-            Promotion combo = NewPromotion(25);
+            PromotionDto combo = NewPromotion(25);
             ExchangeOption mug = NewOption(40);
             ExchangeOption excluded = NewOption(40, true, 99999);
 

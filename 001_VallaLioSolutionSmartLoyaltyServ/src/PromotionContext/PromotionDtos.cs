@@ -12,6 +12,8 @@ namespace VallaLio.Solution.SmartLoyalty.Service.PromotionContext
         public decimal Price { get; set; }
         public int Quantity { get; set; }
         public bool OnlyLoyal { get; set; }
+        /// <summary>How many times a customer may take the promotion; null: no limit.</summary>
+        public int? EnabledForCustomer { get; set; }
         /// <summary>Set by ActivatePromotion, cleared by DeactivatePromotion; Add and Modify leave it.</summary>
         public DateTimeOffset? ActivatedDate { get; set; }
         public DateTime ValidSinceDate { get; set; }

@@ -77,6 +77,7 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.PromotionContext
             promotion.Price = promotionInfo.Price;
             promotion.Quantity = promotionInfo.Quantity;
             promotion.OnlyLoyal = promotionInfo.OnlyLoyal;
+            promotion.EnabledForCustomer = promotionInfo.EnabledForCustomer;
             promotion.ValidSinceDate = promotionInfo.ValidSinceDate;
             promotion.ValidToDate = promotionInfo.ValidToDate;
             promotion.ValidSinceMinute = promotionInfo.ValidSinceMinute;
