@@ -582,8 +582,9 @@ namespace VallaLio.Solution.SmartLoyalty.Service.SaleProviderContext
         /// <summary>
         /// Builds the terminal's customer lookup response. The card shown defaults to the
         /// customer's active card when none is passed; if neither exists the lookup fails with
-        /// CustomerNotExists. CurrentCard always comes from the active card, so a passed card that
-        /// differs from it is reported as CardNumber while CurrentCard still names the active one.
+        /// CustomerNotExists. CurrentCard always comes from the active card (null when there is none), so
+        /// a passed card that differs from it is reported as CardNumber while CurrentCard still names
+        /// the active one.
         /// </summary>
         public static SaleProviderCustomerResponse AdaptCustomerToResponse(Customer customer, Guid branchOfficeId, IUserManagementApplicationService userManagementSvc, CustomerCard card = null)
         {
@@ -630,8 +631,6 @@ namespace VallaLio.Solution.SmartLoyalty.Service.SaleProviderContext
             }
             #endregion
 
-            // CurrentCard reads aux.Card even when an explicit card was passed, so a customer with
-            // no active card throws here although the earlier null check passed.
             var result = new SaleProviderCustomerResponse()
             {
                 BusinessRules = rules,
@@ -641,7 +640,7 @@ namespace VallaLio.Solution.SmartLoyalty.Service.SaleProviderContext
                 UidCode = customer.Person.UidCode,
                 UidSerie = customer.Person.UidSerie,
                 Notifications = notifications,
-                CurrentCard = aux.Card.ToDto()
+                CurrentCard = aux == null ? null : aux.Card.ToDto()
             };
             return result;
         }

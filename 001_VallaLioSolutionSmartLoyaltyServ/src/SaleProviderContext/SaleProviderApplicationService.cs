@@ -1308,9 +1308,9 @@ namespace VallaLio.Solution.SmartLoyalty.Service.SaleProviderContext
 
                     // Rewrites an amount written with '$' into words. The text before the '$' is
                     // kept. The first word after it is followed by " pesos ", and any further
-                    // words are appended with no spaces between them. For example, "Descuento $50
-                    // off" becomes "Descuento 50 pesos off", and "A $50 off hoy" becomes "A 50
-                    // pesos offhoy". Text without '$', or with nothing after it, stays as it is.
+                    // words follow it separated by spaces. For example, "Descuento $50 off"
+                    // becomes "Descuento 50 pesos off", and "A $50 off hoy" becomes "A 50 pesos
+                    // off hoy". Text without '$', or with nothing after it, stays as it is.
                     var dataGift = giftResult;
 
                     var dolar = dataGift.Split('$');
@@ -1327,7 +1327,7 @@ namespace VallaLio.Solution.SmartLoyalty.Service.SaleProviderContext
                             }
                             else
                             {
-                                dataGift += arrayBacket[i];
+                                dataGift += (i > 1 ? " " : "") + arrayBacket[i];
                             }
                         }
 
