@@ -222,7 +222,6 @@ namespace VallaLio.Solution.LoyaltyApplication.Migrations
                 .ForeignKey("dbo.CompanyUserRole", t => t.CompanyUserRoleId)
                 .ForeignKey("dbo.CompanyUserStatus", t => t.CompanyUserStatusId)
                 .ForeignKey("dbo.CompanyUser", t => new { t.CompanyId, t.CompanyUserRelatedId })
-                .ForeignKey("dbo.Authentication", t => t.Authentication_CountryId)
                 .ForeignKey("dbo.Country", t => t.Authentication_CountryId)
                 .Indexes(t => new { t.CompanyId, t.Authentication_MobilePhone_Number }, unique: true, name: "EXT_Index_CompanyUser_MobilePhoneNumber")
                 .Indexes(t => new { t.CompanyId, t.Authentication_Username }, unique: true, name: "EXT_Index_CompanyUser_Authentication_Username")
@@ -802,12 +801,12 @@ namespace VallaLio.Solution.LoyaltyApplication.Migrations
             DropIndex("dbo.AccountMovementExpiration", new[] { "AccountMovementCreditId" });
             DropIndex("dbo.CompanyUser", new[] { "CompanyUserStatusId" });
             DropIndex("dbo.CompanyUser", new[] { "CompanyUserRoleId" });
-            DropIndex("dbo.CompanyUser", new[] { "CompanyId", "Id" });
+            DropIndex("dbo.CompanyUser", "EXT_Index_CompanyUser_CompanyId_Id");
             DropIndex("dbo.CompanyUser", new[] { "CompanyId", "CompanyUserRelatedId" });
             DropIndex("dbo.CompanyUser", new[] { "Authentication_CountryId" });
             DropIndex("dbo.CompanyUser", new[] { "CompanyId", "InstitutionId" });
-            DropIndex("dbo.CompanyUser", new[] { "CompanyId", "Authentication_Username" });
-            DropIndex("dbo.CompanyUser", new[] { "CompanyId", "Authentication_MobilePhone_Number" });
+            DropIndex("dbo.CompanyUser", "EXT_Index_CompanyUser_Authentication_Username");
+            DropIndex("dbo.CompanyUser", "EXT_Index_CompanyUser_MobilePhoneNumber");
             DropIndex("dbo.Account", new[] { "AccountTypeId" });
             DropIndex("dbo.Account", new[] { "AccountStatusId" });
             DropIndex("dbo.Account", new[] { "CompanyId", "CompanyUserId" });

@@ -33,7 +33,7 @@ namespace VallaLio.Solution.LoyaltyApplication.Data.Context
             context.CreateIndexes();
 
             // Argentina
-            context.Location.AddOrUpdate(l => l.Code,
+            context.Locations.AddOrUpdate(l => l.Code,
                 // Country
                 new Location
                 {
@@ -63,7 +63,7 @@ namespace VallaLio.Solution.LoyaltyApplication.Data.Context
                         new LocationAttributeValue
                         {
                             AttributeCode = CodeConst.Attribute.PhoneCodeArea.Code,
-                            Value = "54",
+                            Value = "598",
                         } 
                     }
                 });
@@ -72,8 +72,8 @@ namespace VallaLio.Solution.LoyaltyApplication.Data.Context
             context.SaveChanges();
             // Looked up through CodeConst.Country, not CodeConst.LocationType.Country; if nothing
             // matches, the province gets ParentLocationId 0.
-            var pais = context.Location.FirstOrDefault(loc => loc.Code.Equals(CodeConst.Country.Argentina.Code));
-            context.Location.AddOrUpdate(l => l.Code,
+            var pais = context.Locations.FirstOrDefault(loc => loc.Code.Equals(CodeConst.Country.Argentina.Code));
+            context.Locations.AddOrUpdate(l => l.Code,
                 // State
                 new Location
                 {
@@ -106,8 +106,8 @@ namespace VallaLio.Solution.LoyaltyApplication.Data.Context
             // The province is saved before the lookup that supplies the city's ParentLocationId.
             context.SaveChanges();
             // Same fallback as for the country: a missed lookup leaves ParentLocationId at 0.
-            var provincia = context.Location.FirstOrDefault(loc => loc.Code.Equals(CodeConst.State.Cordoba.Code));
-            context.Location.AddOrUpdate(l => l.Code,
+            var provincia = context.Locations.FirstOrDefault(loc => loc.Code.Equals(CodeConst.State.Cordoba.Code));
+            context.Locations.AddOrUpdate(l => l.Code,
                 // City
                 new Location
                 {
@@ -146,7 +146,7 @@ namespace VallaLio.Solution.LoyaltyApplication.Data.Context
             // than insert.
             foreach (var tel in CodeConst.Telco.Values())
             {
-                context.Telco.AddOrUpdate(t => t.Code, 
+                context.Telcos.AddOrUpdate(t => t.Code, 
                     new Telco
                     {
                         Code = tel.Code,
@@ -170,7 +170,7 @@ namespace VallaLio.Solution.LoyaltyApplication.Data.Context
             // Matched on Name, so removing an entry here does not delete an existing row.
             foreach (var divisionMarketing in groupMarketingDivision)
             {
-                context.GroupMarketingDivision.AddOrUpdate(t => t.Name, new GroupMarketingDivision { Name = divisionMarketing });
+                context.GroupMarketingDivisions.AddOrUpdate(t => t.Name, new GroupMarketingDivision { Name = divisionMarketing });
             }
 
             // A single save covers the city, the carriers and the divisions.
