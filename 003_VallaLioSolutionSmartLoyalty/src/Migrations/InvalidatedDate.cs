@@ -16,8 +16,9 @@ namespace VallaLio.Solution.SmartLoyalty.Migrations
         
         public override void Down()
         {
-            // Down recreates AnulatedDate empty, so values in InvalidatedDate are not copied back.
             AddColumn("dbo.SalePendingAffiliate", "AnulatedDate", c => c.DateTimeOffset(precision: 7));
+            // Copy back before dropping InvalidatedDate, or existing dates are lost.
+            Sql("UPDATE SalePendingAffiliate SET AnulatedDate = InvalidatedDate;");
             DropColumn("dbo.SalePendingAffiliate", "InvalidatedDate");
         }
     }
