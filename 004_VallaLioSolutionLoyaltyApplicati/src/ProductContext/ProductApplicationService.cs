@@ -128,6 +128,12 @@ namespace VallaLio.Solution.LoyaltyApplication.Service.ProductContext
 
         private static ProductGroupDto AdaptProductGroupToDto(ProductGroup productGroup)
         {
+            // Like AdaptProductToDto, a missing group yields null.
+            if (productGroup == null)
+            {
+                return null;
+            }
+
             var typeAdapter = TypeAdapterFactory.CreateTypeAdapter();
 
             var productGroupDto = typeAdapter.Adapt<ProductGroupDto>(productGroup);

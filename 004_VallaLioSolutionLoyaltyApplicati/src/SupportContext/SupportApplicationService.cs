@@ -132,7 +132,7 @@ namespace VallaLio.Solution.LoyaltyApplication.Service.SupportContext
 				var adapter = TypeAdapterFactory.CreateTypeAdapter();
 				return adapter.Adapt<List<LoggDto>>(loggService.QueryLogg(pageIndex, pageSize, sortInfo, filterInfo), AdaptMode.Full); 
 			}
-			catch (BusinessRulesException) 
+			catch (System.Data.Entity.Core.ProviderIncompatibleException)
 			{
 				throw new DistributedServiceException(BusinessRulesCode.FailedConnectDatabase.Message, BusinessRulesCode.FailedConnectDatabase.Code);
 			}
