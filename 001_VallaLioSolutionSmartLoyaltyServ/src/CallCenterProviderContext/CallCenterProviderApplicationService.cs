@@ -1,14 +1,10 @@
 namespace VallaLio.Solution.SmartLoyalty.Service.CallCenterProviderContext {
     using VallaLio.Business.Membership.Service.UserManagement;
     using VallaLio.Seed.NLayer.Data;
-    using VallaLio.Seed.NLayer.Domain;
     using VallaLio.Seed.NLayer.ExceptionHandling;
     using VallaLio.Solution.SmartLoyalty.Code;
     using VallaLio.Solution.SmartLoyalty.Domain.CardContext;
     using VallaLio.Solution.SmartLoyalty.Domain.CustomerContext;
-    using VallaLio.Solution.SmartLoyalty.Domain.OperationContext;
-    using VallaLio.Solution.SmartLoyalty.Domain.RedemptionContext;
-    using VallaLio.Solution.SmartLoyalty.Domain.SharedContext;
 
     /// <summary>
     /// Handles the CallCenterProvider application service functions.

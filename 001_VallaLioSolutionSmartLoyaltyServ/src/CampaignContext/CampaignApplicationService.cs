@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Data;
 
-using VallaLio.Seed.Business.Core.Crosscutting;
 using VallaLio.Seed.NLayer.Data;
-using VallaLio.Business.Membership.Core.Shared;
 using VallaLio.Seed.NLayer.ExceptionHandling;
 
 using VallaLio.Solution.SmartLoyalty.Service;

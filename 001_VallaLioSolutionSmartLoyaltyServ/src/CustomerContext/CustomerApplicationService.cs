@@ -5,7 +5,6 @@ using VallaLio.Solution.SmartLoyalty.Service.BaseDto;
 using VallaLio.Seed.NLayer.Data;
 using VallaLio.Solution.SmartLoyalty.Domain.CustomerContext;
 using VallaLio.Business.Membership.Service.UserManagement;
-using VallaLio.Solution.SmartLoyalty.Domain.LoyaltyContext;
 using System.Configuration;
 using VallaLio.Seed.NLayer.ExceptionHandling;
 using VallaLio.Solution.SmartLoyalty.Code;

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using VallaLio.Business.Membership.Core.Shared.Audit;
-using VallaLio.Business.Membership.Service.SessionSecurity;
 
 using VallaLio.Solution.SmartLoyalty.Domain.CustomerContext;
 using VallaLio.Solution.SmartLoyalty.Domain.ExchangeOptionContext;

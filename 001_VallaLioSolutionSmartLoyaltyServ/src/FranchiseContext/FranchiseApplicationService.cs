@@ -1,5 +1,3 @@
-using VallaLio.Business.Membership.Core.Shared.Audit;
-using VallaLio.Business.Membership.Service.SessionSecurity;
 using VallaLio.Business.Membership.Service.UserManagement;
 using VallaLio.Solution.SmartLoyalty.Domain.FranchiseContext;
 

@@ -1,6 +1,4 @@
 using System;
-using VallaLio.Business.Membership.Core.Shared.Audit;
-using VallaLio.Business.Membership.Service.SessionSecurity;
 
 using VallaLio.Solution.SmartLoyalty.Domain.CustomerContext;
 using VallaLio.Solution.SmartLoyalty.Domain.FranchiseContext;

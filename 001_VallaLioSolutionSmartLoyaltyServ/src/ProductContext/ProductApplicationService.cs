@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using VallaLio.Seed.NLayer.Core;
 using VallaLio.Solution.SmartLoyalty.Domain.ProductContext;
 using VallaLio.Solution.SmartLoyalty.Code;
 using VallaLio.Seed.NLayer.Data;
-using VallaLio.Solution.SmartLoyalty.Domain.ProductContext.Query;
 using System.Data;
 using VallaLio.Seed.NLayer.ExceptionHandling;
 

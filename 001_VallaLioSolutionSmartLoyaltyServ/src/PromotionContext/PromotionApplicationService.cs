@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using VallaLio.Seed.NLayer.Core;
 using VallaLio.Seed.NLayer.Data;
 using VallaLio.Solution.SmartLoyalty.Code;
 using VallaLio.Solution.SmartLoyalty.Domain.PromotionContext;
 using System.Data;
 using VallaLio.Seed.NLayer.ExceptionHandling;
-using VallaLio.Solution.SmartLoyalty.Domain.PromotionContext.Query;
 
 namespace VallaLio.Solution.SmartLoyalty.Service.PromotionContext
 {

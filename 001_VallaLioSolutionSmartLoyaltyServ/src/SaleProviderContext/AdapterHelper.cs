@@ -12,10 +12,8 @@ using VallaLio.Solution.SmartLoyalty.Domain.CustomerContext;
 using VallaLio.Solution.SmartLoyalty.Domain.ExchangeContext;
 using VallaLio.Solution.SmartLoyalty.Domain.ExchangeOptionContext;
 using VallaLio.Solution.SmartLoyalty.Domain.ProductContext;
-using VallaLio.Solution.SmartLoyalty.Domain.ProductGroupContext;
 using VallaLio.Solution.SmartLoyalty.Domain.PromotionContext;
 using VallaLio.Solution.SmartLoyalty.Domain.SaleContext;
-using VallaLio.Solution.SmartLoyalty.Domain.SyncObjectContext;
 
 #endregion
 

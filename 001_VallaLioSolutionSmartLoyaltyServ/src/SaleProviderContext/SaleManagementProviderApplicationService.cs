@@ -1,18 +1,12 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Configuration;
-using VallaLio.Business.Membership.Core.Shared;
-using VallaLio.Solution.SmartLoyalty.Domain.ExchangeOptionContext.Query;
 using VallaLio.Solution.SmartLoyalty.Domain.ExchangeOptionContext;
-using VallaLio.Solution.SmartLoyalty.Domain.PromotionContext.Query;
 using VallaLio.Solution.SmartLoyalty.Domain.PromotionContext;
 using System.Linq;
-using VallaLio.Solution.SmartLoyalty.Domain.FranchiseContext.Query;
 using VallaLio.Solution.SmartLoyalty.Domain.FranchiseContext;
 using VallaLio.Seed.NLayer.Data;
-using VallaLio.Solution.SmartLoyalty.Domain.ProductContext.Query;
 using VallaLio.Solution.SmartLoyalty.Domain.ProductContext;
-using VallaLio.Solution.SmartLoyalty.Domain.RuleContext.Query;
 
 namespace VallaLio.Solution.SmartLoyalty.Service.SaleProviderContext {
     internal class SaleManagementProviderApplicationService : ISaleManagementProviderApplicationService {

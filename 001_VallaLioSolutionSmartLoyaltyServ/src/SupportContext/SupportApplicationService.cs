@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using VallaLio.Business.Membership.Service.BaseDto;
 using VallaLio.Business.Membership.Service.UserManagement;
-using VallaLio.Seed.NLayer.Application;
 using VallaLio.Seed.NLayer.Data;
 using VallaLio.Seed.NLayer.ExceptionHandling;
 using VallaLio.Solution.SmartLoyalty.Code;

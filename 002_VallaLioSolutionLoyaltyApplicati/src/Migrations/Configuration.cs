@@ -2,7 +2,6 @@ using System;
 using System.Collections.ObjectModel;
 using System.Data.Entity.Migrations;
 using System.Linq;
-using VallaLio.Seed.NLayer.Domain;
 using VallaLio.Solution.LoyaltyApplication.Code;
 using VallaLio.Solution.LoyaltyApplication.Data.Context;
 using VallaLio.Solution.LoyaltyApplication.Domain.LocationContext;

@@ -11,7 +11,6 @@ using VallaLio.Seed.NLayer.ExceptionHandling;
 using VallaLio.Solution.LoyaltyApplication.Code;
 using VallaLio.Solution.LoyaltyApplication.Domain.CustomerContext;
 using VallaLio.Solution.LoyaltyApplication.Service.BaseDto;
-using VallaLio.Solution.LoyaltyApplication.Service.LookupDto;
 
 namespace VallaLio.Solution.LoyaltyApplication.Service.CustomerContext
 {

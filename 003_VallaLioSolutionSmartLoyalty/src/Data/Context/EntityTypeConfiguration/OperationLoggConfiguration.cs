@@ -1,6 +1,5 @@
 using VallaLio.Solution.SmartLoyalty.Domain.LoggContext;
 using System.Data.Entity.ModelConfiguration;
-using VallaLio.Seed.Core.Util;
 
 namespace VallaLio.Solution.SmartLoyalty.Data.Context.EntityTypeConfiguration
 {
