@@ -11,8 +11,7 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.LocationContext
     /// <summary>
     /// Locations form a tree (country, state, city). A city "with a club" is one where a branch
     /// office of the programme has its address, and a state with a club is the parent of such a
-    /// city (inferred: the code names no club entity, and BranchOffice -> Address -> Location is
-    /// the only link from the programme to a location).
+    /// city (BranchOffice -> Address -> Location is the only link from the programme to a location).
     /// </summary>
     public class LocationService
     {

@@ -12,7 +12,7 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.SaleContext
     /// Orphan articles: articles of a franchise group's point of sale that are linked to no
     /// loyalty article (Orphan rows; no service here writes them). A patch (OrphanPatched) names
     /// the loyalty article for one of them, and the orphan-article update links every orphan that
-    /// has a patch (inferred from the names: the code shows no more).
+    /// has a patch.
     /// </summary>
     public partial class SaleService
     {
