@@ -40,7 +40,7 @@ namespace VallaLio.Solution.LoyaltyApplication.Migrations
                                 Code = CodeConst.LocationType.Country.Values.Argentina.Code,
                                 Description = CodeConst.LocationType.Country.Values.Argentina.Description,
                                 Name = CodeConst.LocationType.Country.Values.Argentina.Name,
-                                LocationTypeCode = (CodeConst.LocationType.Country as VallaLio.Seed.CodeTable.CodeItem).Code,
+                                LocationTypeCode = CodeConst.LocationType.Country.Code,
                                 Attributes = new Collection<LocationAttributeData>
                                                  {
                                                      new LocationAttributeData { AttributeCode = CodeConst.Attribute.PhoneCodeArea.Code, Value = "54" }
@@ -52,7 +52,7 @@ namespace VallaLio.Solution.LoyaltyApplication.Migrations
                                 Code = CodeConst.LocationType.Country.Values.Uruguay.Code,
                                 Description = CodeConst.LocationType.Country.Values.Uruguay.Description,
                                 Name = CodeConst.LocationType.Country.Values.Uruguay.Name,
-                                LocationTypeCode = (CodeConst.LocationType.Country as VallaLio.Seed.CodeTable.CodeItem).Code,
+                                LocationTypeCode = CodeConst.LocationType.Country.Code,
                                 Attributes = new Collection<LocationAttributeData>
                                                  {
                                                      new LocationAttributeData { AttributeCode = CodeConst.Attribute.PhoneCodeArea.Code, Value = "598" }
@@ -73,7 +73,7 @@ namespace VallaLio.Solution.LoyaltyApplication.Migrations
                                  Code = CodeConst.LocationType.State.Values.Cordoba.Code,
                                  Description = CodeConst.LocationType.State.Values.Cordoba.Description,
                                  Name = CodeConst.LocationType.State.Values.Cordoba.Name,
-                            LocationTypeCode = (CodeConst.LocationType.State as VallaLio.Seed.CodeTable.CodeItem).Code,
+                            LocationTypeCode = CodeConst.LocationType.State.Code,
                                  ParentLocationId = argentina == null ? 0 : argentina.Id,
                                  Attributes = new Collection<LocationAttributeData>
                                                   {
@@ -116,7 +116,7 @@ namespace VallaLio.Solution.LoyaltyApplication.Migrations
                                  Code = CodeConst.LocationType.City.Values.Cordoba.Code,
                                  Description = CodeConst.LocationType.City.Values.Cordoba.Description,
                                  Name = CodeConst.LocationType.City.Values.Cordoba.Name,
-                            LocationTypeCode = (CodeConst.LocationType.City as VallaLio.Seed.CodeTable.CodeItem).Code,
+                            LocationTypeCode = CodeConst.LocationType.City.Code,
                                  ParentLocationId = cordoba == null ? 0 : cordoba.Id,
                                  Attributes = new Collection<LocationAttributeData>
                                                   {
