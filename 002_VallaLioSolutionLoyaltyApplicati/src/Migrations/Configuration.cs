@@ -161,7 +161,6 @@ namespace VallaLio.Solution.LoyaltyApplication.Migrations
                         });
             }
             //  Agregar codigos de division comerciales
-            String codeMarketingDivision = "";
             // Each entry becomes one group keyed by its exact text, so the order of the list does
             // not matter. Editing an entry adds a new row rather than renaming the old one.
             String[] GROUP_DIVISION_MARKETING = {
@@ -203,12 +202,11 @@ namespace VallaLio.Solution.LoyaltyApplication.Migrations
 
             foreach (String code in GROUP_DIVISION_MARKETING)
             {
-                codeMarketingDivision = code;
                 // Groups are matched on Name, not on an Id. A repeated entry in the list would
                 // update the same row instead of creating a second one.
                 context.GroupMarketingDivisions.AddOrUpdate(t => t.Name, new GroupMarketingDivision()
                 {
-                    Name = codeMarketingDivision
+                    Name = code
                 });                
             }
             // This single save covers the city, the telcos and the marketing groups. The city
