@@ -144,7 +144,7 @@ namespace VallaLio.Solution.LoyaltyApplication.Migrations
                              }
 
                      });
-            //Agragar compa√±ias telefonicas
+            //Agragar compañias telefonicas
             foreach (var value in CodeConst.Telco.Values())
             {
                 // There is one AddOrUpdate per telco, keyed on Code, so telcos already stored are
