@@ -88,7 +88,7 @@ namespace VallaLio.Solution.LoyaltyApplication.Data.Context.Helper
             #region Franchise
 
             // This second Franchise index is separate from the composite one above and makes
-            // UserId unique per franchise.
+            // UserId unique, so a user owns at most one franchise.
             context.CreateIndexEx<FranchiseGroup>(x => x.UserId, true);
 
             #endregion
