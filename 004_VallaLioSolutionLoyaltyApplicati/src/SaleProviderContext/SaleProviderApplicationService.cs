@@ -136,8 +136,8 @@ namespace VallaLio.Solution.LoyaltyApplication.Service.SaleProviderContext
         {
             var service = new FranchiseService(this.LoyaltyApplicationCtx);
             // A missing branch is turned into a business exception by the adapter.
-            var product = service.GetBranchOffice(branchOfficeId);
-            return AdaptBranchOfficeToResponse(product, groupCode);
+            var branchOffice = service.GetBranchOffice(branchOfficeId);
+            return AdaptBranchOfficeToResponse(branchOffice, groupCode);
         }
 
         public SaleProviderArticleListResponse QueryAvailableArticle(Guid branchOfficeId)
