@@ -479,10 +479,10 @@ namespace VallaLio.Solution.LoyaltyApplication.Service.SaleProviderContext
             };
         }
 
-        private ExchangeDto AdaptResponseToExchange(SaleProviderExchangeDto exchangeProvinder)
+        private ExchangeDto AdaptResponseToExchange(SaleProviderExchangeDto exchangeProvider)
         {
             var details = new Collection<ExchangeDetailDto>();
-            foreach (ExchangeDetailDto detail in exchangeProvinder.Detail.Select(detailDto => new ExchangeDetailDto
+            foreach (ExchangeDetailDto detail in exchangeProvider.Detail.Select(detailDto => new ExchangeDetailDto
             {
                 Id = detailDto.Id,
                 Amount = detailDto.Amount,
@@ -494,11 +494,11 @@ namespace VallaLio.Solution.LoyaltyApplication.Service.SaleProviderContext
             }
             return new ExchangeDto
             {
-                CustomerCardId = exchangeProvinder.CustomerCardId,
-                CustomerId = exchangeProvinder.CustomerId,
-                ExchangeDate = exchangeProvinder.ExchangeDate,
-                Id = exchangeProvinder.Id,
-                Points = exchangeProvinder.Points,
+                CustomerCardId = exchangeProvider.CustomerCardId,
+                CustomerId = exchangeProvider.CustomerId,
+                ExchangeDate = exchangeProvider.ExchangeDate,
+                Id = exchangeProvider.Id,
+                Points = exchangeProvider.Points,
                 Detail = details,
             };
         }
