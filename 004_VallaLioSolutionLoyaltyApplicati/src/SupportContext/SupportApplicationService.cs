@@ -136,14 +136,14 @@ namespace VallaLio.Solution.LoyaltyApplication.Service.SupportContext
         #region Person
         public PersonDto GetPerson(Guid id)
         {
-            var setupService = new PersonService(LoyaltyApplicationCtx);
-            return PersonToDto(setupService.GetPerson(id));
+            var personService = new PersonService(LoyaltyApplicationCtx);
+            return PersonToDto(personService.GetPerson(id));
         }
 
         public PersonDto GetPerson(string uidCode, string uidSerie)
         {
-            var setupService = new PersonService(LoyaltyApplicationCtx);
-            return PersonToDto(setupService.GetPerson(uidCode, uidSerie));
+            var personService = new PersonService(LoyaltyApplicationCtx);
+            return PersonToDto(personService.GetPerson(uidCode, uidSerie));
         }
 
         /// <summary>
@@ -153,8 +153,8 @@ namespace VallaLio.Solution.LoyaltyApplication.Service.SupportContext
         /// </summary>
         public PersonWithTypeDto GetPersonWithType(string uidCode, string uidSerie)
         {
-            var setupService = new PersonService(LoyaltyApplicationCtx);
-            var person = setupService.GetPerson(uidCode, uidSerie);
+            var personService = new PersonService(LoyaltyApplicationCtx);
+            var person = personService.GetPerson(uidCode, uidSerie);
             PersonWithTypeDto personDto = null;
             if (person != null)
             {
