@@ -191,8 +191,7 @@ namespace VallaLio.Solution.LoyaltyApplication.Service.SupportContext
 		/// </summary>
 		static ICollection<LocationDto> LocationsToDto(IEnumerable<Location> locations)
 		{
-            var locationDtos = locations.Select(ConstructLocation).ToList();
-            return locationDtos;            
+            return locations.Select(ConstructLocation).ToList();
 		}
 
         /// <summary>
@@ -204,7 +203,7 @@ namespace VallaLio.Solution.LoyaltyApplication.Service.SupportContext
         {
             if (location != null)
             {
-                var locationDto = new LocationDto {
+                return new LocationDto {
                     Attributes = location.Attributes == null ? new List<AttributeValueDto>() : location.Attributes.Select(s => { return new AttributeValueDto(){ AttributeCode = s.AttributeCode, Id = s.Id, Value = s.Value}; }).ToList(), 
                     Code = location.Code, 
                     Description = location.Description, 
@@ -214,7 +213,6 @@ namespace VallaLio.Solution.LoyaltyApplication.Service.SupportContext
                     ParentLocationId = location.ParentLocationId, 
                     ParentLocation = ConstructLocation(location.ParentLocation)
                 };
-                return locationDto;
             }
             else
                 return null;
