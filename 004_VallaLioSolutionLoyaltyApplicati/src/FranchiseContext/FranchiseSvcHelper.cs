@@ -25,8 +25,7 @@ namespace VallaLio.Solution.LoyaltyApplication.Service.FranchiseContext
             // ToList runs the projection once, eagerly, before adapting; a null franchises
             // sequence throws here.
             var franchisesInfo = franchises.Select(x => GetFranchiseInfo(x)).ToList();
-            var dto = typeAdapter.Adapt<List<FranchiseDto>>(franchisesInfo).ToArray();
-            return dto;
+            return typeAdapter.Adapt<List<FranchiseDto>>(franchisesInfo).ToArray();
         }
 
         #region private methods
