@@ -31,7 +31,7 @@ namespace VallaLio.Solution.LoyaltyApplication.Service.FranchiseContext
         #region private methods
         /// <summary>
         /// Projects only these eight members into an anonymous object, so the adapter maps just
-        /// them; a field added to Franchise reaches FranchiseDto only once listed here.
+        /// them; a field added to FranchiseGroup reaches FranchiseDto only once listed here.
         /// </summary>
         private static object GetFranchiseInfo(FranchiseGroup franchise)
         {
