@@ -215,10 +215,10 @@ namespace VallaLio.Solution.LoyaltyApplication.Service.FranchiseContext
 			ITypeAdapter adapter = TypeAdapterFactory.CreateTypeAdapter();
 			return adapter.Adapt<List<BranchOfficeDto>>(branchOffices);
 		}
-		private static ICollection<FranchiseStaffDto> AdaptListFranchiseStaffToDto(IEnumerable<FranchiseStaff> franchises)
+		private static ICollection<FranchiseStaffDto> AdaptListFranchiseStaffToDto(IEnumerable<FranchiseStaff> franchiseStaffList)
 		{
 			ITypeAdapter adapter = TypeAdapterFactory.CreateTypeAdapter();
-			return adapter.Adapt<List<FranchiseStaffDto>>(franchises);
+			return adapter.Adapt<List<FranchiseStaffDto>>(franchiseStaffList);
 		}
 
 		#endregion
