@@ -15,20 +15,20 @@ namespace VallaLio.Solution.LoyaltyApplication.Service.ExchangeOptionContext
 
         public ExchangeOptionDto AddExchangeOption(ExchangeOptionDto exchangeOptionInfo)
         {
-            var ExchangeOptionDomainService = new ExchangeOptionService(LoyaltyApplicationCtx);
-            return AdaptExchangeOptionToDto(ExchangeOptionDomainService.AddExchangeOption(exchangeOptionInfo));
+            var exchangeOptionDomainService = new ExchangeOptionService(LoyaltyApplicationCtx);
+            return AdaptExchangeOptionToDto(exchangeOptionDomainService.AddExchangeOption(exchangeOptionInfo));
         }
 
         public ExchangeOptionDto ModifyExchangeOption(ExchangeOptionDto exchangeOptionInfo)
         {
-            var ExchangeOptionDomainService = new ExchangeOptionService(LoyaltyApplicationCtx);
-            return AdaptExchangeOptionToDto(ExchangeOptionDomainService.ModifyExchangeOption(exchangeOptionInfo));
+            var exchangeOptionDomainService = new ExchangeOptionService(LoyaltyApplicationCtx);
+            return AdaptExchangeOptionToDto(exchangeOptionDomainService.ModifyExchangeOption(exchangeOptionInfo));
         }
 
         public ExchangeOptionDto GetExchangeOption(int exchangeOptionId)
         {
-            var ExchangeOptionDomainService = new ExchangeOptionService(LoyaltyApplicationCtx);
-            return AdaptExchangeOptionToDto(ExchangeOptionDomainService.GetExchangeOption(exchangeOptionId));
+            var exchangeOptionDomainService = new ExchangeOptionService(LoyaltyApplicationCtx);
+            return AdaptExchangeOptionToDto(exchangeOptionDomainService.GetExchangeOption(exchangeOptionId));
         }
 
         /// <summary>
@@ -37,8 +37,8 @@ namespace VallaLio.Solution.LoyaltyApplication.Service.ExchangeOptionContext
         /// </summary>
         public int CountExchangeOption(FilterInfo filterInfo)
         {
-            var ExchangeOptionDomainService = new ExchangeOptionService(LoyaltyApplicationCtx);
-            return ExchangeOptionDomainService.CountExchangeOption(filterInfo);
+            var exchangeOptionDomainService = new ExchangeOptionService(LoyaltyApplicationCtx);
+            return exchangeOptionDomainService.CountExchangeOption(filterInfo);
         }
 
         public ICollection<ExchangeOptionDto> QueryExchangeOption(int pageIndex, int pageSize, ICollection<SortInfo> sortInfo, FilterInfo filterInfo)
@@ -48,8 +48,8 @@ namespace VallaLio.Solution.LoyaltyApplication.Service.ExchangeOptionContext
             // The inner exception is dropped.
             try
             {
-                var ExchangeOptionDomainService = new ExchangeOptionService(LoyaltyApplicationCtx);
-                return AdaptListExchangeOptionToDto(ExchangeOptionDomainService.QueryExchangeOption(pageIndex, pageSize, sortInfo, filterInfo));
+                var exchangeOptionDomainService = new ExchangeOptionService(LoyaltyApplicationCtx);
+                return AdaptListExchangeOptionToDto(exchangeOptionDomainService.QueryExchangeOption(pageIndex, pageSize, sortInfo, filterInfo));
             }
             catch (ProviderIncompatibleException)
             {
