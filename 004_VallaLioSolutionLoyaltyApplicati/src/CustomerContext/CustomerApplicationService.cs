@@ -148,26 +148,26 @@ namespace VallaLio.Solution.LoyaltyApplication.Service.CustomerContext
             var typeAdapter = TypeAdapterFactory.CreateTypeAdapter();
             // The sequence is enumerated twice, once here and once in the loop below, so a lazy
             // query would run against the database twice.
-            var customerDto = typeAdapter.Adapt<List<CustomerDto>>(customers);
+            var customerDtos = typeAdapter.Adapt<List<CustomerDto>>(customers);
             // Each customer is matched to its DTO by Id with a nested loop, so the cost grows with
             // the square of the page size (a page of 50 makes 2,500 comparisons). If two entries
             // share an Id, every matching DTO receives the same card.
             foreach (var customer in customers)
             {
-                foreach (var customDto in customerDto)
+                foreach (var customerDto in customerDtos)
                 {
-                    if (customer.Id == customDto.Id)
+                    if (customer.Id == customerDto.Id)
                     {
                         var lastActiveCard = customer.Cards.Where(c => !c.Card.DeactivatedDate.HasValue).OrderByDescending(t => t.Card.ActivatedDate).FirstOrDefault();
                         if (lastActiveCard != null)
                         {
-                            customDto.Card = typeAdapter.Adapt<CardDto>(lastActiveCard.Card);
+                            customerDto.Card = typeAdapter.Adapt<CardDto>(lastActiveCard.Card);
                         }
-                        customDto.VisedAndFiled = customer.ArchivedForm != null;
+                        customerDto.VisedAndFiled = customer.ArchivedForm != null;
                     }
                 }
             }
-            return customerDto;
+            return customerDtos;
         }
 
         private static ICollection<CustomerForMailingDto> AdaptListCustomerMalingToDto(IEnumerable<Customer> customers)
