@@ -85,7 +85,7 @@ namespace VallaLio.Solution.LoyaltyApplication.Service.CustomerContext
                 // ToList runs the query inside the try block, so a connection failure raised
                 // during enumeration is still caught below.
                 return
-                    AdaptListCustomerMalingToDto(customerDomainService.GetCustomerForMailing(filterInfo).ToList());
+                    AdaptListCustomerMailingToDto(customerDomainService.GetCustomerForMailing(filterInfo).ToList());
             }
             catch (ProviderIncompatibleException)
             {
@@ -170,7 +170,7 @@ namespace VallaLio.Solution.LoyaltyApplication.Service.CustomerContext
             return customerDtos;
         }
 
-        private static ICollection<CustomerForMailingDto> AdaptListCustomerMalingToDto(IEnumerable<Customer> customers)
+        private static ICollection<CustomerForMailingDto> AdaptListCustomerMailingToDto(IEnumerable<Customer> customers)
         {
             var typeAdapter = TypeAdapterFactory.CreateTypeAdapter();
             var customerDto = new Collection<CustomerForMailingDto>();
