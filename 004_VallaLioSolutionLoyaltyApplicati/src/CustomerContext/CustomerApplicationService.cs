@@ -173,14 +173,14 @@ namespace VallaLio.Solution.LoyaltyApplication.Service.CustomerContext
         private static ICollection<CustomerForMailingDto> AdaptListCustomerMailingToDto(IEnumerable<Customer> customers)
         {
             var typeAdapter = TypeAdapterFactory.CreateTypeAdapter();
-            var customerDto = new Collection<CustomerForMailingDto>();
+            var customerDtos = new Collection<CustomerForMailingDto>();
             foreach (var customer in customers)
             {
                 // Only the Person part of each customer is mapped, and one DTO is added per
                 // customer in input order, duplicates included.
-                customerDto.Add(typeAdapter.Adapt<CustomerForMailingDto>(customer.Person));
+                customerDtos.Add(typeAdapter.Adapt<CustomerForMailingDto>(customer.Person));
             }
-            return customerDto;
+            return customerDtos;
         }
     }
 }
