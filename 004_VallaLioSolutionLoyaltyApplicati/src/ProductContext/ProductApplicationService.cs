@@ -196,22 +196,22 @@ namespace VallaLio.Solution.LoyaltyApplication.Service.ProductContext
                 if (productGroupDto.ParentProductGroupId != null)
                 {
                     
-                    foreach (var productGroupDto2 in listProductGroup)
+                    foreach (var parentCandidateDto in listProductGroup)
                     {
                         // Only a child whose parent is in the same page is attached; the parent
                         // match is by Id, so a group whose parent is absent stays at the top
                         // level.
-                        if (productGroupDto2.Id == productGroupDto.ParentProductGroupId &&
+                        if (parentCandidateDto.Id == productGroupDto.ParentProductGroupId &&
                             productGroupDto.ParentProductGroupId != null)
                         {
                             
-                            productGroupDto2.ChildProductGroup.Add(productGroupDto);
+                            parentCandidateDto.ChildProductGroup.Add(productGroupDto);
                             
                             // Recorded so the caller can take this group off the top level once
                             // the loops have finished.
                             listToRemove.Add(productGroupDto);
                             
-                            listProductGroup.Concat(PrepareChild(productGroupDto2.ChildProductGroup, listToRemove));
+                            listProductGroup.Concat(PrepareChild(parentCandidateDto.ChildProductGroup, listToRemove));
                         }
                     }
                 }
