@@ -65,12 +65,12 @@ namespace VallaLio.Solution.LoyaltyApplication.Service.ExchangeOptionContext
             return exchangeOption != null ? typeAdapter.Adapt<ExchangeOptionDto>(exchangeOption) : null;
         }
 
-        private static ICollection<ExchangeOptionDto> AdaptListExchangeOptionToDto(IEnumerable<ExchangeOption> exchangeOption)
+        private static ICollection<ExchangeOptionDto> AdaptListExchangeOptionToDto(IEnumerable<ExchangeOption> exchangeOptions)
         {
             var typeAdapter = TypeAdapterFactory.CreateTypeAdapter();
             // The whole sequence is mapped in one adapter call, with no null check on the input
             // collection.
-            return typeAdapter.Adapt<List<ExchangeOptionDto>>(exchangeOption);
+            return typeAdapter.Adapt<List<ExchangeOptionDto>>(exchangeOptions);
         }
     }
 }

@@ -149,21 +149,21 @@ namespace VallaLio.Solution.LoyaltyApplication.Service.ProductContext
             return productGroupDto;
         }
 
-        private static ICollection<ProductDto> AdaptListProductToDto(IEnumerable<Product> product)
+        private static ICollection<ProductDto> AdaptListProductToDto(IEnumerable<Product> products)
         {
             var typeAdapter = TypeAdapterFactory.CreateTypeAdapter();
-            return typeAdapter.Adapt<List<ProductDto>>(product);
+            return typeAdapter.Adapt<List<ProductDto>>(products);
         }
 
         /// <summary>
         /// Turns a flat page of groups into a tree. For example, groups 1, 2 (parent 1) and 3
         /// (parent 2) come back as one top-level entry 1, holding 2, which holds 3.
         /// </summary>
-        private static ICollection<ProductGroupDto> AdaptListProductGroupToDto(IEnumerable<ProductGroup> productGroup)
+        private static ICollection<ProductGroupDto> AdaptListProductGroupToDto(IEnumerable<ProductGroup> productGroups)
         {
             var typeAdapter = TypeAdapterFactory.CreateTypeAdapter();
 
-            var productGroupDtoList = typeAdapter.Adapt<List<ProductGroupDto>>(productGroup);
+            var productGroupDtoList = typeAdapter.Adapt<List<ProductGroupDto>>(productGroups);
 
             var productGroupToBeRemoved = new List<ProductGroupDto>();
 

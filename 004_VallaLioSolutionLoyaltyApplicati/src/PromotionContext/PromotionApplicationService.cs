@@ -97,10 +97,10 @@ namespace VallaLio.Solution.LoyaltyApplication.Service.PromotionContext
         /// <summary>
         /// Maps the whole page in a single adapter call; the order of the service result is kept.
         /// </summary>
-        private static ICollection<PromotionDto> AdaptListPromotionToDto(IEnumerable<Promotion> promotion)
+        private static ICollection<PromotionDto> AdaptListPromotionToDto(IEnumerable<Promotion> promotions)
         {
             var typeAdapter = TypeAdapterFactory.CreateTypeAdapter();
-            return typeAdapter.Adapt<List<PromotionDto>>(promotion);
+            return typeAdapter.Adapt<List<PromotionDto>>(promotions);
         }
 
         #endregion
