@@ -31,7 +31,7 @@ namespace VallaLio.Solution.LoyaltyApplication.Service
         {
             IDiContainer container = DiContainerFactory.CreateDiContainer();
 
-            // The connection string of the context's name picks the database: the in-memory stand-in
+            // The connection string of the context's name picks the database: the in-memory context
             // when its providerName asks for it, else SQL Server through the EF6 context.
             var connection = ConfigurationManager.ConnectionStrings[ContextName];
             if (connection != null && connection.ProviderName == InMemoryDataContext.ProviderName)
