@@ -97,24 +97,24 @@ namespace VallaLio.Solution.SmartLoyalty.Service.SaleProviderContext
         public SaleProviderCustomerResponse GetCustomer(string cardNumber, Guid branchOfficeId)
         {
             CardService cardService;
-            Card cardExists;
+            Card card;
             CardPendingAffiliate cardPendingAffiliate;
 
             cardService = new CardService(SmartLoyaltyCtx);
-            cardExists = cardService.GetCard(cardNumber, false);
-            if (cardExists == null)
+            card = cardService.GetCard(cardNumber, false);
+            if (card == null)
             {
                 throw BusinessRulesCode.CardNotExists.NewBusinessException();
             }
 
-            if (cardExists.DeactivatedDate.HasValue)
+            if (card.DeactivatedDate.HasValue)
             {
                 throw BusinessRulesCode.DeactivatedCard.NewBusinessException();
             }
 
-            if (cardExists.CustomerCard != null)
+            if (card.CustomerCard != null)
             {
-                return AdapterHelper.AdaptCustomerToResponse(cardExists.CustomerCard.Customer, branchOfficeId, UserManagementSvc, cardExists.CustomerCard);
+                return AdapterHelper.AdaptCustomerToResponse(card.CustomerCard.Customer, branchOfficeId, UserManagementSvc, card.CustomerCard);
             }
 
             cardPendingAffiliate = cardService.GetCardPendingAffiliate(cardNumber);
@@ -130,7 +130,7 @@ namespace VallaLio.Solution.SmartLoyalty.Service.SaleProviderContext
                            UidCode = cardPendingAffiliate.CustomerUidCode,
                            UidSerie = cardPendingAffiliate.CustomerUidSerie,
                            CardNumber = cardNumber,
-                           CurrentCard = AdapterHelper.ToDto(cardExists)
+                           CurrentCard = AdapterHelper.ToDto(card)
                        };
         }
 
@@ -471,7 +471,7 @@ namespace VallaLio.Solution.SmartLoyalty.Service.SaleProviderContext
             Card card;
             Customer customerCard;
             CardService cardService;
-            CardPendingAffiliate cardPendingExists;
+            CardPendingAffiliate cardPendingAffiliate;
 
             uidSerie = uidSerie.Trim();
             customerService = new CustomerService(SmartLoyaltyCtx);
@@ -481,14 +481,14 @@ namespace VallaLio.Solution.SmartLoyalty.Service.SaleProviderContext
 
             if (customer == null)
             {
-                cardPendingExists = cardService.GetCardPendingAffiliate(uidCode, uidSerie);
-                if (cardPendingExists == null)
+                cardPendingAffiliate = cardService.GetCardPendingAffiliate(uidCode, uidSerie);
+                if (cardPendingAffiliate == null)
                 {
                     throw BusinessRulesCode.NotYetSubscribed.NewBusinessException();
                 }
-                card = cardPendingExists.Card;
-                cardPendingExists = cardService.AddCardPendingAffiliate(cardNumber, uidCode, uidSerie, branchOfficeId);
-                return AdapterHelper.AdaptActivateCardPendingToResponse(cardPendingExists, card, uidCode, uidSerie);
+                card = cardPendingAffiliate.Card;
+                cardPendingAffiliate = cardService.AddCardPendingAffiliate(cardNumber, uidCode, uidSerie, branchOfficeId);
+                return AdapterHelper.AdaptActivateCardPendingToResponse(cardPendingAffiliate, card, uidCode, uidSerie);
             }
             card = customer.ActiveCard.Card;
 
@@ -570,16 +570,16 @@ namespace VallaLio.Solution.SmartLoyalty.Service.SaleProviderContext
         public SaleProviderArticleResponse GetArticle(int articleId, Guid branchOfficeId)
         {
             var productService = new ProductService(SmartLoyaltyCtx);
-            var productExist = productService.GetProduct(articleId);
+            var product = productService.GetProduct(articleId);
 
-            if (productExist == null)
+            if (product == null)
             {
                 throw BusinessRulesCode.ProductNotExists.NewBusinessException();
             }
 
             return new SaleProviderArticleResponse
                        {
-                           Article = AdapterHelper.ToDto(productExist)
+                           Article = AdapterHelper.ToDto(product)
                        };
         }
 
