@@ -876,7 +876,7 @@ namespace VallaLio.Solution.SmartLoyalty.Service.SaleProviderContext
 
             // The current time is passed as minutes of the day. At 14:35 this is 14 * 60 + 35 =
             // 875.
-            var alResult032 = promotionSvc.GetPromotionValidSinceDateForPos(nowLocal.Date,
+            var candidates = promotionSvc.GetPromotionValidSinceDateForPos(nowLocal.Date,
                                                                                 nowLocal.Hour * 60 + nowLocal.Minute,
                                                                                 CodeConst.PromotionQuery.StartingDate.Code,
                                                                                 CodeConst.PromotionQuery.ExpiringDate.Code,
@@ -885,25 +885,25 @@ namespace VallaLio.Solution.SmartLoyalty.Service.SaleProviderContext
                                                                     .ToList();
 
             // With no candidates, the regular refresh time is the answer.
-            if (alResult032.Count == 0)
+            if (candidates.Count == 0)
             {
                 return nextDate;
             }
 
             // Earliest starting date among rows whose state is the starting-date code.
-            var finalResultS = (from  p in alResult032
+            var finalResultS = (from  p in candidates
                                 where (p.PromotionState.Equals(CodeConst.PromotionQuery.StartingDate.Code))
                                 orderby p.ValidSinceDate
                                 select p).FirstOrDefault();
                                                       
             // Earliest expiring date among rows whose state is the expiring-date code.
-            var finalResultE = (from p in alResult032
+            var finalResultE = (from p in candidates
                                 where (p.PromotionState.Equals(CodeConst.PromotionQuery.ExpiringDate.Code))
                                 orderby p.ValidToDate
                                 select p).FirstOrDefault();
 
 
-            var resultSerie = (from p in alResult032
+            var resultSerie = (from p in candidates
                        where p.PromotionState.Equals(CodeConst.PromotionQuery.StartingMinute.Code)
                        orderby p.ValidSinceMinute
                        select p);
@@ -935,7 +935,7 @@ namespace VallaLio.Solution.SmartLoyalty.Service.SaleProviderContext
             else if (resultFinalMinute != null) { resultsS = resultFinalMinute; }
 
 
-            var resultSerieE = (from p in alResult032
+            var resultSerieE = (from p in candidates
                                 where p.PromotionState.Equals(CodeConst.PromotionQuery.ExpiringMinute.Code)
                                 orderby p.ValidToMinute
                                 select p);
