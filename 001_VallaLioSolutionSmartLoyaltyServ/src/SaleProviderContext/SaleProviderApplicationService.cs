@@ -827,7 +827,7 @@ namespace VallaLio.Solution.SmartLoyalty.Service.SaleProviderContext
         /// The template path is built from the AppDomain's DataDirectory setting. If that setting
         /// is unset, the file is looked up in the working folder.
         /// </summary>
-        private static string GetValueXml()
+        private static string GetCommunicationDataPath()
         {
 
             return System.IO.Path.Combine(Convert.ToString(AppDomain.CurrentDomain.GetData("DataDirectory")), "CommunicationData.xml");
@@ -1235,7 +1235,7 @@ namespace VallaLio.Solution.SmartLoyalty.Service.SaleProviderContext
                 }
 
 
-            var xmlDoc = XDocument.Load(GetValueXml());
+            var xmlDoc = XDocument.Load(GetCommunicationDataPath());
             IEnumerable<XElement> html = from c in xmlDoc.Elements("CommunicationData").Elements("Htmls").Elements("Html")
                                          select c;
 
