@@ -253,9 +253,9 @@ namespace VallaLio.Solution.SmartLoyalty.Service.SaleProviderContext
             }
             // Looks up the login account to report its last login; this costs a service call per
             // conversion and expects the customer to have a user account.
-            var u = userManagementSvc.GetUser(entity.UserId);
+            var user = userManagementSvc.GetUser(entity.UserId);
             // Assumes an active card is loaded; a customer without one throws here.
-            var c = entity.ActiveCard.Card;
+            var card = entity.ActiveCard.Card;
 
             var result = new SaleProviderCustomerDto()
             {
@@ -266,13 +266,13 @@ namespace VallaLio.Solution.SmartLoyalty.Service.SaleProviderContext
                 BirthDate = entity.Person.BirthDate,
                 UidCode = entity.Person.UidCode,
                 UidSerie = entity.Person.UidSerie,
-                CardNumber = c.Number,
+                CardNumber = card.Number,
                 FirstName = entity.Person.FirstName,
                 LastName = entity.Person.LastName,
                 IsLoyalHere = entity.RegisterById.Equals(branchOfficeId),
                 Points = entity.PointsLog.Sum(r => r.Points),
-                CustomerCardId = c.Id,
-                LastLogin = u.LastLoginDate
+                CustomerCardId = card.Id,
+                LastLogin = user.LastLoginDate
             };
             return result;
         }
@@ -285,7 +285,7 @@ namespace VallaLio.Solution.SmartLoyalty.Service.SaleProviderContext
             {
                 return null;
             }
-            var c = entity.ActiveCard.Card;
+            var card = entity.ActiveCard.Card;
 
             var result = new SaleProviderCustomerDto()
             {
@@ -296,12 +296,12 @@ namespace VallaLio.Solution.SmartLoyalty.Service.SaleProviderContext
                 BirthDate = entity.Person.BirthDate,
                 UidCode = entity.Person.UidCode,
                 UidSerie = entity.Person.UidSerie,
-                CardNumber = c.Number,
+                CardNumber = card.Number,
                 FirstName = entity.Person.FirstName,
                 LastName = entity.Person.LastName,
                 IsLoyalHere = entity.RegisterById.Equals(branchOfficeId),
                 Points = entity.PointsLog.Sum(r => r.Points),
-                CustomerCardId = c.Id
+                CustomerCardId = card.Id
             };
             return result;
         }
