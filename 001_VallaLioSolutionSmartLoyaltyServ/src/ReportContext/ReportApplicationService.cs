@@ -133,8 +133,8 @@ namespace VallaLio.Solution.SmartLoyalty.Service.ReportContext
             {
                 // Type must carry at least three segments separated by '.', with the objective in
                 // the second segment and the period in the third.
-                string[] myType = indicator.Type.Split('.');
-                string[] periodDate = myType[2].Split('-');
+                string[] typeSegments = indicator.Type.Split('.');
+                string[] periodDate = typeSegments[2].Split('-');
 
                 // The third dot-separated segment of Type is read as "month-year": periodDate[0]
                 // is the month and periodDate[1] the year, which is why DaysInMonth takes them in
@@ -143,7 +143,7 @@ namespace VallaLio.Solution.SmartLoyalty.Service.ReportContext
                 // FormatException, so one malformed row fails the whole report.
                 int lastDay = DateTime.DaysInMonth(Convert.ToInt32(periodDate[1]), Convert.ToInt32(periodDate[0]));
 
-                string objective = myType[1];
+                string objective = typeSegments[1];
                 // Each indicator is dated to the last day of its month. For example, a third
                 // segment of "02-2024" gives lastDay 29 and Period 2024-02-29, while "02-2023"
                 // gives 2023-02-28.
