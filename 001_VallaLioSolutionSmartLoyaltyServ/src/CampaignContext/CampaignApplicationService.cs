@@ -221,16 +221,16 @@ namespace VallaLio.Solution.SmartLoyalty.Service.CampaignContext
         public PromotionalCodeDto GetPromotionalCode(int campaingId, string code)
         {
             CampaignService campaignService = new CampaignService(this.SmartLoyaltyCtx);
-            var campaignAdded = campaignService.GetPromotionalCode(campaingId, code.Trim());
-            var promotionalCodeDto = CampaignAdapter.AdaptToPromotionalCodeDto(campaignAdded);
+            var promotionalCode = campaignService.GetPromotionalCode(campaingId, code.Trim());
+            var promotionalCodeDto = CampaignAdapter.AdaptToPromotionalCodeDto(promotionalCode);
             return promotionalCodeDto;
         }
 
         public PromotionalCodeDto GetPromotionalCode(string code)
         {
             CampaignService campaignService = new CampaignService(this.SmartLoyaltyCtx);
-            var campaignAdded = campaignService.GetPromotionalCode(code.Trim());
-            var promotionalCodeDto = CampaignAdapter.AdaptToPromotionalCodeDto(campaignAdded);
+            var promotionalCode = campaignService.GetPromotionalCode(code.Trim());
+            var promotionalCodeDto = CampaignAdapter.AdaptToPromotionalCodeDto(promotionalCode);
             return promotionalCodeDto;
         }
 
@@ -242,8 +242,8 @@ namespace VallaLio.Solution.SmartLoyalty.Service.CampaignContext
         {
 
             CampaignService campaignService = new CampaignService(this.SmartLoyaltyCtx);
-            var campaignAdded = campaignService.ValidateReservePromotionalCode(code.Trim(), uidCode, uidSerie);
-            var promotionalCodeDto = CampaignAdapter.AdaptToPromotionalCodeDto(campaignAdded);
+            var promotionalCode = campaignService.ValidateReservePromotionalCode(code.Trim(), uidCode, uidSerie);
+            var promotionalCodeDto = CampaignAdapter.AdaptToPromotionalCodeDto(promotionalCode);
             return promotionalCodeDto;
         }
 
