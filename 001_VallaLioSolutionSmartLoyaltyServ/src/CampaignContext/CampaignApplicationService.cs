@@ -54,16 +54,14 @@ namespace VallaLio.Solution.SmartLoyalty.Service.CampaignContext
         {
             CampaignService campaignService = new CampaignService(this.SmartLoyaltyCtx);
             var campaignAdded = campaignService.AddCampaign(campaignInfo);
-            var campaignDto = CampaignAdapter.AdaptToCampaignDto(campaignAdded);
-            return campaignDto;
+            return CampaignAdapter.AdaptToCampaignDto(campaignAdded);
         }
 
         public CampaignPromotionalCodeDto AddCampaignPromotionalCode(CampaignPromotionalCodeDto campaignPromotionalCodeInfo)
         {
             CampaignService campaignService = new CampaignService(this.SmartLoyaltyCtx);
             var campaignPromotionalCodeAdded = campaignService.AddCampaignPromotionalCode(campaignPromotionalCodeInfo);
-            var campaignPromotionalCodeDto = CampaignAdapter.AdaptToCampaignPromotionalCodeDto(campaignPromotionalCodeAdded);
-            return campaignPromotionalCodeDto;
+            return CampaignAdapter.AdaptToCampaignPromotionalCodeDto(campaignPromotionalCodeAdded);
         }
 
         public ChanceDto GetChanceByArticleId(int articleId)
@@ -222,16 +220,14 @@ namespace VallaLio.Solution.SmartLoyalty.Service.CampaignContext
         {
             CampaignService campaignService = new CampaignService(this.SmartLoyaltyCtx);
             var promotionalCode = campaignService.GetPromotionalCode(campaingId, code.Trim());
-            var promotionalCodeDto = CampaignAdapter.AdaptToPromotionalCodeDto(promotionalCode);
-            return promotionalCodeDto;
+            return CampaignAdapter.AdaptToPromotionalCodeDto(promotionalCode);
         }
 
         public PromotionalCodeDto GetPromotionalCode(string code)
         {
             CampaignService campaignService = new CampaignService(this.SmartLoyaltyCtx);
             var promotionalCode = campaignService.GetPromotionalCode(code.Trim());
-            var promotionalCodeDto = CampaignAdapter.AdaptToPromotionalCodeDto(promotionalCode);
-            return promotionalCodeDto;
+            return CampaignAdapter.AdaptToPromotionalCodeDto(promotionalCode);
         }
 
         /// <summary>
@@ -243,8 +239,7 @@ namespace VallaLio.Solution.SmartLoyalty.Service.CampaignContext
 
             CampaignService campaignService = new CampaignService(this.SmartLoyaltyCtx);
             var promotionalCode = campaignService.ValidateReservePromotionalCode(code.Trim(), uidCode, uidSerie);
-            var promotionalCodeDto = CampaignAdapter.AdaptToPromotionalCodeDto(promotionalCode);
-            return promotionalCodeDto;
+            return CampaignAdapter.AdaptToPromotionalCodeDto(promotionalCode);
         }
 
         #endregion 
