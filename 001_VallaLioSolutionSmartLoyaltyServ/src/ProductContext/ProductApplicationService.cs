@@ -34,8 +34,7 @@ namespace VallaLio.Solution.SmartLoyalty.Service.ProductContext
             var service = new ProductService(SmartLoyaltyCtx);
             // The domain entity returned by the service goes through ProductAdapter, so callers
             // only ever receive DTOs.
-            var productdto = ProductAdapter.AdaptToProductDto(service.AddProduct(productInfo));
-            return productdto;
+            return ProductAdapter.AdaptToProductDto(service.AddProduct(productInfo));
         }
 
         /// <summary>
@@ -47,9 +46,7 @@ namespace VallaLio.Solution.SmartLoyalty.Service.ProductContext
         public ProductGroupDto AddProductGroup(ProductGroupDto productGroupInfo)
         {
             var service = new ProductService(SmartLoyaltyCtx);
-            var productGroupDto =
-                ProductAdapter.AdaptToProductGroupDto(service.AddProductGroup(productGroupInfo));
-            return productGroupDto;
+            return ProductAdapter.AdaptToProductGroupDto(service.AddProductGroup(productGroupInfo));
         }
 
         /// <summary>
@@ -60,8 +57,7 @@ namespace VallaLio.Solution.SmartLoyalty.Service.ProductContext
         public ProductDto ModifyProduct(ProductDto productInfo)
         {
             var service = new ProductService(SmartLoyaltyCtx);
-            var productdto = ProductAdapter.AdaptToProductDto(service.ModifyProduct(productInfo));
-            return productdto;
+            return ProductAdapter.AdaptToProductDto(service.ModifyProduct(productInfo));
         }
 
         /// <summary>
@@ -73,9 +69,7 @@ namespace VallaLio.Solution.SmartLoyalty.Service.ProductContext
         public ProductGroupDto ModifyProductGroup(ProductGroupDto productGroupInfo)
         {
             var service = new ProductService(SmartLoyaltyCtx);
-            var productGroupDto =
-                ProductAdapter.AdaptToProductGroupDto(service.ModifyProductGroup(productGroupInfo));
-            return productGroupDto;
+            return ProductAdapter.AdaptToProductGroupDto(service.ModifyProductGroup(productGroupInfo));
         }
 
         /// <summary>
@@ -89,8 +83,7 @@ namespace VallaLio.Solution.SmartLoyalty.Service.ProductContext
             var service = new ProductService(SmartLoyaltyCtx);
             // The boolean comes straight from ProductService; this layer adds no check or
             // translation.
-            bool result = service.RemoveProductGroup(productGroupInfo);
-            return result;
+            return service.RemoveProductGroup(productGroupInfo);
         }
         
         /// <summary>
@@ -101,8 +94,7 @@ namespace VallaLio.Solution.SmartLoyalty.Service.ProductContext
         public ProductDto GetProduct(int productId)
         {
             var service = new ProductService(SmartLoyaltyCtx);
-            var productdto = ProductAdapter.AdaptToProductDto(service.GetProduct(productId));
-            return productdto;
+            return ProductAdapter.AdaptToProductDto(service.GetProduct(productId));
         }
 
         /// <summary>
@@ -114,9 +106,7 @@ namespace VallaLio.Solution.SmartLoyalty.Service.ProductContext
         public ProductGroupDto GetProductGroup(int productGroupId)
         {
             var service = new ProductService(SmartLoyaltyCtx);
-            var productGroupDto =
-                ProductAdapter.AdaptToProductGroupDto(service.GetProductGroup(productGroupId));
-            return productGroupDto;
+            return ProductAdapter.AdaptToProductGroupDto(service.GetProductGroup(productGroupId));
         }
 
         /// <summary>
