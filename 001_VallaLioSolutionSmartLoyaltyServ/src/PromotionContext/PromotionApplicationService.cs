@@ -35,9 +35,7 @@ namespace VallaLio.Solution.SmartLoyalty.Service.PromotionContext
             var service = new PromotionService(SmartLoyaltyCtx);
             // The entity returned by the service is converted through PromotionAdapter, so callers
             // receive only DTOs.
-            var promotionDto =
-                PromotionAdapter.AdaptToPromotionDto(service.AddPromotion(promotionInfo));
-            return promotionDto;
+            return PromotionAdapter.AdaptToPromotionDto(service.AddPromotion(promotionInfo));
         }
 
         /// <summary>
@@ -50,9 +48,7 @@ namespace VallaLio.Solution.SmartLoyalty.Service.PromotionContext
         public PromotionDto ModifyPromotion(PromotionDto promotionInfo)
         {
             var service = new PromotionService(SmartLoyaltyCtx);
-            var promotionDto =
-                PromotionAdapter.AdaptToPromotionDto(service.ModifyPromotion(promotionInfo));
-            return promotionDto;
+            return PromotionAdapter.AdaptToPromotionDto(service.ModifyPromotion(promotionInfo));
         }
 
         /// <summary>
@@ -68,9 +64,7 @@ namespace VallaLio.Solution.SmartLoyalty.Service.PromotionContext
             var service = new PromotionService(SmartLoyaltyCtx);
             // This calls the service's ModifyPromotionApplies, not ModifyPromotion, so changes to
             // where a promotion applies go through a separate service path.
-            var promotionDto =
-                PromotionAdapter.AdaptToPromotionDto(service.ModifyPromotionApplies(promotionInfo));
-            return promotionDto;
+            return PromotionAdapter.AdaptToPromotionDto(service.ModifyPromotionApplies(promotionInfo));
         }
 
         /// <summary>
@@ -84,8 +78,7 @@ namespace VallaLio.Solution.SmartLoyalty.Service.PromotionContext
             var service = new PromotionService(SmartLoyaltyCtx);
             // The result comes directly from PromotionService. Activation and deactivation take
             // the whole DTO rather than a bare id.
-            var result = service.DeactivatePromotion(promotionInfo);
-            return result;
+            return service.DeactivatePromotion(promotionInfo);
         }
 
         /// <summary>
@@ -97,8 +90,7 @@ namespace VallaLio.Solution.SmartLoyalty.Service.PromotionContext
         public bool ActivatePromotion(PromotionDto promotionInfo)
         {
             var service = new PromotionService(SmartLoyaltyCtx);
-            bool result = service.ActivatePromotion(promotionInfo);
-            return result;
+            return service.ActivatePromotion(promotionInfo);
         }
 
         /// <summary>
@@ -111,9 +103,7 @@ namespace VallaLio.Solution.SmartLoyalty.Service.PromotionContext
         public PromotionDto GetPromotion(int promotionId)
         {
             var service = new PromotionService(SmartLoyaltyCtx);
-            var promotionDto = 
-                PromotionAdapter.AdaptToPromotionDto(service.GetPromotion(promotionId));
-            return promotionDto;
+            return PromotionAdapter.AdaptToPromotionDto(service.GetPromotion(promotionId));
         }
 
         /// <summary>
