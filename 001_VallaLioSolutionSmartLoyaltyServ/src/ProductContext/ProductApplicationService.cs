@@ -205,7 +205,7 @@ namespace VallaLio.Solution.SmartLoyalty.Service.ProductContext
         {
             // productGroupDto is the same List instance that PrepareChild returns, so the removals
             // below also shape the returned collection.
-            var productGroupDto = (List<ProductGroupDto>)productGroup
+            var productGroupDto = productGroup
                 .Select(r => ProductAdapter.AdaptToProductGroupDto(r)).ToList();
             // Children are only collected during PrepareChild and removed afterwards, because
             // removing from a List while a foreach walks it throws InvalidOperationException.
