@@ -149,8 +149,7 @@ namespace VallaLio.Solution.SmartLoyalty.Service.LocationContext {
         /// before the result leaves. A null locations argument throws from Select.
         /// </summary>
         private static ICollection<LocationDto> LocationsToDto(IEnumerable<Location> locations) {
-            var locationDto = locations.Select(ConstructLocation).ToList();
-            return locationDto;
+            return locations.Select(ConstructLocation).ToList();
         }
 
         /// <summary>
