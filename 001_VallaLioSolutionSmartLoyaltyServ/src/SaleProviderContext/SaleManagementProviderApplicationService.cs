@@ -149,7 +149,7 @@ namespace VallaLio.Solution.SmartLoyalty.Service.SaleProviderContext {
         /// </summary>
         public SaleProviderPromotionDetailedListResponse QueryAvailablePromotion(string timeZone, System.Guid branchOfficeId) {
             var service = new PromotionService(this.SmartLoyaltyCtx);
-            var options = service.QueryPromotion(1, int.MaxValue, sorts: (new List<SortInfo>() {
+            var promotions = service.QueryPromotion(1, int.MaxValue, sorts: (new List<SortInfo>() {
                     new SortInfo{Field = PromotionService.SortKeys.Id, Direction = OrderDirection.Ascending}
                 }), filter: new FilterInfo {
                     Spec = PromotionService.SpecificationKeys.Available,
@@ -157,7 +157,7 @@ namespace VallaLio.Solution.SmartLoyalty.Service.SaleProviderContext {
                 });
 
             return new SaleProviderPromotionDetailedListResponse {
-                Promotions = options.Select(r => r.ToDetailedDto()).ToList()
+                Promotions = promotions.Select(r => r.ToDetailedDto()).ToList()
             };
         }
 
