@@ -35,7 +35,7 @@ namespace VallaLio.Solution.SmartLoyalty.Service
             IDiContainer container = DiContainerFactory.CreateDiContainer();
 
             // The connection string of the context's name picks the database: SQL Server through
-            // EF6, or the in-memory stand-in when its providerName asks for it.
+            // EF6, or InMemoryDataContext when its providerName asks for it.
             var connection = ConfigurationManager.ConnectionStrings[ContextName];
             if (connection != null && connection.ProviderName == InMemoryDataContext.ProviderName)
                 container.RegisterFactory<IDataContext>(c => new InMemoryDataContext(ContextName), ContextName);
