@@ -1209,8 +1209,8 @@ namespace VallaLio.Solution.SmartLoyalty.Service.SaleProviderContext
             if ((gift.Result.Equals(CodeConst.GiftResultTypeTable.WonPromotionGift.Code)))
             {
                 var customerService = new CustomerService(SmartLoyaltyCtx);
-                // CustomerPromotionId goes through ToString and int.Parse, so a null value or one
-                // outside the int range makes int.Parse throw.
+                // CustomerPromotionId (an int?) goes through ToString and int.Parse, so a null value
+                // makes int.Parse throw.
                 var customerPromotionDto = customerService.GetCustomerPromotionsById(int.Parse(gift.GiftDto.CustomerPromotionId.ToString()));
 
                 // The validity date is formatted as day/month/two-digit year with a trailing
