@@ -101,7 +101,7 @@ namespace VallaLio.Solution.SmartLoyalty.Service.CampaignContext
         public bool AddBenefit(int campaingId, Guid customerId, string uidCode, string uidSerie, int benefitsPoints, string benefitsDescription)
         {
             CampaignService campaignService = new CampaignService(this.SmartLoyaltyCtx);
-            // The unit code is trimmed before it reaches the service, but the series is passed as
+            // The document code is trimmed before it reaches the service, but the series is passed as
             // given; a null code throws before any lookup.
             return campaignService.AddBenefit(campaingId, customerId, uidCode.Trim(), uidSerie, benefitsPoints, benefitsDescription);
         }
@@ -205,7 +205,7 @@ namespace VallaLio.Solution.SmartLoyalty.Service.CampaignContext
         public bool ValidatePromotionalCode(int campaingId, string uidCode, string uidSerie)
         {
             CampaignService campaignService = new CampaignService(this.SmartLoyaltyCtx);
-            // Unlike the other overloads, the unit code and series are passed untrimmed.
+            // Unlike the other overloads, this one takes no promotional code and trims nothing.
             return campaignService.ValidatePromotionalCode(campaingId, uidCode, uidSerie);
         }
 
@@ -231,7 +231,7 @@ namespace VallaLio.Solution.SmartLoyalty.Service.CampaignContext
         }
 
         /// <summary>
-        /// Checks the code and reserves it for the given unit in one service call; the trimmed code
+        /// Checks the code and reserves it for the given document in one service call; the trimmed code
         /// is what gets matched.
         /// </summary>
         public PromotionalCodeDto ValidateReservePromotionalCode(string code, string uidCode, string uidSerie)
