@@ -174,7 +174,7 @@ namespace VallaLio.Solution.SmartLoyalty.Service.CustomerContext
         public CustomerOutOfRangeDto AddCustomerOutOfRange(CustomerOutOfRangeDto customerOutOfRangeInfo)
         {
             CustomerService serv = new CustomerService(SmartLoyaltyCtx);
-            return CustomerAdapter.AdaptToToCustomerOutOfRangeDto(serv.AddCustomerOutOfRange(customerOutOfRangeInfo));
+            return CustomerAdapter.AdaptToCustomerOutOfRangeDto(serv.AddCustomerOutOfRange(customerOutOfRangeInfo));
         }
 
         /// <summary>
@@ -495,7 +495,7 @@ namespace VallaLio.Solution.SmartLoyalty.Service.CustomerContext
         public CustomerMovementsDto GetPendingCustomerMovements(string uidCode, string uidSerie, int? optionalCant)
         {
             CustomerService serv = new CustomerService(SmartLoyaltyCtx);
-            return serv.GetPengindCustomerMovements(uidCode, uidSerie, optionalCant);
+            return serv.GetPendingCustomerMovements(uidCode, uidSerie, optionalCant);
         }
 
         /// <summary>

@@ -39,7 +39,7 @@ namespace VallaLio.Solution.SmartLoyalty.Service.FranchiseContext
         public ManualExchangeEnabledDto AddManualExchangeEnabled(ManualExchangeEnabledDto manualExchangeEnabledInfo)
         {
             FranchiseService svc = new FranchiseService(this.SmartLoyaltyCtx);
-            return (FranchiseAdapter.AdapterToManualExchangeEnabledDto(svc.AddManualExchangeEnabled(manualExchangeEnabledInfo)));
+            return (FranchiseAdapter.AdaptToManualExchangeEnabledDto(svc.AddManualExchangeEnabled(manualExchangeEnabledInfo)));
         }
 
         /// <summary>
@@ -295,7 +295,7 @@ namespace VallaLio.Solution.SmartLoyalty.Service.FranchiseContext
         public ManualExchangeEnabledDto GetManualExchangeEnabled(Guid branchOfficeId)
         {
             FranchiseService svc = new FranchiseService(this.SmartLoyaltyCtx);
-            return (FranchiseAdapter.AdapterToManualExchangeEnabledDto(svc.GetManualExchangeEnabled(branchOfficeId)));
+            return (FranchiseAdapter.AdaptToManualExchangeEnabledDto(svc.GetManualExchangeEnabled(branchOfficeId)));
         }
 
         #endregion

@@ -60,7 +60,7 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.CustomerContext
             return Adapt<CustomerPendingAffiliateDto>(pending);
         }
 
-        public static CustomerOutOfRangeDto AdaptToToCustomerOutOfRangeDto(CustomerOutOfRange outOfRange)
+        public static CustomerOutOfRangeDto AdaptToCustomerOutOfRangeDto(CustomerOutOfRange outOfRange)
         {
             return Adapt<CustomerOutOfRangeDto>(outOfRange);
         }

@@ -356,7 +356,7 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.CustomerContext
         }
 
         /// <summary>The movements of a document that is not a customer yet: sales on its pending cards and points held for them.</summary>
-        public CustomerMovementsDto GetPengindCustomerMovements(string uidCode, string uidSerie, int? optionalCant)
+        public CustomerMovementsDto GetPendingCustomerMovements(string uidCode, string uidSerie, int? optionalCant)
         {
             List<CustomerMovementDto> all = PendingMovements(uidCode, uidSerie);
             IEnumerable<CustomerMovementDto> movements = all.OrderByDescending(m => m.Date);

@@ -21,7 +21,7 @@ namespace VallaLio.Solution.SmartLoyalty.Domain.FranchiseContext
             };
         }
 
-        public static ManualExchangeEnabledDto AdapterToManualExchangeEnabledDto(ManualExchangeEnabled manualExchangeEnabled)
+        public static ManualExchangeEnabledDto AdaptToManualExchangeEnabledDto(ManualExchangeEnabled manualExchangeEnabled)
         {
             if (manualExchangeEnabled == null) return null;
             return new ManualExchangeEnabledDto
